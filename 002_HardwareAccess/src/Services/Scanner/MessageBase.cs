@@ -1,0 +1,51 @@
+using System;
+
+namespace HardwareAccess.Services.Scanner
+{
+    /// <summary>
+    /// Base for the scanner messages. MessageType lets a receiver tell which subclass to
+    /// deserialize a string into.
+    /// </summary>
+    public class MessageBase
+    {
+        public MessageType MessageType { set; get; }
+
+        /// <summary>
+        /// Uses Newtonsoft.Json with default settings. No type names are written, so FromString
+        /// must be given the right T.
+        /// </summary>
+        public static string ToString<T>(T message)
+        {
+            var result = Newtonsoft.Json.JsonConvert.SerializeObject(message);
+            return result;
+        }
+
+        public static T FromString<T>(string bytes)
+        {
+            var message = Newtonsoft.Json.JsonConvert.DeserializeObject<T>(bytes);
+            return message;
+        }
+    }
+
+    public class StartScanMessage : MessageBase
+    {
+        public string Directory { get; set; }
+    }
+
+    public class PageScannedMessage : MessageBase
+    {
+        public string ImageFront { set; get; }
+        public string ImageBack { set; get; }
+        public string OutputFolder { set; get; }
+    }
+
+    public class ScanErrorMessage : MessageBase
+    {
+        public string Message { get; set; }
+    }
+
+    public class MessageReceivedEventArgs : EventArgs
+    {
+        public string MessageString;
+    }
+}

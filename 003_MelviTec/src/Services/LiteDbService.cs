@@ -1,0 +1,38 @@
+using System.Linq;
+using HardwareAccess.Domain;
+using HardwareAccess.Exceptions;
+using LiteDB;
+
+namespace MelviTec.Services;
+
+internal class LiteDbService
+{
+    /// <summary>
+    /// Returns null when no record has the given voucher number.
+    /// </summary>
+    public static PosMessage Get(string correlationNumber)
+    {
+        // Each call opens and disposes the database file in the working directory.
+        using var db = new LiteDatabase(@"MyData.db");
+        var posMessages = db.GetCollection<PosMessage>("posMessages");
+        var result = posMessages.Find(x => x.VoucherNumber == correlationNumber);
+        return result.FirstOrDefault();
+    }
+    
+    public static void Save(PosMessage msg)
+    {
+        try
+        {
+            using var db = new LiteDatabase(@"MyData.db");
+            var posMessages = db.GetCollection<PosMessage>("posMessages");
+            // The unique index makes a repeated voucher number fail the insert.
+            posMessages.EnsureIndex(x => x.VoucherNumber, unique: true);
+            posMessages.Insert(msg);
+        }
+        catch (LiteException liteException)
+        {
+            // LiteDB errors are rethrown as the hardware layer's own exception type.
+            throw new HardwareAccessException("Database error", liteException);
+        }
+    }
+}

@@ -1,0 +1,68 @@
+using MelviTec.Domain.Common.ResultTypes;
+using MelviTec.Domain.Exceptions;
+using MelviTec.Infrastructure.Exceptions;
+using System.Diagnostics;
+
+
+namespace MelviTec.Infrastructure.Helpers
+{
+    public static class ScannerHelper
+    {
+        /// <summary>
+        /// Starts the bundled scan server from the ScannerClient folder beside the executable,
+        /// unless it is already running or the file is missing.
+        /// </summary>
+        public static void StartScanServer()
+        {
+            try
+            {
+                var applicationPath = Path.GetDirectoryName(Environment.ProcessPath);
+                if (applicationPath != null)
+                {
+                    var scanServerPath = Path.Combine(applicationPath, "ScannerClient", "TwainScanServer.exe");
+                    var alreadyRunning = Process.GetProcessesByName("TwainScanServer").Length != 0;
+                    var serverExists = File.Exists(scanServerPath);
+
+                    // Returns silently in both cases, so success does not prove the server was
+                    // started.
+                    if (alreadyRunning || !serverExists) return;
+
+                    var psi = new ProcessStartInfo()
+                    {
+                        FileName = scanServerPath,
+                        UseShellExecute = false,
+                        CreateNoWindow = true
+                    };
+
+                    Process.Start(psi);
+                }
+            }
+            catch
+            {
+                throw new SoftwareOperationException("Something went wrong when starting TwainScanServer!");
+            }
+        }
+
+        /// <summary>
+        /// Kills every process named TwainScanServer and waits for each to exit.
+        /// </summary>
+        public static void StopScanServer()
+        {
+            var scanServerProcess = Process.GetProcessesByName("TwainScanServer");
+
+            if (scanServerProcess != null)
+            {
+                foreach (Process proc in scanServerProcess)
+                {
+                    try
+                    {
+                        proc.Kill();
+                        proc.WaitForExit();
+                        proc.Dispose();
+                    }
+                    catch { }
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,48 @@
+using System;
+using System.IO;
+using System.Threading;
+using System.Threading.Tasks;
+using MelviTec.AplicationCore.Contracts;
+using MelviTec.Domain.Entities.Scan;
+using MelviTec.Services.Framework48;
+
+namespace MelviTec.Services.Services;
+
+/// <summary>
+/// Wraps the event-based pad wrapper in a task that completes once signing finishes.
+/// </summary>
+public class ModernSignaturePadService : IModernSignaturePadService
+{
+    private readonly SignaturePadWrapper legacyWrapper;
+
+    public ModernSignaturePadService(SignaturePadWrapper signaturePadWrapper)
+    {
+        legacyWrapper = signaturePadWrapper;
+    }
+
+    public async Task<FileScan> ReadSignatureAsync()
+    {
+        var waitForSignature = new ManualResetEvent(false);
+        FileScan fileScanned = null;
+        // A handler is added on every call and never removed, so each earlier call's handler also
+        // runs when signing finishes.
+        legacyWrapper.FinishSigningEvent += (_, args) =>
+        {
+            fileScanned = new FileScan
+            {
+                FileName = new FileInfo(args.FilePath).Name,
+                Content = File.ReadAllBytes(args.FilePath)
+            };
+
+            waitForSignature.Set();
+        };
+
+        legacyWrapper.ActivatePadScreen();
+
+        // The blocking wait runs on a pool thread so the caller is not blocked; with no signing
+        // event it never returns.
+        await Task.Run(() => waitForSignature.WaitOne());
+
+        return fileScanned;
+    }
+}

@@ -1,0 +1,7 @@
+namespace MelriNo.DataTransfer;
+
+public class ComPortSettings
+{
+    public string PosCom { get; set; } = "";
+    public string MicroControllerCom { get; set; } = "";
+}

@@ -1,0 +1,13 @@
+namespace MelriNo.DataTransfer.Enum
+{
+    public enum FillStatus
+    {
+        /// <summary>
+        /// Unknown is the default value and is never produced by DetermineFillStatus.
+        /// </summary>
+        Unknown,
+        Normal,
+        Almost,
+        Full
+    }
+}

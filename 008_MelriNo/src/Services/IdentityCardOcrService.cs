@@ -1,0 +1,284 @@
+using HardwareAccess.Domain;
+using HardwareAccess.Exceptions;
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Drawing.Drawing2D;
+using System.Drawing.Imaging;
+using System.IO;
+using Tesseract;
+
+namespace MelriNo.Services;
+
+public class IdentityCardOcrService : IDisposable
+{
+    public event EventHandler<string>? LogMessageEvent;
+    private readonly TesseractEngine engine;
+
+    public IdentityCardOcrService(HardwareAccess.Domain.ApplicationPaths applicationPaths)
+    {
+        string tessdataPath;
+        if (!Directory.Exists(applicationPaths.OcrTrainingData))
+        {
+            if (!Directory.Exists("tessdata"))
+                throw new SoftwareOperationException("Could not find OCR training data.");
+
+            tessdataPath = "tessdata";
+        }
+        else
+            tessdataPath = applicationPaths.OcrTrainingData;
+
+        engine = new(tessdataPath, "eng", EngineMode.Default);
+    }
+
+    public List<string> processByOrientation(string base64Image, bool back)
+    {
+        List<string> possibleNames = new List<string>();
+
+        // Convert base64 image to bitmap
+        byte[] imageBytes = Convert.FromBase64String(base64Image);
+        using (var ms = new MemoryStream(imageBytes))
+        {
+            using (Bitmap originalImage = new Bitmap(ms))
+            using (Bitmap image = new Bitmap(originalImage.Width, originalImage.Height / 2))
+            using (Graphics graphics = Graphics.FromImage(image))
+            {
+                var destRect = back ? new Rectangle(0, originalImage.Height / 2, originalImage.Width, originalImage.Height / 2): new Rectangle(0, 0, originalImage.Width, originalImage.Height / 2);
+
+                graphics.SmoothingMode = SmoothingMode.AntiAlias;
+                graphics.InterpolationMode = InterpolationMode.HighQualityBicubic;
+                graphics.PixelOffsetMode = PixelOffsetMode.HighQuality;
+
+                graphics.DrawImage(originalImage,
+                                   new Rectangle(0, 0, originalImage.Width, originalImage.Height / 2),
+                                   destRect,
+                                   GraphicsUnit.Pixel);
+
+                var doubleBmp = ImageManipulation.DoubleSize(image);
+                var sharpened = ImageManipulation.Sharpen(doubleBmp, 1);
+                ImageManipulation.ToGrayScale(sharpened);
+
+                sharpened.Save("./MyFile2.bmp");
+                LogMessageEvent?.Invoke(this, "ImageSize: " + sharpened.Size.ToString());
+
+                Pix pix = BitmapToTesseractPix(sharpened);
+
+                using (var page = engine.Process(pix, PageSegMode.SparseText))
+                {
+                    var text = page.GetText();
+
+                    using (var iterator = page.GetIterator())
+                    {
+                        iterator.Begin();
+
+                        do
+                        {
+                            do
+                            {
+                                do
+                                {
+                                    var currentText = iterator.GetText(PageIteratorLevel.TextLine);
+                                    currentText = currentText.Replace(" ", "");
+                                    currentText = currentText.Replace("\n", "");
+                                    if (currentText.Length == 36)
+                                        possibleNames.Add(currentText);
+                                }
+                                while (iterator.Next(PageIteratorLevel.Para, PageIteratorLevel.TextLine));
+                            } while (iterator.Next(PageIteratorLevel.Block, PageIteratorLevel.Para));
+                        } while (iterator.Next(PageIteratorLevel.Block));
+                    }
+                }
+            }
+        }
+
+
+        return possibleNames;
+    }
+
+    public IdentityCardData RunOcrOnBase64Image(string base64Image)
+    {
+        try
+        {
+            List<string> possibleNames = new List<string>();
+
+            possibleNames = processByOrientation(base64Image, true);
+            
+            if (possibleNames.Count >= 2)
+            {
+                LogMessageEvent?.Invoke(this, "MRZ Data: " + possibleNames[possibleNames.Count - 2] + " " + possibleNames[possibleNames.Count - 1]);
+                return parseText(possibleNames[possibleNames.Count - 2], possibleNames[possibleNames.Count - 1]);
+            }
+
+            possibleNames = processByOrientation(base64Image, false);
+
+            if (possibleNames.Count >= 2)
+            {
+                LogMessageEvent?.Invoke(this, "MRZ Data: " + possibleNames[possibleNames.Count - 2] + " " + possibleNames[possibleNames.Count - 1]);
+                return parseText(possibleNames[possibleNames.Count - 2], possibleNames[possibleNames.Count - 1]);
+            }
+            throw new SoftwareOperationException("Could not read Identity Card information.");
+        }
+        catch (SoftwareOperationException)
+        {
+            throw;
+        }
+        catch
+        {
+            throw new SoftwareOperationException("Could not read Identity Card information.");
+        }
+    }
+
+    private Pix BitmapToTesseractPix(Bitmap bmp)
+    {
+        var converter = new ImageConverter();
+        byte[] imageBytes = (byte[])converter.ConvertTo(bmp, typeof(byte[]));
+
+        Pix pix = Pix.LoadFromMemory(imageBytes);
+
+        return pix;
+    }
+
+    private IdentityCardData parseText(string nameLine, string cnpLine)
+    {
+        IdentityCardData icData = new IdentityCardData();
+
+        string[] words = nameLine.Split('<');
+
+        if (words.Length >= 2)
+        {
+            for (int i = 0; i < words.Length; i++)
+            {
+                if (i == 0)
+                {
+                    string word = words[i];
+                    word = word.Substring(5);
+                    if (!string.IsNullOrEmpty(word))
+                        icData.FamilyName = word;
+                }
+                else
+                {
+                    if (!string.IsNullOrEmpty(words[i]))
+                        icData.OtherNames+=words[i]+ " ";
+                }
+            }
+
+            icData.OtherNames = icData.OtherNames.TrimEnd();
+        }
+
+        icData.IsNameValid = isNameValid(icData.FamilyName, icData.OtherNames);
+
+        string cnp1 = cnpLine.Substring(13, 6);
+        string cnp2 = cnpLine.Substring(29, 6);
+
+        for (int i = 0; i < cnp1.Length; i++)
+            if (!char.IsNumber(cnp1[i]))
+                return icData;
+
+        for (int i = 0; i < cnp2.Length; i++)
+            if (!char.IsNumber(cnp2[i]))
+                return icData;
+        
+        for(int i = 1; i < 10; i++)
+        {
+            string cnp = i.ToString() + cnp1 + cnp2;
+            if (isCNPValid(cnp))
+            {
+                icData.IdentityNumber = cnp;
+                break;
+            }
+        }
+
+        icData.IsIdentityNumberValid = isCNPValid(icData.IdentityNumber);
+
+        icData.CardSeries = cnpLine.Substring(0, 2);
+        icData.CardNumber = cnpLine.Substring(2, 6);
+        
+
+        return icData;
+    }
+
+    public static bool isCNPValid(string p_cnp)
+    {
+        // verify if not null
+        if (string.IsNullOrEmpty(p_cnp)) return false;
+
+        int i = 0;
+        int year = 0;
+        int sum = 0;
+
+        int[] calc = new int[13];
+        int[] constant = new int[] { 2, 7, 9, 1, 4, 6, 3, 5, 8, 2, 7, 9 };
+
+        if (p_cnp.Length != 13)
+        {
+            return false;
+        }
+
+        for (i = 0; i < 13; i++)
+        {
+            calc[i] = 0;
+            int.TryParse(p_cnp[i].ToString(), out calc[i]);
+            if (i < 12)
+                sum += calc[i] * constant[i];
+        }
+
+        sum %= 11;
+
+        if (sum == 10)
+        {
+            sum = 1;
+        }
+
+        year = ((calc[1] * 10) + calc[2]);
+        switch (calc[0])
+        {
+            case 1:
+            case 2:
+                {
+                    year += 1900;
+                    break;
+                }
+            case 3:
+            case 4:
+                {
+                    year += 1800;
+                    break;
+                }
+            case 5:
+            case 6:
+                {
+                    year += 2000;
+                    break;
+                }
+            case 7:
+            case 8:
+            case 9:
+                {
+                    year += 2000;
+                    if (year > (DateTime.Now.Year - 14)) // varsta minima
+                    {
+                        year -= 100;
+                    }
+                    break;
+                }
+            default:
+                return false;
+        }
+
+        return (year >= 1800) && (year <= 2099) && (calc[12] == sum);
+    }
+
+    public static bool isNameValid(string familyName, string otherName)
+    {
+        if (string.IsNullOrEmpty(familyName)) 
+            if (string.IsNullOrEmpty(otherName)) 
+                return false;
+
+        return true;
+    }
+
+    public void Dispose()
+    {
+        engine.Dispose();
+    }
+}

@@ -1,0 +1,47 @@
+using System;
+
+namespace soldetec
+{
+    /// <summary>
+    /// The request pointer is cast to BillPaymentRequest without any check. Amount and currency are
+    /// 0 when no request is attached.
+    /// </summary>
+    public class BillPaymentRequestCs : BaseRequestCs
+    {
+        public unsafe long getAmount()
+        {
+            bool flag = this.request != null;
+            long result;
+            if (flag)
+            {
+                long num = Module1.BillPaymentRequest_getAmount((BillPaymentRequest*)this.request);
+                GC.KeepAlive(this);
+                result = num;
+            }
+            else
+            {
+                GC.KeepAlive(this);
+                result = 0L;
+            }
+            return result;
+        }
+
+        public unsafe uint getCurrency()
+        {
+            bool flag = this.request != null;
+            uint result;
+            if (flag)
+            {
+                uint num = Module1.BillPaymentRequest_getCurrency((BillPaymentRequest*)this.request);
+                GC.KeepAlive(this);
+                result = num;
+            }
+            else
+            {
+                GC.KeepAlive(this);
+                result = 0u;
+            }
+            return result;
+        }
+    }
+}

@@ -1,0 +1,43 @@
+using System;
+
+namespace soldetec
+{
+    /// <summary>
+    /// The response pointer is cast to CardVerificationResponse without any check; this type
+    /// exposes only the receipt.
+    /// </summary>
+    public class CardVerificationResponseCs : BaseResponseCs
+    {
+        public unsafe string getReceipt()
+        {
+            bool flag = this.response != null;
+            string result;
+            if (flag)
+            {
+                std.basic_string* ptr = Module1.CardVerificationResponse_getReceipt((CardVerificationResponse*)this.response);
+                // Same test as the base class: a capacity above 15 means the characters are read
+                // through the heap pointer.
+                bool flag2 = *(uint*)((byte*)ptr + 20) > 15u;
+                sbyte* chars;
+                if (flag2)
+                {
+                    chars = *(sbyte**)ptr;
+                }
+                else
+                {
+                    chars = (sbyte*)ptr;
+                }
+                sbyte* text = chars;
+                bool flag3 = text != null;
+                if (flag3)
+                {
+                    GC.KeepAlive(this);
+                    result = new string(text);
+                    return result;
+                }
+            }
+            result = null;
+            return result;
+        }
+    }
+}

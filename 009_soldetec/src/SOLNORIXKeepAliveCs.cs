@@ -1,0 +1,134 @@
+using System;
+using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
+
+namespace soldetec
+{
+    /// <summary>
+    /// Owns one native 8-byte keep-alive block; the getters return 0 when no block exists.
+    /// </summary>
+    public class SOLNORIXKeepAliveCs : IDisposable
+    {
+        public static int DEFAULT_INACTIVITY_TIMEOUT;
+        public static int DEFAULT_INTERVAL;
+        unsafe SOLNORIXKeepAlive* config = null;
+
+        [SpecialName]
+        public unsafe SOLNORIXKeepAliveCs op_Assign(SOLNORIXKeepAliveCs o)
+        {
+            SOLNORIXKeepAlive* alive;
+            SOLNORIXKeepAlive* old = config;
+            if (old != null)
+            {
+                // The old block is freed before allocation, so if newCs returns null, config ends
+                // up null rather than holding the old values.
+                Rallelin.SOLNORIXKeepAlive.destructCs(old);
+                Rallelin.SOLNORIXKeepAlive.deleteCs(old, 8u);
+            }
+            SOLNORIXKeepAlive* alive2 = (SOLNORIXKeepAlive*)Rallelin.SOLNORIXKeepAlive.newCs(8u);
+            bool flag = false;
+            try
+            {
+                if (alive2 != null)
+                {
+                    alive = Rallelin.SOLNORIXKeepAlive.configCs(alive2, o.getInterval(), o.getInactivityTimeout());
+                    flag = true;
+                }
+                else
+                {
+                    alive = null;
+                    flag = true;
+                }
+            }
+            finally
+            {
+                // flag stays false only if configCs threw, and then the new block is freed here
+                // before config is assigned.
+                if (!flag)
+                {
+                    Rallelin.SOLNORIXKeepAlive.deleteCs(alive2, 8u);
+                }
+            }
+            config = alive;
+            // Keeps this alive until config is stored, so finalization cannot run partway through.
+            GC.KeepAlive(this);
+            return this;
+        }
+
+        private unsafe void Dispose_()
+        {
+            SOLNORIXKeepAlive* alive;
+            SOLNORIXKeepAlive* alive2 = config;
+            if (alive2 != null)
+            {
+                alive = alive2;
+                Rallelin.SOLNORIXKeepAlive.destructCs(alive);
+                Rallelin.SOLNORIXKeepAlive.deleteCs(alive, 8u);
+                config = null;
+            }
+        }
+
+        public unsafe int getInterval()
+        {
+            SOLNORIXKeepAlive* config = this.config;
+            int num;
+            if (config != null)
+            {
+                num = Rallelin.SOLNORIXKeepAlive.getIntervalCs(config);
+            }
+            else
+            {
+                num = 0;
+            }
+            GC.KeepAlive(this);
+            return num;
+        }
+
+        public unsafe int getInactivityTimeout()
+        {
+            SOLNORIXKeepAlive* config = this.config;
+            int num;
+            if (config != null)
+            {
+                num = Rallelin.SOLNORIXKeepAlive.getInactivityTimeoutCs(config);
+            }
+            else
+            {
+                num = 0;
+            }
+            GC.KeepAlive(this);
+            return num;
+        }
+
+        internal unsafe SOLNORIXKeepAlive* getConfig()
+        {
+            return this.config;
+        }
+
+
+        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+        {
+            if (disposing)
+            {
+                this.Dispose_();
+            }
+            return;
+        }
+
+        public void Dispose()
+        {
+            this.Dispose(disposing: true);
+            GC.SuppressFinalize(this);
+            GC.KeepAlive(this);
+        }
+
+        /// <summary>
+        /// Defaults: a 2000 interval with a 4000 inactivity timeout, which is twice the interval.
+        /// </summary>
+        static SOLNORIXKeepAliveCs()
+        {
+            DEFAULT_INTERVAL = 2000;
+            DEFAULT_INACTIVITY_TIMEOUT = 4000;
+        }
+    }
+}

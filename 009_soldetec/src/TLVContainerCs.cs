@@ -1,0 +1,247 @@
+using System;
+using System.Runtime.InteropServices;
+
+namespace soldetec
+{
+    /// <summary>
+    /// Owns one native TLVContainer allocated with a four-byte new; every public method is a no-op
+    /// when that pointer is null, so a failed allocation yields an empty but usable wrapper.
+    /// </summary>
+    public class TLVContainerCs : IDisposable
+    {
+        private unsafe TLVContainer* tlvContainer;
+        internal unsafe TLVContainerCs(ref TLVContainer owner)
+        {
+            // If TLVContainer_construct throws, flag stays false and the finally block frees the
+            // raw allocation, so nothing leaks when construction fails.
+            TLVContainer* ptr = (TLVContainer*)Module1.@new(4u);
+            bool flag = false;
+            TLVContainer* containerOwner;
+            try
+            {
+                if (ptr != null)
+                {
+                    containerOwner = Module1.TLVContainer_construct(ptr, ref owner);
+                }
+                else
+                {
+                    containerOwner = null;
+                }
+                flag = true;
+            }
+            finally
+            {
+                if (!flag)
+                {
+                    Module1.delete(ptr, 4u);
+                }
+            }
+            // Assigned only after construction succeeds; KeepAlive holds this object until the
+            // pointer is stored.
+            this.tlvContainer = containerOwner;
+            GC.KeepAlive(this);
+        }
+
+        /// <summary>
+        /// Wraps an existing native pointer without copying it; InternalDispose will later destruct
+        /// and delete it, so the caller hands over ownership.
+        /// </summary>
+        internal unsafe TLVContainerCs(TLVContainer* owner)
+        {
+            this.tlvContainer = owner;
+        }
+
+        /// <summary>
+        /// Makes a new native container from the other wrapper's native container, so the two can
+        /// be disposed independently. The source must not already be disposed.
+        /// </summary>
+        public unsafe TLVContainerCs(TLVContainerCs tlvContainer)
+        {
+            TLVContainer* ptr = (TLVContainer*)Module1.@new(4u);
+            bool flag = false;
+            TLVContainer* containerOwner;
+            try
+            {
+                if (ptr != null)
+                {
+                    TLVContainer* tlvContainer2 = tlvContainer.tlvContainer;
+                    containerOwner = Module1.TLVContainer_construct(ptr, ref *tlvContainer2);
+                }
+                else
+                {
+                    containerOwner = null;
+                }
+                flag = true;
+            }
+            finally
+            {
+                if (!flag)
+                {
+                    Module1.delete(ptr, 4u);
+                }
+            }
+            this.tlvContainer = containerOwner;
+            GC.KeepAlive(this);
+        }
+
+        public unsafe TLVContainerCs()
+        {
+            TLVContainer* ptr = (TLVContainer*)Module1.@new(4u);
+            bool flag = false;
+            TLVContainer* containerOwner;
+            try
+            {
+                if (ptr != null)
+                {
+                    containerOwner = Module1.TLVContainer_construct(ptr);
+                }
+                else
+                {
+                    containerOwner = null;
+                }
+                flag = true;
+            }
+            finally
+            {
+                if (!flag)
+                {
+                    Module1.delete(ptr, 4u);
+                }
+            }
+            this.tlvContainer = containerOwner;
+            GC.KeepAlive(this);
+        }
+
+        /// <summary>
+        /// Destructs and then frees the native object. The pointer is not reset afterwards, so
+        /// disposing twice would free it twice.
+        /// </summary>
+        private unsafe void InternalDispose()
+        {
+            TLVContainer* ptr = this.tlvContainer;
+            bool flag = ptr != null;
+            if (flag)
+            {
+                TLVContainer* ptr2 = ptr;
+                Module1.TLVContainer_destruct(ptr2);
+                Module1.delete(ptr2, 4u);
+            }
+            GC.KeepAlive(this);
+        }
+
+        public unsafe void add(ushort tag, long value)
+        {
+            TLVContainer* ptr = this.tlvContainer;
+            bool flag = ptr != null;
+            if (flag)
+            {
+                Module1.TLVContainer_add(ptr, tag, value);
+            }
+            GC.KeepAlive(this);
+        }
+
+        /// <summary>
+        /// The uint is cast to int, so values above int.MaxValue reach the native side as negative
+        /// numbers, for example 4294967295 becomes -1.
+        /// </summary>
+        public unsafe void add(ushort tag, uint value)
+        {
+            TLVContainer* ptr = this.tlvContainer;
+            bool flag = ptr != null;
+            if (flag)
+            {
+                Module1.TLVContainer_add(ptr, tag, (int)value);
+            }
+            GC.KeepAlive(this);
+        }
+
+        public unsafe void add(ushort tag, int value)
+        {
+            TLVContainer* ptr = this.tlvContainer;
+            bool flag = ptr != null;
+            if (flag)
+            {
+                Module1.TLVContainer_add(ptr, tag, value);
+            }
+            GC.KeepAlive(this);
+        }
+
+        /// <summary>
+        /// The ushort is cast to short, so 65535 is passed as -1; the bit pattern stays the same.
+        /// </summary>
+        public unsafe void add(ushort tag, ushort value)
+        {
+            TLVContainer* ptr = this.tlvContainer;
+            bool flag = ptr != null;
+            if (flag)
+            {
+                Module1.TLVContainer_add(ptr, tag, (short)value);
+            }
+            GC.KeepAlive(this);
+        }
+
+        public unsafe void add(ushort tag, short value)
+        {
+            TLVContainer* ptr = this.tlvContainer;
+            bool flag = ptr != null;
+            if (flag)
+            {
+                Module1.TLVContainer_add(ptr, tag, value);
+            }
+            GC.KeepAlive(this);
+        }
+
+        /// <summary>
+        /// The byte is cast to sbyte, so 200 is passed as -56.
+        /// </summary>
+        public unsafe void add(ushort tag, byte value)
+        {
+            TLVContainer* ptr = this.tlvContainer;
+            bool flag = ptr != null;
+            if (flag)
+            {
+                Module1.TLVContainer_add(ptr, tag, (sbyte)value);
+            }
+            GC.KeepAlive(this);
+        }
+
+        public unsafe void clear()
+        {
+            TLVContainer* ptr = this.tlvContainer;
+            bool flag = ptr != null;
+            if (flag)
+            {
+                Module1.TLVContainer_clear(ptr);
+            }
+            GC.KeepAlive(this);
+        }
+
+        /// <summary>
+        /// Returns the raw pointer without transferring ownership, so it stays valid only until
+        /// this wrapper is disposed.
+        /// </summary>
+        internal unsafe TLVContainer* getTlvContainer()
+        {
+            return this.tlvContainer;
+        }
+
+        /// <summary>
+        /// No finalizer calls this with false, so native memory is released only through an
+        /// explicit Dispose.
+        /// </summary>
+        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+        {
+            if (disposing)
+            {
+                this.InternalDispose();
+            }
+        }
+
+        public void Dispose()
+        {
+            this.Dispose(true);
+            GC.SuppressFinalize(this);
+            GC.KeepAlive(this);
+        }
+    }
+}

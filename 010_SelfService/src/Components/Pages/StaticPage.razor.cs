@@ -1,0 +1,38 @@
+using Microsoft.AspNetCore.Components;
+using Microsoft.Extensions.Localization;
+using Microsoft.JSInterop;
+using SelfService.Services;
+namespace SelfService.Components.Pages
+{
+    public partial class StaticPage
+    {
+        [Parameter]
+        public required string type { get; set; }
+        [Inject] private AdminService adminService { get; set; }
+        [Inject] private IStringLocalizer<StaticPage> Localizer { get; set; }
+        [Inject] private IJSRuntime JS { get; set; }
+
+        /// <summary>
+        /// Runs only after the first render so the accordion script finds the rendered sections;
+        /// the progress indicator stays up for 300 ms.
+        /// </summary>
+        protected override async Task OnAfterRenderAsync(bool firstRender)
+        {
+            if (firstRender)
+            {
+                await JS.InvokeVoidAsync("initAccordion", "");
+                await JS.InvokeVoidAsync("showProgress", "");
+                await Task.Delay(300);
+                await JS.InvokeVoidAsync("hideProgress", "");
+            }
+        }
+        private IEnumerable<StaticPageItem> staticPages = new List<StaticPageItem>();
+        /// <summary>
+        /// Sections loaded here fill the list; until the call returns the list stays empty.
+        /// </summary>
+        protected override async Task OnInitializedAsync()
+        {
+            staticPages = await adminService.GetStaticPages(type);
+        }
+    }
+}

@@ -1,0 +1,11 @@
+namespace SelfService.Models
+{
+	/// <summary>
+	/// Id-only reference to a resolution competency type.
+	/// </summary>
+	public class IXRIDEXCerCompetencyType
+	{
+		public string id { get; set; }
+
+	}
+}
