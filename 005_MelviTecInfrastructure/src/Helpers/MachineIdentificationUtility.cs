@@ -1,7 +1,6 @@
 using System.Runtime.Versioning;
 using MelviTec.Infrastructure.Exceptions;
 using System.Management;
-using MelviTec.Domain.Common.ResultTypes;
 
 namespace MelviTec.Infrastructure.Helpers
 {

@@ -1,4 +1,3 @@
-using MelviTec.Domain.Common.ResultTypes;
 using MelviTec.Domain.Exceptions;
 using MelviTec.Infrastructure.Exceptions;
 using System.Diagnostics;

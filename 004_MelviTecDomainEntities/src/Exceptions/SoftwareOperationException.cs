@@ -1,6 +1,6 @@
 using System;
 
-namespace HardwareAccess.Exceptions
+namespace MelviTec.Domain.Exceptions
 {
     /// <summary>
     /// Derives straight from Exception, so catching ApplicationException does not catch it.

@@ -1,4 +1,4 @@
-namespace MelviTec.Services.Framework48.Entities
+namespace MelviTec.Domain.Entities
 {
     /// <summary>
     /// Every value is nullable, so null means the terminal did not report that field. Dates, times
