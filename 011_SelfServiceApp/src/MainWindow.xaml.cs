@@ -14,6 +14,7 @@ namespace SelfServiceApp
         public MainWindow()
         {
             InitializeComponent();
+            webView.Source = new Uri(System.Configuration.ConfigurationManager.AppSettings["SelfServiceUrl"]);
             this.Width = System.Windows.SystemParameters.PrimaryScreenWidth;
             this.Height = System.Windows.SystemParameters.PrimaryScreenHeight;
             this.Topmost = true;

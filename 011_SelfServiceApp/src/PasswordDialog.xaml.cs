@@ -86,5 +86,26 @@ namespace SelfServiceApp
             System.Uri resourceLocater = new System.Uri("/SelfServiceApp;V1.0.0;component/passworddialog.xaml", System.UriKind.Relative);
             System.Windows.Application.LoadComponent(this, resourceLocater);
         }
+
+        [System.Diagnostics.DebuggerNonUserCode()]
+        [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
+        void System.Windows.Markup.IComponentConnector.Connect(int connectionId, object target)
+        {
+            switch (connectionId)
+            {
+                case 1:
+                    this.passwordBox = ((System.Windows.Controls.PasswordBox)(target));
+                    return;
+                case 2:
+                    ((System.Windows.Controls.Button)(target)).Click += new System.Windows.RoutedEventHandler(this.OkButton_Click);
+                    return;
+                case 3:
+                    ((System.Windows.Controls.Button)(target)).Click += new System.Windows.RoutedEventHandler(this.CancelButton_Click);
+                    return;
+                default:
+                    this._contentLoaded = true;
+                    return;
+            }
+        }
     }
 }
