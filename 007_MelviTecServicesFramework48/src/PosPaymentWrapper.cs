@@ -1,6 +1,6 @@
 using Microsoft.Extensions.Logging;
-using MelviTec.Services.Framework48.Entities;
-using MelviTec.Services.Framework48.Exceptions;
+using MelviTec.Domain.Entities;
+using MelviTec.Infrastructure.Exceptions;
 using MelviTec.Services.Framework48.Helpers;
 using soldetec;
 using System;

@@ -1,5 +1,5 @@
 using MelviTec.Services.Framework48.Entities;
-using MelviTec.Services.Framework48.Exceptions;
+using MelviTec.Infrastructure.Exceptions;
 using PdfiumViewer;
 using System;
 using System.Drawing.Printing;

@@ -205,6 +205,47 @@ namespace soldetec
             GC.KeepAlive(this);
         }
 
+        /// <summary>
+        /// The raw value bytes of tag, or null when the container lacks it.
+        /// </summary>
+        public unsafe byte[] get(ushort tag)
+        {
+            TLVContainer* ptr = this.tlvContainer;
+            byte[] value = ptr != null ? Module1.TLVContainer_get(ptr, tag) : null;
+            GC.KeepAlive(this);
+            return value;
+        }
+
+        public string getString(ushort tag)
+        {
+            byte[] value = this.get(tag);
+            return value != null ? System.Text.Encoding.UTF8.GetString(value) : null;
+        }
+
+        /// <summary>
+        /// The value read as a big-endian number; null when the tag is absent.
+        /// </summary>
+        public int? getInt32(ushort tag)
+        {
+            long? value = this.getInt64(tag);
+            return value.HasValue ? (int)value.Value : null;
+        }
+
+        public long? getInt64(ushort tag)
+        {
+            byte[] value = this.get(tag);
+            if (value == null)
+            {
+                return null;
+            }
+            long number = 0;
+            foreach (byte b in value)
+            {
+                number = (number << 8) | b;
+            }
+            return number;
+        }
+
         public unsafe void clear()
         {
             TLVContainer* ptr = this.tlvContainer;

@@ -120,6 +120,11 @@ namespace soldetec
     /// </summary>
     public class SaleRequestCs : BaseRequestCs
     {
+        public unsafe SaleRequestCs(long amount, long crn, uint currency)
+        {
+            request = (BaseRequest*)Rallelin.SaleRequest.newCs(amount, crn, currency);
+        }
+
         public unsafe long getAmount()
         {
             BaseRequest* ptr = request;

@@ -1,5 +1,8 @@
 using HardwareAccess.Domain;
-using HardwareAccess.Exceptions;
+using MelviTec.AplicationCore.Contracts;
+using MelviTec.Domain.Entities;
+using MelviTec.Domain.Enums;
+using MelviTec.Infrastructure.Exceptions;
 using Microsoft.Extensions.Logging;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -15,7 +18,7 @@ namespace HardwareAccess.Services
     /// Talks to the board over serial with line-based text commands. Most commands expect the reply
     /// "K".
     /// </summary>
-    public class MicroControllerService
+    public class MicroControllerService : IHardwareSerialMicroController
     {
         private readonly ILogger _logger;
         private readonly string _comPort;
@@ -427,5 +430,51 @@ namespace HardwareAccess.Services
 
             return status;
         }
+
+        #region IHardwareSerialMicroController
+
+        // The asynchronous members wrap the methods above; the token is only passed on where a
+        // method takes one.
+        public Task InitSerialAsync() => Task.FromResult(InitSerial());
+
+        public Task ResetBoardAsync()
+        {
+            ResetBoard();
+            return Task.CompletedTask;
+        }
+
+        public Task TestAsync(CancellationToken token) => Task.Run(Dummy, token);
+
+        public Task InitBoardAsync(CancellationToken token) => Task.Run(InitBoard, token);
+
+        public Task SendMotorToAsync(int motorIndex, MotorDestinations destination, CancellationToken token) =>
+            Task.Run(() => SendMotorTo(motorIndex, destination), token);
+
+        public Task<MicroControllerStatus> QueryStatusAsync(int retryCount, CancellationToken token) =>
+            Task.Run(() => QueryStatus(retryCount), token);
+
+        public Task ResetPaperCounterAsync(CancellationToken token) => Task.Run(ResetPaperCounter, token);
+
+        public Task PowerMotorAsync(int motorIndex, CancellationToken token, int on = 1) =>
+            Task.Run(() => PowerMotor(motorIndex, on), token);
+
+        public Task PowerStaplerAsync(bool isOn, CancellationToken token) => Task.Run(() => PowerStapler(isOn), token);
+
+        public Task<bool> WaitForPaperStatusChangeAsync(int sensorIndex, bool status, CancellationToken token) =>
+            WaitForPaperStatusChange(sensorIndex, status, token);
+
+        public Task ShutdownAsync(CancellationToken token)
+        {
+            _serialPort.Close();
+            return Task.CompletedTask;
+        }
+
+        public void Dispose()
+        {
+            _serialPort.Dispose();
+            GC.SuppressFinalize(this);
+        }
+
+        #endregion
     }
 }

@@ -1,4 +1,4 @@
-using MelviTec.Services.Framework48.Entities;
+using MelviTec.Domain.Entities;
 using System;
 using System.Linq;
 using System.Text;

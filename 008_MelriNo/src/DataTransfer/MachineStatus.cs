@@ -1,7 +1,0 @@
-namespace MelriNo.DataTransfer;
-
-public class MachineStatus
-{
-    public string SenderHash { get; set; } = null;
-    public string MachineCode { get; set; } = null;
-}
