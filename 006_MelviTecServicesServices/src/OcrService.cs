@@ -2,7 +2,6 @@ namespace MelviTec.Services.Services;
 
 using Microsoft.Extensions.Logging;
 using MelviTec.AplicationCore.Contracts;
-using MelviTec.AplicationCore.Utils;
 using MelviTec.Services.Helpers;
 using MelviTec.Domain.Entities.Scan;
 using System;

@@ -18,6 +18,10 @@ namespace MelviTec.Infrastructure.Enums
         /// <summary>
         /// Physical presence of the customer has not been confirmed
         /// </summary>
-        Absent = 2
+        Absent = 2,
+
+        // The names the sensor route uses, equal to the values above.
+        NonPresent = Absent,
+        Unknown = Undefined
     }
 }

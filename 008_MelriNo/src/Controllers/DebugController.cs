@@ -1,10 +1,11 @@
 using HardwareAccess.Domain.Enum;
-using HardwareAccess.Exceptions;
 using HardwareAccess.Utility;
 using Microsoft.AspNetCore.Mvc;
-using MelriNo.DataTransfer;
-using MelriNo.DataTransfer.Enum;
-using MelriNo.Services;
+using Microsoft.Extensions.Options;
+using MelviTec.Domain.ConfigurationOptions;
+using MelviTec.Domain.Enums;
+using MelviTec.Domain.Exceptions;
+using MelviTec.Infrastructure.Services;
 
 namespace MelriNo.Controllers;
 
@@ -13,19 +14,19 @@ namespace MelriNo.Controllers;
 [ApiExplorerSettings(IgnoreApi = true)]
 public class DebugController : ControllerBase
 {
-    private readonly MachineSettings _settings;
+    private readonly CmsSettingsOptions _settings;
     private readonly CmsInteractionService _cmsService;
-    public DebugController(MachineSettings settings, CmsInteractionService cmsService)
+    public DebugController(IOptions<CmsSettingsOptions> settings, CmsInteractionService cmsService)
     {
-        _settings = settings;
+        _settings = settings.Value;
         _cmsService = cmsService;
     }
 
     [HttpPost("[action]")]
     public IActionResult TestMethod(string ipAddress)
     {
-        var key = _settings.CmsSettings.Key;
-        var iv = _settings.CmsSettings.IV;
+        var key = _settings.Key;
+        var iv = _settings.IV;
 
         return Ok(_cmsService.EncryptToBase64(ipAddress, key, iv));
     }

@@ -128,16 +128,6 @@ public class IdentityCardOcrService : IDisposable
         }
     }
 
-    private Pix BitmapToTesseractPix(Bitmap bmp)
-    {
-        var converter = new ImageConverter();
-        byte[] imageBytes = (byte[])converter.ConvertTo(bmp, typeof(byte[]));
-
-        Pix pix = Pix.LoadFromMemory(imageBytes);
-
-        return pix;
-    }
-
     private IdentityCardData parseText(string nameLine, string cnpLine)
     {
         IdentityCardData icData = new IdentityCardData();
@@ -195,86 +185,6 @@ public class IdentityCardOcrService : IDisposable
         
 
         return icData;
-    }
-
-    public static bool isCNPValid(string p_cnp)
-    {
-        // verify if not null
-        if (string.IsNullOrEmpty(p_cnp)) return false;
-
-        int i = 0;
-        int year = 0;
-        int sum = 0;
-
-        int[] calc = new int[13];
-        int[] constant = new int[] { 2, 7, 9, 1, 4, 6, 3, 5, 8, 2, 7, 9 };
-
-        if (p_cnp.Length != 13)
-        {
-            return false;
-        }
-
-        for (i = 0; i < 13; i++)
-        {
-            calc[i] = 0;
-            int.TryParse(p_cnp[i].ToString(), out calc[i]);
-            if (i < 12)
-                sum += calc[i] * constant[i];
-        }
-
-        sum %= 11;
-
-        if (sum == 10)
-        {
-            sum = 1;
-        }
-
-        year = ((calc[1] * 10) + calc[2]);
-        switch (calc[0])
-        {
-            case 1:
-            case 2:
-                {
-                    year += 1900;
-                    break;
-                }
-            case 3:
-            case 4:
-                {
-                    year += 1800;
-                    break;
-                }
-            case 5:
-            case 6:
-                {
-                    year += 2000;
-                    break;
-                }
-            case 7:
-            case 8:
-            case 9:
-                {
-                    year += 2000;
-                    if (year > (DateTime.Now.Year - 14)) // varsta minima
-                    {
-                        year -= 100;
-                    }
-                    break;
-                }
-            default:
-                return false;
-        }
-
-        return (year >= 1800) && (year <= 2099) && (calc[12] == sum);
-    }
-
-    public static bool isNameValid(string familyName, string otherName)
-    {
-        if (string.IsNullOrEmpty(familyName)) 
-            if (string.IsNullOrEmpty(otherName)) 
-                return false;
-
-        return true;
     }
 
     public void Dispose()

@@ -2,7 +2,7 @@ using System.Drawing.Imaging;
 using System.Drawing;
 using System.Runtime.InteropServices;
 
-namespace MelriNo.Services;
+namespace MelviTec.Services.Helpers;
 
 public class ImageManipulation
 {
@@ -25,6 +25,35 @@ public class ImageManipulation
                 rgb = (int)Math.Round(.299 * c.R + .587 * c.G + .114 * c.B);
                 Bmp.SetPixel(x, y, Color.FromArgb(rgb, rgb, rgb));
             }
+    }
+
+    /// <summary>
+    /// A 3 by 3 median filter: each inner pixel takes the median of its neighbourhood per colour
+    /// channel, which removes isolated specks; the border pixels are kept.
+    /// </summary>
+    public static Bitmap RemoveNoise(Bitmap original)
+    {
+        Bitmap result = new Bitmap(original);
+        int[] r = new int[9], g = new int[9], b = new int[9];
+        for (int y = 1; y < original.Height - 1; y++)
+            for (int x = 1; x < original.Width - 1; x++)
+            {
+                int n = 0;
+                for (int dy = -1; dy <= 1; dy++)
+                    for (int dx = -1; dx <= 1; dx++, n++)
+                    {
+                        Color c = original.GetPixel(x + dx, y + dy);
+                        r[n] = c.R;
+                        g[n] = c.G;
+                        b[n] = c.B;
+                    }
+                Array.Sort(r);
+                Array.Sort(g);
+                Array.Sort(b);
+                result.SetPixel(x, y, Color.FromArgb(r[4], g[4], b[4]));
+            }
+
+        return result;
     }
 
     public static Bitmap Sharpen(Image image, double strength)
