@@ -71,7 +71,7 @@ internal class Program
             CultureInfo.DefaultThreadCurrentUICulture = cultureInfo;
         });
         builder.Services.AddSingleton<IStringLocalizerFactory, JsonStringLocalizerFactory>();
-        string logFilePath = @"c:\logs\";
+        string logFilePath = builder.Configuration.GetValue<string>("LogPath") ?? @"c:\logs\";
 
         var flushInterval = TimeSpan.FromSeconds(1);
         var path = Path.Combine(logFilePath, "SelfService.log");

@@ -15,4 +15,20 @@ namespace SelfService.Services
         /// </summary>
         public List<PersonResult> Content { get; set; } = new List<PersonResult>();
     }
+
+    public class PersonResult
+    {
+        public string Code { get; set; }
+        public Guid Id { get; set; }
+    }
+
+    public class CompanySearchResult
+    {
+        public List<CompanySearchResultItem> Content { get; set; } = new List<CompanySearchResultItem>();
+    }
+
+    public class CompanySearchResultItem
+    {
+        public string Id { get; set; }
+    }
 }
