@@ -11,14 +11,14 @@ var app = builder.Build();
 var data = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, app.Configuration["DataFile"] ?? "data.json")))!;
 var pings = new ConcurrentDictionary<string, DateTime>();
 
-app.MapPost("machines/{machineCode}/ping", (string machineCode) =>
+app.MapPost("machines/ping", (string machineCode) =>
 {
     pings[machineCode] = DateTime.Now;
     app.Logger.LogInformation("Ping from machine {MachineCode}", machineCode);
     return Results.Ok();
 });
 app.MapGet("machines", () => pings);
-app.MapGet("machines/{machineCode}/config", (string machineCode) =>
+app.MapGet("machines/config", (string machineCode) =>
 {
     var machine = data["machines"]![machineCode] ?? data["machines"]!["*"]!;
     // The settings travel as a JSON string inside the configuration.

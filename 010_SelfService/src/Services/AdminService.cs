@@ -21,7 +21,7 @@ public class AdminService
     {
         try
         {
-            var response = await _httpClient.PostAsync($"machines/{Uri.EscapeDataString(Machine.MachineCode)}/ping", null);
+            var response = await _httpClient.PostAsync($"machines/ping?machineCode={Uri.EscapeDataString(Machine.MachineCode)}", null);
             _logger.LogInformation($"Ping {response.StatusCode}");
         }
         catch (Exception ex)
@@ -37,7 +37,7 @@ public class AdminService
     {
         try
         {
-            var result = await _httpClient.GetStringAsync($"machines/{Uri.EscapeDataString(Machine.MachineCode)}/config");
+            var result = await _httpClient.GetStringAsync($"machines/config?machineCode={Uri.EscapeDataString(Machine.MachineCode)}");
             var config = JsonConvert.DeserializeObject<MachineConfig>(result)!;
             var settings = JsonConvert.DeserializeObject<MachineSettings>(config.MachineSettings) ?? new MachineSettings();
             Machine.County = config.County;
