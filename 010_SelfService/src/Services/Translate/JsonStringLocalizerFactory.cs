@@ -24,7 +24,7 @@ public class JsonStringLocalizerFactory : IStringLocalizerFactory
 
 public class JsonStringLocalizer : IStringLocalizer
 {
-    private static readonly Dictionary<string, JObject> Cultures = new();
+    private static readonly Dictionary<string, JObject> Files = new();
     private readonly string _resourcesPath;
     private readonly string _section;
 
@@ -60,14 +60,13 @@ public class JsonStringLocalizer : IStringLocalizer
     /// </summary>
     private JObject? Texts()
     {
-        var culture = System.Globalization.CultureInfo.CurrentUICulture.Name;
-        lock (Cultures)
+        var file = Path.Combine(_resourcesPath, System.Globalization.CultureInfo.CurrentUICulture.Name + ".json");
+        lock (Files)
         {
-            if (!Cultures.TryGetValue(culture, out var texts))
+            if (!Files.TryGetValue(file, out var texts))
             {
-                var file = Path.Combine(_resourcesPath, culture + ".json");
                 texts = File.Exists(file) ? JObject.Parse(File.ReadAllText(file)) : new JObject();
-                Cultures[culture] = texts;
+                Files[file] = texts;
             }
             return texts[_section] as JObject;
         }
