@@ -24,7 +24,9 @@ public static class ServiceCollectionExtensions
         {
             c.BaseAddress = new Uri(config.GetValue<string>("MachineApiUrl") ?? "");
             c.DefaultRequestHeaders.Add("X-API-KEY", config.GetValue<string>("MachineApiKey"));
-        });
+        })
+            // The machine API server serves loopback callers only, with its own self-signed certificate.
+            .ConfigurePrimaryHttpMessageHandler(() => new HttpClientHandler { ServerCertificateCustomValidationCallback = HttpClientHandler.DangerousAcceptAnyServerCertificateValidator });
         services.AddHttpClient("admin", c => c.BaseAddress = new Uri(config.GetValue<string>("AdminUrl") ?? ""));
         services.AddHttpClient("ixridex", c => c.BaseAddress = new Uri(config.GetValue<string>("IXRIDEXUrl") ?? ""));
         services.AddHttpClient("bpi", c => c.BaseAddress = new Uri(config.GetValue<string>("BPIUrl") ?? ""));
