@@ -46,10 +46,10 @@ namespace MelviTec.Services.Framework48
             }
 
             //Activate signpad controls
-            SigCtl = (Florentis.SigCtl)Activator.CreateInstance(Marshal.GetTypeFromCLSID(Guid.Parse("963B1D81-38B8-492E-ACBE-74801D009E9E")));
+            SigCtl = (Florentis.SigCtl)Activator.CreateInstance(Florentis.Marshal.GetTypeFromCLSID(Guid.Parse("963B1D81-38B8-492E-ACBE-74801D009E9E")));
 
             //Create WizControl
-            WizCtl = (Florentis.WizCtl)Activator.CreateInstance(Marshal.GetTypeFromCLSID(Guid.Parse("7AA34BD8-C52E-4F8B-A890-B478A209071E")));
+            WizCtl = (Florentis.WizCtl)Activator.CreateInstance(Florentis.Marshal.GetTypeFromCLSID(Guid.Parse("7AA34BD8-C52E-4F8B-A890-B478A209071E")));
 
             //Set customer licence
             WizCtl.Licence = "YOUR_SIGNATURE_SDK_LICENCE";

@@ -1,6 +1,9 @@
 // A stand-in for the signature pad SDK's COM interop (Florentis) and the OLE font type (stdole):
-// the members the pad wrapper calls. No pad is attached here and the SDK's licence check stays in
-// force: PadConnect refuses every licence, since this stand-in holds no valid one.
+// the members the pad wrapper calls, and Marshal.GetTypeFromCLSID for the COM registration of these
+// classes (same CLSIDs). It acts as a connected 800 x 480 pad; the SDK's licence check stays in force: the
+// wizard refuses to display with any licence, since this stand-in holds no valid one.
+using System.Runtime.InteropServices;
+
 namespace stdole
 {
     public interface IFontDisp
@@ -9,10 +12,24 @@ namespace stdole
 
         decimal Size { get; set; }
     }
+
+    [Guid("0BE35203-8F91-11CE-9DE3-00AA004BB851")]
+    public class StdFont : IFontDisp
+    {
+        public string Name { get; set; }
+
+        public decimal Size { get; set; }
+    }
 }
 
 namespace Florentis
 {
+    /// <summary>The classes registered by this stand-in, found by their CLSID.</summary>
+    public static class Marshal
+    {
+        public static Type GetTypeFromCLSID(Guid clsid) => typeof(Marshal).Assembly.GetTypes().FirstOrDefault(t => t.GUID == clsid);
+    }
+
     public enum ObjectType { ObjectType_Text, ObjectType_Button, ObjectType_Signature }
 
     [Flags]
@@ -24,11 +41,12 @@ namespace Florentis
 
         public void set_ExtraData(string key, object value) { }
 
-        /// <summary>Nothing is captured without a pad, so there is no image to render.</summary>
+        /// <summary>Nothing is captured while the wizard cannot display, so there is no image to render.</summary>
         public void RenderBitmap(string path, int width, int height, string mimeType, float inkWidth, int inkColor, int backgroundColor,
             int paddingX, int paddingY, RBFlags flags) => throw new InvalidOperationException("No signature captured.");
     }
 
+    [Guid("963B1D81-38B8-492E-ACBE-74801D009E9E")]
     public class SigCtl
     {
         public object Signature { get; set; } = new SigObj();
@@ -39,24 +57,28 @@ namespace Florentis
         public Action<object, object, object> EventHandler { get; set; }
     }
 
+    [Guid("7AA34BD8-C52E-4F8B-A890-B478A209071E")]
     public class WizCtl
     {
+        private bool connected;
+
         public string Licence { get; set; }
 
         public stdole.IFontDisp Font { get; set; }
 
-        public int PadWidth { get; private set; }
+        public int PadWidth => connected ? 800 : 0;
 
-        public int PadHeight { get; private set; }
+        public int PadHeight => connected ? 480 : 0;
 
-        /// <summary>Refuses: the licence is not valid for this stand-in.</summary>
-        public bool PadConnect() => false;
+        public bool PadConnect() => connected = true;
 
-        public void PadDisconnect() { }
+        public void PadDisconnect() => connected = false;
 
         public void Reset() { }
 
-        public void Display() { }
+        /// <summary>Shows the wizard's objects on the pad: the licensed work, refused for every licence here.</summary>
+        public void Display()
+            => throw new COMException($"Signature SDK licence refused: \"{Licence}\" is not a valid licence.", unchecked((int)0x80004005));
 
         public void SetEventHandler(WizardCallback callback) { }
 

@@ -93,7 +93,7 @@ namespace MelviTec.Services.Framework48.Entities
         stdole.IFontDisp setFontProperties(String fontName, int fontSize)
         {
             stdole.IFontDisp fd = null;
-            if ((fd = Activator.CreateInstance(Marshal.GetTypeFromCLSID(new Guid("0BE35203-8F91-11CE-9DE3-00AA004BB851"))) as stdole.IFontDisp) != null)
+            if ((fd = Activator.CreateInstance(Florentis.Marshal.GetTypeFromCLSID(new Guid("0BE35203-8F91-11CE-9DE3-00AA004BB851"))) as stdole.IFontDisp) != null)
             {
                 fd.Name = fontName;
                 // The whole-number size is stored as the font's Size value.
