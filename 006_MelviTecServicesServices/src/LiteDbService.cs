@@ -41,8 +41,10 @@ internal class LiteDbService : IPaymentStorageRepository
         {
             using var db = new LiteDatabase(@"MyData.db");
             var posMessages = db.GetCollection<PosMessage>("posMessages");
-            // The unique index makes a repeated voucher number fail the insert.
+            // A failed sale's record gives way to the retry for its voucher; the unique index makes
+            // any other repeated voucher number fail the insert.
             posMessages.EnsureIndex(x => x.VoucherNumber, unique: true);
+            posMessages.DeleteMany(x => x.VoucherNumber == msg.VoucherNumber && x.Result == false);
             posMessages.Insert(msg);
         }
         catch (LiteException liteException)

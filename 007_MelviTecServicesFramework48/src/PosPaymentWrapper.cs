@@ -37,13 +37,17 @@ namespace MelviTec.Services.Framework48
         private readonly ILogger<PosPaymentWrapper> logger;
         private readonly string posCom;
         private readonly TimeSpan posTimeout;
+        private readonly string posHost;
+        private readonly int posPort;
         private PosModuleCs posModule;
 
-        public PosPaymentWrapper(ILogger<PosPaymentWrapper> logger, string posCom, TimeSpan posTimeout)
+        public PosPaymentWrapper(ILogger<PosPaymentWrapper> logger, string posCom, TimeSpan posTimeout, string posHost = "127.0.0.1", int posPort = 22000)
         {
             this.logger = logger;
             this.posCom = posCom;
             this.posTimeout = posTimeout;
+            this.posHost = posHost;
+            this.posPort = posPort;
         }
 
         /// <summary>
@@ -56,9 +60,9 @@ namespace MelviTec.Services.Framework48
 
             logger.LogInformation("POS Config: com={com} / timeout={timeout}", posCom, posTimeout);
 
-            // A null posCom selects a network connection to the local host; otherwise posCom names
+            // A null posCom selects a network connection to posHost:posPort; otherwise posCom names
             // a serial port opened at 115200 baud, 8 data bits, no parity, 1 stop bit.
-            using (var solnoRixConnector = new SOLNORIXConnectorCs(posCom == null ? new SOLNORIXConfigCs(11, "127.0.0.1", 22000, 1) : new SOLNORIXConfigCs(11, posCom, 115200, 8, "N", 1)))
+            using (var solnoRixConnector = new SOLNORIXConnectorCs(posCom == null ? new SOLNORIXConfigCs(11, posHost, posPort, 1) : new SOLNORIXConfigCs(11, posCom, 115200, 8, "N", 1)))
             {
                 logger.LogInformation("Opening connection: {0}", voucherNumber);
                 // The connector has already been closed inside OpenConnection when this fails, so

@@ -1,9 +1,9 @@
 // A stand-in for the native card-terminal library that 009's wrappers call (the global Module1
 // functions, soldetec.Rallelin and the native structs). Each native object is a small block whose
-// first four bytes hold a handle to the state kept here. The connector opens its link for real: a
-// TCP connection to the configured host and port, or the configured serial device; the sale
-// exchange with a terminal on that link is not here yet (the card payment issue adds it).
-using System.Net.Sockets;
+// first four bytes hold a handle to the state kept here. The library also acts as the terminal on
+// its link (the configured host and port, or an existing serial device): a sale is answered at once
+// from the request it got, approved when the amount is above zero.
+using System.Buffers.Binary;
 using System.Runtime.InteropServices;
 using System.Text;
 using soldetec;
@@ -150,7 +150,6 @@ namespace soldetec
         internal class Connector
         {
             public Config Config;
-            public TcpClient Link;
             public bool Connected;
         }
 
@@ -319,7 +318,7 @@ namespace soldetec
             }
 
             /// <summary>
-            /// 0 when the link is open, 1 without a configuration, 2 when the host does not answer or
+            /// 0 when the link is open, 1 without a configuration, 2 without a host and port or when
             /// the serial device does not exist.
             /// </summary>
             public static int openCs(soldetec.SOLNORIXConnector* connector)
@@ -327,23 +326,7 @@ namespace soldetec
                 var state = Of(connector);
                 if (state.Config == null)
                     return 1;
-                try
-                {
-                    if (state.Config.Host != null)
-                    {
-                        state.Link = new TcpClient();
-                        state.Link.Connect(new string(state.Config.Host), state.Config.Port);
-                        state.Connected = true;
-                    }
-                    else
-                    {
-                        state.Connected = state.Config.ComName != null && File.Exists(new string(state.Config.ComName));
-                    }
-                }
-                catch (SocketException)
-                {
-                    state.Connected = false;
-                }
+                state.Connected = state.Config.Host != null ? state.Config.Port > 0 : state.Config.ComName != null && File.Exists(new string(state.Config.ComName));
                 return state.Connected ? 0 : 2;
             }
 
@@ -364,8 +347,6 @@ namespace soldetec
             public static int closeCs(soldetec.SOLNORIXConnector* connector)
             {
                 var state = Of(connector);
-                state.Link?.Dispose();
-                state.Link = null;
                 state.Connected = false;
                 return 0;
             }
@@ -411,15 +392,73 @@ namespace soldetec
 
             public static void deleteCs(soldetec.PosModule* module) => NativeMemory.Free(module);
 
+            private const string MerchantId = "000000012345678";
+            private static int sequence;
+
             /// <summary>
-            /// Starts a transaction; 3 when the link is not open. The answer would come through the
-            /// callbacks.
+            /// Starts a transaction; 3 when the link is not open. The terminal answers at once through
+            /// onComplete: the request's operation, CRN, amount and currency, the result (1 approved,
+            /// 0 declined with response code 13 when the amount is not above zero), display and
+            /// receipt texts, and the data block of 4-byte big-endian tags and lengths with RRN,
+            /// receipt number, auth id, BCD date (day, month, year) and time, merchant, transaction
+            /// and application ids, STAN, the contactless flag and the terminal's address.
             /// </summary>
             public static int startCs(soldetec.PosModule* module, TLVContainer* request, Action<IntPtr> onComplete, Action<int, string> onInternalError, Action<int> onTimerUpdate)
             {
-                if (!Handles.Get<Connector>(module->Handle).Connected)
+                var connector = Handles.Get<Connector>(module->Handle);
+                if (!connector.Connected)
                     return 3;
-                throw new NotSupportedException("No terminal exchange in the stand-in yet.");
+                var fields = Module1.Tlv(request->Handle);
+                long crn = Number(fields[40961]), amount = Number(fields[40962]), currency = Number(fields[40963]);
+                var approved = amount > 0;
+                var stan = Interlocked.Increment(ref sequence);
+                var now = DateTime.Now;
+                var rrn = $"{now:yy}"[1..] + $"{now.DayOfYear:D3}{now:HH}{stan:D6}";
+                var authId = approved ? $"{crn % 1000000:D6}" : "";
+                var text = approved ? "APPROVED" : "DECLINED";
+
+                var data = new List<byte>();
+                Put(data, 40969, Encoding.ASCII.GetBytes(rrn));
+                Put(data, 45070, Encoding.ASCII.GetBytes($"{stan:D6}"));
+                Put(data, 45071, Encoding.ASCII.GetBytes(authId));
+                Put(data, 45072, Bcd(now.Day, now.Month, now.Year % 100));
+                Put(data, 45073, Bcd(now.Hour, now.Minute, now.Second));
+                Put(data, 45082, Encoding.ASCII.GetBytes(MerchantId));
+                Put(data, 45083, Encoding.ASCII.GetBytes($"{crn}"));
+                Put(data, 45086, Encoding.ASCII.GetBytes("A0000000041010"));
+                Put(data, 45094, Encoding.ASCII.GetBytes($"{stan:D6}"));
+                Put(data, 45106, [0, 0, 0, 1]);
+                if (connector.Config.Host != null)
+                {
+                    Put(data, 45107, Encoding.ASCII.GetBytes(new string(connector.Config.Host)));
+                    Put(data, 45108, Encoding.ASCII.GetBytes($"{connector.Config.Port}"));
+                }
+
+                var response = Module1.TLVContainer_construct((TLVContainer*)Module1.@new(4u));
+                Module1.TLVContainer_add(response, 40960, Encoding.UTF8.GetString(fields[40960]));
+                Module1.TLVContainer_add(response, 40961, crn);
+                Module1.TLVContainer_add(response, 40962, amount);
+                Module1.TLVContainer_add(response, 40963, (int)currency);
+                Module1.TLVContainer_add(response, 40964, approved ? 1 : 0);
+                Module1.TLVContainer_add(response, 40967, text);
+                Module1.TLVContainer_add(response, 40968, $"SALE\nAMOUNT {amount / 100m:F2} {currency}\nRRN {rrn}\nAUTH {authId}\n{now:dd.MM.yy HH:mm:ss}\n{text}");
+                Module1.TLVContainer_add(response, 40972, approved ? "00" : "13");
+                Module1.Tlv(response->Handle)[40973] = data.ToArray();
+                onComplete((IntPtr)response);
+                return 0;
+            }
+
+            private static long Number(byte[] bytes) => bytes.Aggregate(0L, (number, b) => (number << 8) | b);
+
+            private static byte[] Bcd(params int[] values) => values.Select(value => (byte)(value / 10 * 16 + value % 10)).ToArray();
+
+            private static void Put(List<byte> data, int tag, byte[] value)
+            {
+                var header = new byte[8];
+                BinaryPrimitives.WriteInt32BigEndian(header, tag);
+                BinaryPrimitives.WriteInt32BigEndian(header.AsSpan(4), value.Length);
+                data.AddRange(header);
+                data.AddRange(value);
             }
         }
     }

@@ -57,8 +57,14 @@ namespace MelviTec.Domain.ConfigurationOptions
 		public string IV { get; set; }
 	}
 
+	/// <summary>
+	/// The card terminal's network address, used when ComPortSettings:PosCom is empty.
+	/// </summary>
 	public class PosSettingsOptions
 	{
+		public string Host { get; set; }
+
+		public int Port { get; set; }
 	}
 
 	public class StaplerOptions

@@ -47,9 +47,11 @@ public static class ServiceCollectionExtensions
         services.AddSingleton(serviceProvider =>
         {
             var posCom = serviceProvider.GetRequiredService<IOptions<ComPortSettingsOptions>>().Value.PosCom;
+            var posSettings = serviceProvider.GetRequiredService<IOptions<PosSettingsOptions>>().Value;
             return new PosPaymentWrapper(serviceProvider.GetRequiredService<ILogger<PosPaymentWrapper>>(),
                 string.IsNullOrEmpty(posCom) ? null : posCom,
-                serviceProvider.GetRequiredService<IOptions<DeviceConfigurationOptions>>().Value.PosTimeout);
+                serviceProvider.GetRequiredService<IOptions<DeviceConfigurationOptions>>().Value.PosTimeout,
+                posSettings.Host, posSettings.Port);
         });
         services.AddSingleton<IPaymentStorageService, PaymentStorageService>();
         services.AddSingleton<IPaymentStorageRepository, LiteDbService>();
