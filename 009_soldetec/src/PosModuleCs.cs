@@ -22,7 +22,12 @@ namespace soldetec
         public unsafe int start(TLVContainerCs request, ResponseCallbackCs callback)
         {
             int num = Rallelin.PosModule.startCs(posModule, request.getTlvContainer(),
-                response => callback.onComplete(new TLVContainerCs((TLVContainer*)response)),
+                response =>
+                {
+                    // The callback copies what it keeps, so the response is freed once it returns.
+                    using TLVContainerCs container = new TLVContainerCs((TLVContainer*)response);
+                    callback.onComplete(container);
+                },
                 callback.onInternalError, callback.onTimerUpdate);
             GC.KeepAlive(this);
             return num;
