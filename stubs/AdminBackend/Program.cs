@@ -1,7 +1,8 @@
 // A stand-in for the kiosk's admin back-end (an outside server, not rebuilt). It serves on loopback
 // what the kiosk web app's AdminService and ResponseMessageService call, from the data in data.json:
-// a machine's configuration (its own entry, else "*"), the static pages by type and the message
-// templates. Pings are kept in memory and listed at GET machines.
+// a machine's configuration (its own entry, else "*"), the static pages by type, the message
+// templates and the forms of each register (their PDF files are in forms/). Pings are kept in memory
+// and listed at GET machines.
 using System.Collections.Concurrent;
 using System.Text.Json;
 using System.Text.Json.Nodes;
@@ -26,6 +27,11 @@ app.MapGet("machines/config", (string machineCode) =>
 });
 app.MapGet("static-pages/{type}", (string type) => data["staticPages"]![type] is JsonNode pages ? Results.Text(pages.ToJsonString(), "application/json") : Results.NotFound());
 app.MapGet("templates/{code}", (string code) => data["templates"]![code] is JsonNode template ? Results.Text(template.GetValue<string>()) : Results.NotFound());
+app.MapGet("forms", ([Microsoft.AspNetCore.Mvc.FromQuery(Name = "app")] string register) =>
+    Results.Text(new JsonArray(data["forms"]!.AsArray().Where(form => form!["App"]!.GetValue<string>() == register).Select(form => form!.DeepClone()).ToArray()).ToJsonString(), "application/json"));
+app.MapGet("forms/{formId}/file", (string formId) => data["forms"]!.AsArray().FirstOrDefault(form => form!["FormId"]!.GetValue<string>() == formId) is JsonNode form
+    ? Results.File(Path.Combine(AppContext.BaseDirectory, "forms", form["File"]!.GetValue<string>()), "application/pdf")
+    : Results.NotFound());
 
 app.Run();
 

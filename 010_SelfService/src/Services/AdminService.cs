@@ -4,7 +4,7 @@ namespace SelfService.Services;
 
 /// <summary>
 /// Calls the admin back-end ("admin" client): the machine's ping, its configuration (county and
-/// disabled flows) and the static information pages.
+/// disabled flows, print page limit), the static information pages and the forms to print.
 /// </summary>
 public class AdminService
 {
@@ -42,6 +42,7 @@ public class AdminService
             var settings = JsonConvert.DeserializeObject<MachineSettings>(config.MachineSettings) ?? new MachineSettings();
             Machine.County = config.County;
             Machine.DisabledFlows = settings.DisabledFlows;
+            Machine.MaxNumberOfPrintPages = settings.MaxNumberOfPrintPages;
         }
         catch (Exception ex)
         {
@@ -60,6 +61,42 @@ public class AdminService
         {
             _logger.LogError($"Static pages {type} error {ex.Message}");
             return new List<StaticPageItem>();
+        }
+    }
+
+    /// <summary>
+    /// The forms of one register (App: RC, RBR or BPI).
+    /// </summary>
+    public async Task<IEnumerable<FormItem>> GetForms(string app)
+    {
+        try
+        {
+            var result = await _httpClient.GetStringAsync($"forms?app={Uri.EscapeDataString(app)}");
+            return JsonConvert.DeserializeObject<List<FormItem>>(result) ?? new List<FormItem>();
+        }
+        catch (Exception ex)
+        {
+            _logger.LogError($"Forms {app} error {ex.Message}");
+            return new List<FormItem>();
+        }
+    }
+
+    /// <summary>
+    /// Saves the form's PDF file in the temporary folder and returns its path, or null when it
+    /// cannot be read.
+    /// </summary>
+    public async Task<string?> GetFormFile(FormItem form)
+    {
+        try
+        {
+            var filePath = Path.Combine(Path.GetTempPath(), $"{form.FormId}.pdf");
+            await File.WriteAllBytesAsync(filePath, await _httpClient.GetByteArrayAsync($"forms/{form.FormId}/file"));
+            return filePath;
+        }
+        catch (Exception ex)
+        {
+            _logger.LogError($"Form {form.FormId} error {ex.Message}");
+            return null;
         }
     }
 }

@@ -2,22 +2,27 @@ using Newtonsoft.Json;
 using SelfService.Models;
 using SelfService.Models.BPI;
 using SelfService.Models.Dtos;
+using SelfService.Services.Auth;
+using System.Net.Http.Headers;
 
 namespace SelfService.Services;
 
 /// <summary>
-/// Calls the BPI system ("bpi" client): persons, their addresses and e-mails, the nomenclatures of
-/// a request, and the saving of a request. A call that fails returns null.
+/// Calls the BPI system ("bpi" client) with a bearer token of the internal identity server: persons,
+/// their addresses and e-mails, the nomenclatures of a request, and the saving of a request. A call
+/// that fails returns null.
 /// </summary>
 public class BPIService
 {
     private readonly HttpClient _httpClient;
     private readonly ILogger<BPIService> _logger;
+    private readonly AuthService<InternalKeycloakConfig> _authService;
 
-    public BPIService(IHttpClientFactory httpFactory, ILogger<BPIService> logger)
+    public BPIService(IHttpClientFactory httpFactory, ILogger<BPIService> logger, AuthService<InternalKeycloakConfig> authService)
     {
         _httpClient = httpFactory.CreateClient("bpi");
         _logger = logger;
+        _authService = authService;
     }
 
     public Task<SearchPerson> GetPerson(string identificationCode) => Get<SearchPerson>($"persons?identificationCode={identificationCode}");
@@ -46,7 +51,7 @@ public class BPIService
         try
         {
             var body = JsonConvert.SerializeObject(new { request, documents = scanData?.data, person, documentTypeId });
-            var response = await _httpClient.PostAsync("requests", new StringContent(body, System.Text.Encoding.UTF8, "application/json"));
+            var response = await Send(HttpMethod.Post, "requests", new StringContent(body, System.Text.Encoding.UTF8, "application/json"));
             return response.IsSuccessStatusCode ? await response.Content.ReadAsStringAsync() : null;
         }
         catch (Exception ex)
@@ -60,12 +65,20 @@ public class BPIService
     {
         try
         {
-            return JsonConvert.DeserializeObject<T>(await _httpClient.GetStringAsync(url));
+            var response = await Send(HttpMethod.Get, url);
+            return JsonConvert.DeserializeObject<T>(await response.EnsureSuccessStatusCode().Content.ReadAsStringAsync());
         }
         catch (Exception ex)
         {
             _logger.LogError($"BPI {url} error {ex.Message}");
             return default;
         }
+    }
+
+    private async Task<HttpResponseMessage> Send(HttpMethod method, string url, HttpContent? content = null)
+    {
+        var request = new HttpRequestMessage(method, url) { Content = content };
+        request.Headers.Authorization = new AuthenticationHeaderValue("Bearer", await _authService.GetToken());
+        return await _httpClient.SendAsync(request);
     }
 }
