@@ -105,11 +105,11 @@ public class ScannersService : IScannersService
                         logger.LogInformation("MessageType.PageScanned. front:" + pageScannedMessage?.ImageFront + " back:" + pageScannedMessage?.ImageBack + " " + pageScannedMessage?.OutputFolder);
                         // A page is listed only if its file exists in the scan directory, since it
                         // is read from there at the end.
-                        if (!string.IsNullOrEmpty(pageScannedMessage?.ImageFront) && File.Exists(scanDirectory + "\\" + pageScannedMessage.ImageFront))
+                        if (!string.IsNullOrEmpty(pageScannedMessage?.ImageFront) && File.Exists(Path.Combine(scanDirectory, pageScannedMessage.ImageFront)))
                         {
                             scanSheetPages.Add(pageScannedMessage.ImageFront);
                         }
-                        if (!string.IsNullOrEmpty(pageScannedMessage?.ImageBack) && File.Exists(scanDirectory + "\\" + pageScannedMessage?.ImageBack))
+                        if (!string.IsNullOrEmpty(pageScannedMessage?.ImageBack) && File.Exists(Path.Combine(scanDirectory, pageScannedMessage?.ImageBack)))
                         {
                             scanSheetPages.Add(pageScannedMessage.ImageBack);
                         }
@@ -175,7 +175,7 @@ public class ScannersService : IScannersService
                 fileScans[i++] = new FileScan
                 {
                     FileName = fileName,
-                    Content = File.ReadAllBytes(scanDirectory + "\\" + fileName)
+                    Content = File.ReadAllBytes(Path.Combine(scanDirectory, fileName))
                 };
             }
 

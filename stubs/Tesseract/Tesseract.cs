@@ -33,7 +33,10 @@ public class TesseractEngine : IDisposable
         this.language = language;
     }
 
-    /// <summary>Runs the tesseract command on the image; the page holds the text it printed.</summary>
+    /// <summary>
+    /// Runs the tesseract command on the image; the page holds the lines it found, with the block and
+    /// paragraph each belongs to (its tsv output).
+    /// </summary>
     public Page Process(Pix image, PageSegMode pageSegMode)
     {
         var file = Path.GetTempFileName();
@@ -41,12 +44,18 @@ public class TesseractEngine : IDisposable
         try
         {
             var start = new ProcessStartInfo("tesseract") { RedirectStandardOutput = true, RedirectStandardError = true };
-            foreach (var argument in new[] { file, "stdout", "--tessdata-dir", datapath, "-l", language, "--psm", ((int)pageSegMode).ToString() })
+            foreach (var argument in new[] { file, "stdout", "--tessdata-dir", datapath, "-l", language, "--psm", ((int)pageSegMode).ToString(), "tsv" })
                 start.ArgumentList.Add(argument);
             using var process = System.Diagnostics.Process.Start(start)!;
-            var text = process.StandardOutput.ReadToEnd();
+            var tsv = process.StandardOutput.ReadToEnd();
             process.WaitForExit();
-            return new Page(text);
+            // Columns: level, page, block, paragraph, line, word, left, top, width, height, confidence, text;
+            // level 5 rows are the words.
+            var lines = tsv.Split('\n').Select(row => row.Split('\t')).Where(cells => cells.Length == 12 && cells[0] == "5")
+                .GroupBy(cells => (Block: int.Parse(cells[2]), Para: int.Parse(cells[3]), Line: int.Parse(cells[4])))
+                .Select(words => new TextLine(words.Key.Block, words.Key.Para, string.Join(" ", words.Select(cells => cells[11]))))
+                .ToArray();
+            return new Page(lines);
         }
         finally
         {
@@ -57,68 +66,64 @@ public class TesseractEngine : IDisposable
     public void Dispose() { }
 }
 
+internal record TextLine(int Block, int Para, string Text);
+
 public class Page : IDisposable
 {
-    private readonly string text;
+    private readonly TextLine[] lines;
 
-    internal Page(string text) => this.text = text;
+    internal Page(TextLine[] lines) => this.lines = lines;
 
-    public string GetText() => text;
+    /// <summary>The lines, each ending with a newline, and a blank line after each paragraph.</summary>
+    public string GetText() => string.Concat(lines.Select((line, i) => line.Text + "\n" + (i + 1 == lines.Length || lines[i + 1].Para != line.Para || lines[i + 1].Block != line.Block ? "\n" : "")));
 
-    public ResultIterator GetIterator() => new(text);
+    public ResultIterator GetIterator() => new(lines);
 
     public void Dispose() { }
 }
 
 /// <summary>
-/// Walks the printed text: blocks and paragraphs are parts split by blank lines, text lines are
-/// the non-blank lines.
+/// Walks the page's lines in reading order; a block holds paragraphs, a paragraph holds lines.
 /// </summary>
 public class ResultIterator : IDisposable
 {
-    private readonly string[][] paragraphs;
-    private int paragraph;
-    private int line;
+    private readonly TextLine[] lines;
+    private int position;
 
-    internal ResultIterator(string text)
-    {
-        paragraphs = text.Replace("\r", "").Split("\n\n", StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries)
-            .Select(part => part.Split('\n', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries))
-            .Where(lines => lines.Length > 0).ToArray();
-    }
+    internal ResultIterator(TextLine[] lines) => this.lines = lines;
 
-    public void Begin() => paragraph = line = 0;
+    public void Begin() => position = 0;
 
+    /// <summary>The text of the element at the given level that holds the current line; null past the end.</summary>
     public string GetText(PageIteratorLevel level)
     {
-        if (paragraph >= paragraphs.Length)
+        if (position >= lines.Length)
             return null;
-        return level == PageIteratorLevel.TextLine ? paragraphs[paragraph][line] + "\n" : string.Join("\n", paragraphs[paragraph]) + "\n";
+        return string.Concat(lines.Where((line, i) => SameElement(level, position, i)).Select(line => line.Text + "\n"));
     }
 
+    /// <summary>Moves to the start of the next element at the given level; false at the end of the page.</summary>
     public bool Next(PageIteratorLevel level)
     {
-        if (level == PageIteratorLevel.TextLine && paragraph < paragraphs.Length && line + 1 < paragraphs[paragraph].Length)
-        {
-            line++;
-            return true;
-        }
-        if (level == PageIteratorLevel.TextLine || paragraph >= paragraphs.Length)
-            return false;
-        paragraph++;
-        line = 0;
-        return paragraph < paragraphs.Length;
+        var current = position;
+        while (position < lines.Length && SameElement(level, current, position))
+            position++;
+        return position < lines.Length;
     }
 
-    /// <summary>Moves on at the given level, but not out of the enclosing element.</summary>
+    /// <summary>Moves to the next element, unless the current one is the last of its enclosing level.</summary>
     public bool Next(PageIteratorLevel level, PageIteratorLevel element)
     {
-        if (element == PageIteratorLevel.TextLine)
-            return Next(PageIteratorLevel.TextLine);
-        // A paragraph is a whole block here, so there is no next paragraph inside the same block,
-        // nor a next block inside a paragraph.
-        return false;
+        var next = position;
+        while (next < lines.Length && SameElement(element, position, next))
+            next++;
+        return next < lines.Length && SameElement(level, position, next) && Next(element);
     }
+
+    private bool SameElement(PageIteratorLevel level, int first, int second) =>
+        level == PageIteratorLevel.Block ? lines[first].Block == lines[second].Block
+        : level == PageIteratorLevel.Para ? lines[first].Block == lines[second].Block && lines[first].Para == lines[second].Para
+        : first == second;
 
     public void Dispose() { }
 }

@@ -109,12 +109,27 @@ namespace MelviTec.Infrastructure.Helpers
             {
                 try
                 {
-                    // Fixed loopback port of the local scanning service.
-                    IPEndPoint iPEnd = new IPEndPoint(IPAddress.Loopback, 7575);
-                    serverConnectionSocket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+                    // Loopback port of the local scanning service: 7575, or the setting TwainScanServer__Port
+                    // (environment), which the scan server it starts reads too.
+                    IPEndPoint iPEnd = new IPEndPoint(IPAddress.Loopback, int.TryParse(Environment.GetEnvironmentVariable("TwainScanServer__Port"), out var port) ? port : 7575);
 
-                    //conectare sincrona
-                    serverConnectionSocket.Connect(iPEnd);
+                    // A refused connect is tried again for about two seconds, as Windows does on loopback,
+                    // so a scan server that was just started has the time to listen.
+                    for (var attempt = 1; ; attempt++)
+                    {
+                        serverConnectionSocket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+                        try
+                        {
+                            //conectare sincrona
+                            serverConnectionSocket.Connect(iPEnd);
+                            break;
+                        }
+                        catch (SocketException exception) when (exception.SocketErrorCode == SocketError.ConnectionRefused && attempt < 20)
+                        {
+                            serverConnectionSocket.Dispose();
+                            Thread.Sleep(100);
+                        }
+                    }
 
                     //asteapta primele date
                     Packet bufferServerHeader = new Packet(Packet.HeaderSize);
