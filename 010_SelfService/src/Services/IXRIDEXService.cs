@@ -1,20 +1,23 @@
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using SelfService.Services.Auth;
 
 namespace SelfService.Services;
 
 /// <summary>
-/// Calls the IXRIDEX registry ("ixridex" client): the calculation note of a voucher and the report
-/// of its card payment.
+/// Calls the IXRIDEX registry ("ixridex" client) with a token of the external identity server: the
+/// calculation note of a voucher and the report of its card payment.
 /// </summary>
 public class IXRIDEXService
 {
     private readonly HttpClient _httpClient;
+    private readonly AuthService<ExternalKeycloakConfig> _authService;
     private readonly ILogger<IXRIDEXService> _logger;
 
-    public IXRIDEXService(IHttpClientFactory httpFactory, ILogger<IXRIDEXService> logger)
+    public IXRIDEXService(IHttpClientFactory httpFactory, AuthService<ExternalKeycloakConfig> authService, ILogger<IXRIDEXService> logger)
     {
         _httpClient = httpFactory.CreateClient("ixridex");
+        _authService = authService;
         _logger = logger;
     }
 
@@ -25,7 +28,7 @@ public class IXRIDEXService
     {
         try
         {
-            var response = await _httpClient.GetAsync($"notes/{Uri.EscapeDataString(voucherNumber)}");
+            var response = await Send(new HttpRequestMessage(HttpMethod.Get, $"api/v1/calculation-notes/voucher/{Uri.EscapeDataString(voucherNumber)}"));
             if (!response.IsSuccessStatusCode)
             {
                 _logger.LogInformation($"Note {voucherNumber} -> {response.StatusCode}");
@@ -40,17 +43,26 @@ public class IXRIDEXService
         }
     }
 
+    /// <summary>
+    /// Reports the terminal's answer, paid or not, with the email the receipt goes to.
+    /// </summary>
     public async Task PosPaymentCompleteV2(string voucherNumber, string email, string posResponseJson)
     {
         try
         {
-            var body = JsonConvert.SerializeObject(new { email, posResponse = JToken.Parse(posResponseJson) });
-            var response = await _httpClient.PostAsync($"notes/{Uri.EscapeDataString(voucherNumber)}/pos-payment", new StringContent(body, System.Text.Encoding.UTF8, "application/json"));
+            var body = JsonConvert.SerializeObject(new { voucherNumber, email, posResponse = JToken.Parse(posResponseJson) });
+            var response = await Send(new HttpRequestMessage(HttpMethod.Post, "api/v1/calculation-notes/pos-payment-complete/v2") { Content = new StringContent(body, System.Text.Encoding.UTF8, "application/json") });
             _logger.LogInformation($"Payment of {voucherNumber} reported -> {response.StatusCode}");
         }
         catch (Exception ex)
         {
             _logger.LogError($"Payment report of {voucherNumber} error {ex.Message}");
         }
+    }
+
+    private async Task<HttpResponseMessage> Send(HttpRequestMessage request)
+    {
+        request.Headers.Add("Authorization", "Bearer " + await _authService.GetToken());
+        return await _httpClient.SendAsync(request);
     }
 }

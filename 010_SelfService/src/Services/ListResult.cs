@@ -26,9 +26,4 @@ namespace SelfService.Services
     {
         public List<CompanySearchResultItem> Content { get; set; } = new List<CompanySearchResultItem>();
     }
-
-    public class CompanySearchResultItem
-    {
-        public string Id { get; set; }
-    }
 }
