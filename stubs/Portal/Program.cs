@@ -78,7 +78,8 @@ app.MapGet("api/v1/calculation-notes/voucher/{voucherNumber}", (string voucherNu
         return notes[voucherNumber] is JsonNode note ? Results.Text(note.ToJsonString(), "application/json") : Results.NotFound();
     }
 });
-// The terminal's answer: a payment marks the note PAID, a refused one ERROR (it may be paid again).
+// The terminal's answer: a payment marks the note PAID and keeps the receipt's email, a refused one
+// ERROR (it may be paid again).
 app.MapPost("api/v1/calculation-notes/pos-payment-complete/v2", (JsonObject report) =>
 {
     var voucherNumber = report["voucherNumber"]!.GetValue<string>();
@@ -94,7 +95,10 @@ app.MapPost("api/v1/calculation-notes/pos-payment-complete/v2", (JsonObject repo
         }
         var paid = report["posResponse"]?["isSuccess"]?.GetValue<bool>() == true;
         note["stare"] = paid ? "PAID" : "ERROR";
-        note["email"] = report["email"]?.DeepClone();
+        if (paid)
+        {
+            note["email"] = report["email"]?.DeepClone();
+        }
         payments.Add(new JsonObject { ["received"] = DateTime.Now, ["paid"] = paid, ["report"] = report.DeepClone() });
         app.Logger.LogInformation("Payment of {VoucherNumber} reported: {State}", voucherNumber, note["stare"]);
         return Results.Ok();
