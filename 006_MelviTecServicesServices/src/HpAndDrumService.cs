@@ -221,9 +221,9 @@ public class HpAndDrumService : IHpAndDrumService, IHostedService, IDisposable
         await serialMicroController.ResetPaperCounterAsync(token);
         var printResult = await printService.PrintPdfAsync(formFile, deviceConfigurationOptions.LaserPrinterName, token);
 
-        // The print result pairs the page count (Key) with a status text (Value); the text "Error"
-        // marks a failed print.
-        if (printResult.Value == "Error")
+        // The print result pairs the page count (Key) with a status text (Value); a text starting
+        // with "Error" (alone, or followed by the failure's message) marks a failed print.
+        if (printResult.Value.StartsWith("Error"))
         {
             await ResetMechanicsAsync(token);
             throw new HardwareOperationException($"Failed to print {printResult}");
@@ -461,10 +461,12 @@ public class HpAndDrumService : IHpAndDrumService, IHostedService, IDisposable
     private async Task CheckDeptSensor(CancellationToken token)
     {
         // Depth is always measured, but it is compared only when a depth sensor is configured. The
-        // block threshold is checked first; the warning threshold only notifies and logs.
+        // block threshold is checked first; the warning threshold only notifies and logs. A smaller
+        // depth is a fuller deposit (as the controller's fill status reads it), so a level is
+        // reached once the depth has come down to its threshold.
         var curentDept = await MeasureDocumentDepthMmAsync(token);
         if (deviceConfigurationOptions.IsDepthSensorAvailable &&
-            await staplerService.IsLevelReachedAsync(curentDept, deviceConfigurationOptions.DepthBlockThreshold, token))
+            await staplerService.IsLevelReachedAsync(deviceConfigurationOptions.DepthBlockThreshold, curentDept, token))
         {
             await Task.Run(async () =>
             {
@@ -475,7 +477,7 @@ public class HpAndDrumService : IHpAndDrumService, IHostedService, IDisposable
         }
 
         if (deviceConfigurationOptions.IsDepthSensorAvailable &&
-            await staplerService.IsLevelReachedAsync(curentDept, deviceConfigurationOptions.DepthWarningThreshold, token))
+            await staplerService.IsLevelReachedAsync(deviceConfigurationOptions.DepthWarningThreshold, curentDept, token))
         {
             await Task.Run(async () =>
             {
@@ -557,7 +559,7 @@ public class HpAndDrumService : IHpAndDrumService, IHostedService, IDisposable
         await serialMicroController.ResetPaperCounterAsync(token);
 
         var printResult = await printService.PrintPdfAsync(formFile, deviceConfigurationOptions.LaserPrinterName, token);
-        if (printResult.Value == "Error")
+        if (printResult.Value.StartsWith("Error"))
         {
             await ResetMechanicsAsync(token);
             throw new HardwareOperationException($"Failed to print {printResult}");

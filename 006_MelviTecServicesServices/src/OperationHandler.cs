@@ -83,14 +83,14 @@ public class OperationHandler : IOperationHandler
         {
             // this is not an error, so we just log it as a warning.
             logger.LogWarning("Operation {MemberName} has been canceled.", memberName);
-            // Cancelling a print is treated as a jam and reported to the content system; the same
-            // token is passed, so an already-cancelled token may stop this send.
+            // Cancelling a print is treated as a jam and reported to the content system; the send
+            // does not take the (possibly cancelled) token, so it is not stopped with the print.
             if (!string.IsNullOrEmpty(memberName))
             {
                 if(memberName.Equals("printdocument", StringComparison.CurrentCultureIgnoreCase) ||
                    memberName.Equals("printanddeposit", StringComparison.CurrentCultureIgnoreCase))
                 {
-                    await Task.Run(async () => await cmsInteractionService.SendNotification(PrinterNotifications.PrintFailureStatus, PrinterNotifications.DocumentsJamedMessage), cancellationToken);
+                    await Task.Run(async () => await cmsInteractionService.SendNotification(PrinterNotifications.PrintFailureStatus, PrinterNotifications.DocumentsJamedMessage));
                 }
             }
 
@@ -168,7 +168,7 @@ public class OperationHandler : IOperationHandler
                 if (memberName.Equals("printdocument", StringComparison.CurrentCultureIgnoreCase) ||
                     memberName.Equals("printanddeposit", StringComparison.CurrentCultureIgnoreCase))
                 {
-                    await Task.Run(async () => await cmsInteractionService.SendNotification(PrinterNotifications.PrintFailureStatus, PrinterNotifications.DocumentsJamedMessage), cancellationToken);
+                    await Task.Run(async () => await cmsInteractionService.SendNotification(PrinterNotifications.PrintFailureStatus, PrinterNotifications.DocumentsJamedMessage));
                 }
             }
 

@@ -1,9 +1,11 @@
-// A stand-in for PdfiumViewer (not served): the members the print wrapper calls. It counts the
-// pages of the PDF; rendering a page is not here yet (the printing issue hands it to a served PDF
-// package).
+// A stand-in for PdfiumViewer (not served): the members the print wrapper calls. It hands reading
+// the PDF and rendering its pages on to Docnet.Core (PDFium) and returns each page as a
+// System.Drawing image.
 using System.Drawing;
-using System.Text;
-using System.Text.RegularExpressions;
+using System.Drawing.Imaging;
+using System.Runtime.InteropServices;
+using Docnet.Core;
+using Docnet.Core.Models;
 
 namespace PdfiumViewer;
 
@@ -11,16 +13,32 @@ public enum PdfRenderFlags { None = 0 }
 
 public class PdfDocument : IDisposable
 {
-    private PdfDocument(int pageCount) => PageCount = pageCount;
+    private readonly string path;
+
+    /// <summary>A file that is not a PDF throws here, as it does in PdfiumViewer.</summary>
+    private PdfDocument(string path)
+    {
+        this.path = path;
+        using var reader = DocLib.Instance.GetDocReader(path, new PageDimensions(1));
+        PageCount = reader.GetPageCount();
+    }
 
     public int PageCount { get; }
 
-    /// <summary>Counts the page objects ("/Type /Page", not "/Pages") in the file.</summary>
-    public static PdfDocument Load(string path) =>
-        new(Regex.Matches(Encoding.Latin1.GetString(File.ReadAllBytes(path)), @"/Type\s*/Page(?![a-zA-Z])").Count);
+    public static PdfDocument Load(string path) => new(path);
 
-    public Image Render(int page, int width, int height, float dpiX, float dpiY, PdfRenderFlags flags) =>
-        throw new NotSupportedException("Page rendering is not in the stand-in yet.");
+    /// <summary>Renders the page scaled to fit width x height pixels (32 bits BGRA, as PDFium gives it).</summary>
+    public Image Render(int page, int width, int height, float dpiX, float dpiY, PdfRenderFlags flags)
+    {
+        using var reader = DocLib.Instance.GetDocReader(path, new PageDimensions(width, height));
+        using var pageReader = reader.GetPageReader(page);
+        var bitmap = new Bitmap(pageReader.GetPageWidth(), pageReader.GetPageHeight(), PixelFormat.Format32bppArgb);
+        var pixels = pageReader.GetImage();
+        var data = bitmap.LockBits(new Rectangle(0, 0, bitmap.Width, bitmap.Height), ImageLockMode.WriteOnly, bitmap.PixelFormat);
+        Marshal.Copy(pixels, 0, data.Scan0, pixels.Length);
+        bitmap.UnlockBits(data);
+        return bitmap;
+    }
 
     public void Dispose() { }
 }

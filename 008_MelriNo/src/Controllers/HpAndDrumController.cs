@@ -35,10 +35,9 @@ namespace MelriNo.Controllers
             IOptions<DeviceConfigurationOptions> deviceConfigurationOptions,
             ICmsInteractionService cmsInteractionService)
         {
-            // A new source is made per request because controllers are created per request, and it
-            // is never cancelled here, so the token only stops work if the operation handler's
-            // timeout or caller links to it.
-            cancellationTokenSource = new ();
+            // A new source is made per request because controllers are created per request; it is
+            // linked to MachineController's source, so StopAllOperations cancels the running work.
+            cancellationTokenSource = CancellationTokenSource.CreateLinkedTokenSource(MachineController.TokenSource.Token);
             this.logger = logger;
             this.operationHandler = operationHandler;
             this.hpAndDrumService = hpAndDrumService;

@@ -14,7 +14,7 @@ namespace MelriNo.Controllers
         /// Static so every request shares one source; StopAllOperations cancels it and swaps in a
         /// fresh one, so only operations that read the token before the swap are cancelled.
         /// </summary>
-        private static CancellationTokenSource TokenSource = new();
+        internal static CancellationTokenSource TokenSource = new();
         private readonly IHpAndDrumService _hpAndDrumService;
         /// <summary>
         /// This lock is per controller instance, and ASP.NET Core creates a controller per request,
