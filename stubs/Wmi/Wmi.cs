@@ -1,9 +1,12 @@
 // A stand-in for WMI (System.Management), which has no Linux form: it answers the Win32 classes the
 // code asks for from this machine's own identifiers. Win32_BaseBoard.SerialNumber is the board serial
 // of /sys/class/dmi/id, or else /etc/machine-id; Win32_Processor.ProcessorId is built as Windows
-// builds it, from the CPUID signature and feature flags that /proc/cpuinfo lists. Other classes have
-// no instances.
+// builds it, from the CPUID signature and feature flags that /proc/cpuinfo lists. Win32_Printer has
+// one instance per CUPS queue that `lpstat -p` lists, with its Name and PrinterStatus. Other classes
+// have no instances.
 using System.Collections;
+using System.ComponentModel;
+using System.Diagnostics;
 using System.Globalization;
 
 namespace System.Management;
@@ -105,8 +108,31 @@ internal static class Instances
     {
         "win32_baseboard" => [new(new(StringComparer.OrdinalIgnoreCase) { ["SerialNumber"] = BoardSerialNumber() })],
         "win32_processor" => [new(new(StringComparer.OrdinalIgnoreCase) { ["ProcessorId"] = ProcessorId() })],
+        "win32_printer" => Printers(),
         _ => []
     };
+
+    /// <summary>
+    /// "printer NAME is idle." is Idle (3), "printer NAME now printing JOB." is Printing (4),
+    /// "printer NAME disabled since ..." is Stopped Printing (6).
+    /// </summary>
+    private static List<ManagementObject> Printers()
+    {
+        try
+        {
+            using var lpstat = Process.Start(new ProcessStartInfo("lpstat", "-p") { RedirectStandardOutput = true, RedirectStandardError = true })!;
+            return lpstat.StandardOutput.ReadToEnd().Split('\n').Select(line => line.Split(' ')).Where(words => words is ["printer", _, _, ..])
+                .Select(words => new ManagementObject(new(StringComparer.OrdinalIgnoreCase)
+                {
+                    ["Name"] = words[1],
+                    ["PrinterStatus"] = words[2] switch { "is" => 3, "now" => 4, "disabled" => 6, _ => 2 }
+                })).ToList();
+        }
+        catch (Win32Exception)
+        {
+            return [];
+        }
+    }
 
     private static string BoardSerialNumber()
     {
