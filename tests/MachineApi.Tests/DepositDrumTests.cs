@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.Net;
 using System.Net.Http.Json;
 using System.Net.Sockets;
+using System.Runtime.CompilerServices;
 using System.Text;
 using MelviTec.Domain.Entities;
 using MelviTec.Services.Services;
@@ -88,6 +89,16 @@ public class BoardServer : IDisposable
         Cms.Close();
         board.Kill(true);
     }
+}
+
+/// <summary>
+/// The LD_PRELOAD of board.runsettings (./ptymodem.so, relative to the test output folder) is for the
+/// test host alone: the processes that tests start, in other folders, don't get it.
+/// </summary>
+internal static class PtyModem
+{
+    [ModuleInitializer]
+    internal static void ForTheTestHostOnly() => Environment.SetEnvironmentVariable("LD_PRELOAD", null);
 }
 
 public class DepositDrumTests(BoardServer server) : IClassFixture<BoardServer>
