@@ -24,10 +24,10 @@ public class BoardServer : IDisposable
     public readonly ConcurrentQueue<string> Notifications = new(), BoardLog = new();
     public readonly Guid StaplerReset = Guid.NewGuid();
     private readonly Process board;
+    private readonly string device = $"/tmp/kiosk-board-test-{Environment.ProcessId}";
 
     public BoardServer()
     {
-        var device = $"/tmp/kiosk-board-test-{Environment.ProcessId}";
         board = Process.Start(new ProcessStartInfo("bash", ["../../../../../stubs/MicroControllerBoard/start.sh"])
         {
             RedirectStandardInput = true,
@@ -88,6 +88,8 @@ public class BoardServer : IDisposable
         Factory.Dispose();
         Cms.Close();
         board.Kill(true);
+        foreach (var link in Directory.GetFiles("/tmp", Path.GetFileName(device) + "*"))
+            File.Delete(link);
     }
 }
 
