@@ -25,10 +25,9 @@ public class PosController(
     private readonly IPosPaymentService posPaymentService = posPaymentService;
     private readonly ICmsInteractionService cmsInteractionService = cmsInteractionService;
     /// <summary>
-    /// Nothing here ever cancels this source, so its token ends an operation only through whatever
-    /// the handler does with it.
+    /// Linked to MachineController's source, so StopAllOperations cancels the running operation.
     /// </summary>
-    private readonly CancellationTokenSource cancellationTokenSource = new();
+    private readonly CancellationTokenSource cancellationTokenSource = CancellationTokenSource.CreateLinkedTokenSource(MachineController.TokenSource.Token);
 
     [SupportedOSPlatform("windows")]
     [HttpPost("[action]")]

@@ -18,7 +18,7 @@ public class SensorController(IHpAndDrumService melviTec, IOptions<DeviceConfigu
     /// </summary>
     private readonly IHpAndDrumService melviTec = melviTec;
     private readonly DeviceConfigurationOptions deviceConfigurationOptions = deviceConfigurationOptions.Value;
-    private readonly CancellationTokenSource cancellationTokenSource = new();
+    private readonly CancellationTokenSource cancellationTokenSource = CancellationTokenSource.CreateLinkedTokenSource(MachineController.TokenSource.Token);
 
     [HttpPost("[action]")]
     public void StartProximityTimer()

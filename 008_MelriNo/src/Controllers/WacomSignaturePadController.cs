@@ -18,9 +18,9 @@ public class WacomSignaturePadController(
     private readonly IOperationHandler operationHandler = operationHandler;
     private readonly IModernSignaturePadService modernSignaturePadService = modernSignaturePadService;
     /// <summary>
-    /// No action cancels this source, so its token does not end a signature read by itself.
+    /// Linked to MachineController's source, so StopAllOperations cancels the running operation.
     /// </summary>
-    private readonly CancellationTokenSource cancellationTokenSource = new();
+    private readonly CancellationTokenSource cancellationTokenSource = CancellationTokenSource.CreateLinkedTokenSource(MachineController.TokenSource.Token);
 
     [HttpPost("[action]")]
     public async Task<ApiResult<FileScan>> ReadSignature()
