@@ -8,6 +8,7 @@ using System.Collections;
 using System.ComponentModel;
 using System.Diagnostics;
 using System.Globalization;
+using System.Text.RegularExpressions;
 
 namespace System.Management;
 
@@ -57,15 +58,22 @@ public class ManagementClass : ManagementObject
 public class ManagementObjectSearcher : IDisposable
 {
     private readonly string className;
+    private readonly string nameContains;
 
-    /// <summary>Only the class after FROM is read; the query's columns and WHERE are not.</summary>
+    /// <summary>
+    /// The class after FROM and a WHERE Name LIKE '%text%' filter (text with WQL's backslash escapes)
+    /// are read; the query's columns are not.
+    /// </summary>
     public ManagementObjectSearcher(string queryString)
     {
         var words = queryString.Split(' ', StringSplitOptions.RemoveEmptyEntries);
         className = words.SkipWhile(word => !word.Equals("FROM", StringComparison.OrdinalIgnoreCase)).Skip(1).FirstOrDefault() ?? "";
+        var like = Regex.Match(queryString, @"\sWHERE\s+Name\s+LIKE\s+'%(.*)%'\s*$", RegexOptions.IgnoreCase);
+        nameContains = like.Success ? Regex.Replace(like.Groups[1].Value, @"\\(.)", "$1") : null;
     }
 
-    public ManagementObjectCollection Get() => new(Instances.Of(className));
+    public ManagementObjectCollection Get() => new(Instances.Of(className)
+        .Where(instance => nameContains == null || (instance["Name"] as string ?? "").Contains(nameContains, StringComparison.OrdinalIgnoreCase)).ToList());
 
     public void Dispose() { }
 }

@@ -35,9 +35,6 @@ namespace MelviTec.Domain.Entities
         public string TransactionID { get; set; }
         public string ApplicationID { get; set; }
         public string STAN { get; set; }
-        /// <summary>
-        /// Only code in the same assembly can set this, so callers can read it but cannot set it.
-        /// </summary>
         public string CurrencyISO { get; set; }
         public bool? IsContactless { get; set; }
         /// <summary>
