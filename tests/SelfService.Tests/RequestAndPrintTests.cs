@@ -4,6 +4,7 @@ using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Localization;
 using SelfService.Components.Pages;
+using SelfService.Components.Shared;
 using SelfService.Services;
 using SelfService.Services.Abstraction;
 using SelfService.Services.Auth;
@@ -61,6 +62,15 @@ public class RequestAndPrintTests : IDisposable
     }
 
     [Fact]
+    public void RequestDetailsOfAPersonWithoutAnAddressShowItsMessage()
+    {
+        var details = _ctx.Render<BPIRequestInfoPF>(p => p.Add(x => x.IdData, new IdData { IdentityNumber = "1900303400033" }));
+
+        details.WaitForAssertion(() => Assert.Contains("Nu am identificat o adresa fizica", details.Markup));
+        Assert.Empty(details.FindAll(".shimmer"));
+    }
+
+    [Fact]
     public void PrintRefusesAFormOverThePageLimitAndPrintsTheOthers()
     {
         var page = _ctx.Render<Print>(p => p.Add(x => x.type, "RC"));
@@ -102,7 +112,8 @@ public class RequestAndPrintTests : IDisposable
                 "/templates/recipisa" => "Recipisa [regNr] din [date]: [fullName], [reqMode]",
                 "/forms" => """[{"FormId":"00000000-0000-0000-0000-000000000001","FormName":"Cerere","number":1,"NoOfPages":2},{"FormId":"00000000-0000-0000-0000-000000000002","FormName":"Model","number":2,"NoOfPages":12}]""",
                 "/forms/00000000-0000-0000-0000-000000000001/file" => "%PDF-1.4 form 1",
-                "/persons" => path.EndsWith("1800101400011") ? """{"data":[{"id":"p1","firstName":"Ion","lastName":"Popescu","identificationCode":"1800101400011"}]}""" : """{"data":[]}""",
+                "/persons" => path.EndsWith("1800101400011") ? """{"data":[{"id":"p1","firstName":"Ion","lastName":"Popescu","identificationCode":"1800101400011"}]}"""
+                    : path.EndsWith("1900303400033") ? """{"data":[{"id":"p2"}]}""" : """{"data":[]}""",
                 "/persons/p1/addresses" => """{"Data":[{"partAddressId":"pa1"}]}""",
                 "/persons/p1/emails" => """{"Data":[{"id":"e1","address":"ion@example.ro"}]}""",
                 "/application-types" => """{"data":[{"id":"ibpf","mnemonic":"IBPF"}]}""",

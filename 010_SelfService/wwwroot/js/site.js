@@ -52,11 +52,14 @@
         window.keyboard.target = document.getElementById(inputId);
         window.keyboard.target?.focus();
         board.classList.add("keyboard--visible");
+        // Room at the page's bottom as tall as the keyboard, so what lies above it can be scrolled to.
+        document.body.style.paddingBottom = board.offsetHeight + "px";
     };
 
     window.hideKeyboard = () => {
         document.getElementById("keyboard")?.classList.remove("keyboard--visible");
         window.keyboard.target = null;
+        document.body.style.paddingBottom = "";
     };
 
     // Hands the text typed on the keyboard to the bound inputs.

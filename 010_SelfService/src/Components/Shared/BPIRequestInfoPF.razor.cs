@@ -116,6 +116,7 @@ public partial class BPIRequestInfoPF
             else
             {
                 PersonNotFoundError = "Nu am identificat o adresa fizica";
+                IsLoading = false;
                 
                 return;
             }
