@@ -58,6 +58,26 @@ public class KioskAppTests : IClassFixture<KioskAppTests.App>
     }
 
     [Fact]
+    public void StaticPageSetsUpTheAccordionOnceItsSectionsAreLoaded()
+    {
+        var answer = new TaskCompletionSource();
+        var backends = new Backends { StaticPagesAnswered = answer.Task };
+        using var ctx = new BunitContext();
+        ctx.JSInterop.Mode = JSRuntimeMode.Loose;
+        ctx.Services.AddLogging().AddHttpClient("admin", c => c.BaseAddress = new Uri("http://127.0.0.1:5081/")).ConfigurePrimaryHttpMessageHandler(() => backends);
+        ctx.Services.AddTransient<AdminService>();
+        ctx.Services.AddLocalization(o => o.ResourcesPath = "Resources");
+        ctx.Services.AddSingleton<IStringLocalizerFactory, JsonStringLocalizerFactory>();
+
+        var page = ctx.Render<StaticPage>(p => p.Add(x => x.type, "FAQ"));
+        Assert.Empty(ctx.JSInterop.Invocations["initAccordion"]);
+        answer.SetResult();
+
+        page.WaitForAssertion(() => Assert.Equal(2, page.FindAll(".accordion").Count));
+        page.WaitForAssertion(() => Assert.Single(ctx.JSInterop.Invocations["initAccordion"]));
+    }
+
+    [Fact]
     public void StartPageShowsRomanianAndSwitchesToEnglish()
     {
         using var ctx = new BunitContext();
@@ -111,16 +131,19 @@ public class KioskAppTests : IClassFixture<KioskAppTests.App>
     }
 
     /// <summary>
-    /// Answers the machine code and the admin back-end's configuration and static pages, and keeps
-    /// the requests it got.
+    /// Answers the machine code and the admin back-end's configuration and static pages (these once
+    /// <see cref="StaticPagesAnswered"/> is done), and keeps the requests it got.
     /// </summary>
     public class Backends : HttpMessageHandler
     {
         public List<string> Requests { get; } = new();
+        public Task StaticPagesAnswered { get; init; } = Task.CompletedTask;
 
-        protected override Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
+        protected override async Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
         {
             var path = request.RequestUri!.PathAndQuery;
+            if (path.StartsWith("/static-pages"))
+                await StaticPagesAnswered;
             lock (Requests)
                 Requests.Add($"{request.Method} {path}" + (request.Headers.TryGetValues("X-API-KEY", out var key) ? " key=" + key.First() : ""));
             var body = path switch
@@ -130,7 +153,7 @@ public class KioskAppTests : IClassFixture<KioskAppTests.App>
                 "/static-pages/FAQ" => """[{"PageId":"8f1b6f0e-1d2a-4c55-9a51-1f0d2a6c0006","PageTitle":"Question 1","PageContent":"<p>Answer 1</p>"},{"PageId":"8f1b6f0e-1d2a-4c55-9a51-1f0d2a6c0007","PageTitle":"Question 2","PageContent":"<p>Answer 2</p>"}]""",
                 _ => "{}"
             };
-            return Task.FromResult(new HttpResponseMessage(HttpStatusCode.OK) { Content = new StringContent(body) });
+            return new HttpResponseMessage(HttpStatusCode.OK) { Content = new StringContent(body) };
         }
     }
 }

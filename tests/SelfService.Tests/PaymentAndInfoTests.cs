@@ -37,9 +37,12 @@ public class PaymentAndInfoTests : IAsyncLifetime
         var note = _ctx.Render<NoteInfo>(p => p.Add(n => n.VoucherNumber, "10000000000001"));
         PayButton(note);
         note.Find("#email").Input("client@example.com");
+        // A second tap while the terminal is busy starts no second payment.
+        PayButton(note).Click();
         PayButton(note).Click();
 
         note.WaitForAssertion(() => Assert.Contains("mat-toast-info", note.Markup));
+        Assert.Single(_requests, r => r.Contains("PayWithPos"));
         Assert.Contains("POST /Machine/PayWithPos?amount=10.5&voucherNumber=10000000000001", _requests);
         Assert.Contains(_requests, r => r.StartsWith("POST /api/v1/calculation-notes/pos-payment-complete/v2 Bearer tok") && r.Contains("\"email\":\"client@example.com\"") && r.Contains("\"isSuccess\":true"));
     }
@@ -60,7 +63,24 @@ public class PaymentAndInfoTests : IAsyncLifetime
     }
 
     [Fact]
-    public void InfoFlowGeneratesAVoucherForThePersonAndReasonAndOpensItsNote()
+    public void InfoFlowGeneratesAVoucherForThePersonAndReasonOrPeriodAndOpensItsNote()
+    {
+        // A time zone ahead of UTC, as the kiosk's.
+        var tz = Environment.GetEnvironmentVariable("TZ");
+        Environment.SetEnvironmentVariable("TZ", "Europe/Bucharest");
+        TimeZoneInfo.ClearCachedData();
+        try
+        {
+            InfoFlow();
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("TZ", tz);
+            TimeZoneInfo.ClearCachedData();
+        }
+    }
+
+    private void InfoFlow()
     {
         var layout = _ctx.Render<MainLayout>(p => p.Add(l => l.Body, (RenderFragment)(b => { b.OpenComponent<Info>(0); b.CloseComponent(); })));
         layout.Find("#search").Input("1800101221144");
@@ -73,6 +93,13 @@ public class PaymentAndInfoTests : IAsyncLifetime
 
         layout.WaitForAssertion(() => Assert.EndsWith("/noteInfo/20260101000001", _ctx.Services.GetRequiredService<NavigationManager>().Uri));
         Assert.Contains(_requests, r => r.StartsWith("POST /api/v1/portal-core/interf/complex-requests/generate-nc-request Bearer tok") && r.Contains("\"code\":\"1800101221144\"") && r.Contains("\"id\":\"r1\""));
+
+        // The days picked for a period reach the portal as picked.
+        layout.FindAll("select")[1].Change("0");
+        layout.FindAll("input[type=date]")[0].Change("2026-12-10");
+        layout.FindAll("input[type=date]")[1].Change("2026-12-11");
+        layout.FindAll("button").Where(b => b.TextContent.Contains("arrow_right_alt")).ElementAt(1).Click();
+        layout.WaitForAssertion(() => Assert.Contains(_requests, r => r.Contains("\"StartDate\":\"2026-12-10T00:00:00+02:00\",\"EndDate\":\"2026-12-11T00:00:00+02:00\"")));
     }
 
     /// <summary>
@@ -95,6 +122,9 @@ public class PaymentAndInfoTests : IAsyncLifetime
             var path = context.Request.Path + context.Request.QueryString;
             lock (_requests)
                 _requests.Add($"{context.Request.Method} {path} {context.Request.Headers.Authorization} {body}".TrimEnd());
+            // The terminal takes its time, as a card holder does.
+            if (context.Request.Path == "/Machine/PayWithPos")
+                await Task.Delay(500);
             await context.Response.WriteAsync(context.Request.Path.Value switch
             {
                 "/realms/external/protocol/openid-connect/token" => """{"access_token":"tok"}""",

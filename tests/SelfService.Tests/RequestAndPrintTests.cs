@@ -71,6 +71,15 @@ public class RequestAndPrintTests : IDisposable
     }
 
     [Fact]
+    public void RequestDetailsLoadWhenTheUserHasNoRoleOfThatName()
+    {
+        _backends.UserRole = """{"roles":[{"idRole":"r2","roleName":"Consultare"}]}""";
+        var details = _ctx.Render<BPIRequestInfoPF>(p => p.Add(x => x.IdData, new IdData { IdentityNumber = "1800101400011" }));
+
+        details.WaitForAssertion(() => Assert.Equal(2, details.FindAll("input[type=radio]").Count));
+    }
+
+    [Fact]
     public void PrintRefusesAFormOverThePageLimitAndPrintsTheOthers()
     {
         var page = _ctx.Render<Print>(p => p.Add(x => x.type, "RC"));
@@ -94,6 +103,7 @@ public class RequestAndPrintTests : IDisposable
     public class Backends : HttpMessageHandler
     {
         public List<string> Requests { get; } = new();
+        public string UserRole { get; set; } = """{"roles":[{"idRole":"r","roleName":"Prelucrare CFPJ IXRIDEX"}]}""";
 
         protected override async Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
         {
@@ -120,7 +130,7 @@ public class RequestAndPrintTests : IDisposable
                 "/debtors" => """{"data":[{"applicationId":"d1"}]}""",
                 "/document-types" => """{"Data":[{"id":"cfipf","name":"Cerere","mnemonic":"CFIPF"}]}""",
                 "/application-types/cfipf/response-methods" => """{"Data":[{"id":"g","receivingMode":{"id":"rg","name":"La ghiseu","mnemonic":"G"}}]}""",
-                "/user-role" => """{"roles":[{"idRole":"r","roleName":"Prelucrare CFPJ IXRIDEX"}]}""",
+                "/user-role" => UserRole,
                 "/counties" => "[]",
                 "/requests" => "req-1",
                 "/requests/req-1" => """{"inputNumberIxridex":1001,"inputDateIxridex":"2026-12-14","transmissionTypes":[{"name":"La ghiseu"}]}""",

@@ -1,4 +1,5 @@
 using Quartz;
+using Serilog;
 
 namespace SelfService.Quartz;
 
@@ -12,7 +13,7 @@ internal class PosPaymentSyncJob : IJob
     /// </summary>
     public PosPaymentSyncJob()
     {
-        using var factory = LoggerFactory.Create(loggingBuilder => { loggingBuilder.SetMinimumLevel(LogLevel.Trace); });
+        var factory = LoggerFactory.Create(loggingBuilder => { loggingBuilder.SetMinimumLevel(LogLevel.Trace); loggingBuilder.AddSerilog(); });
 
         _logger = factory.CreateLogger<PosPaymentSyncJob>();
     }

@@ -30,7 +30,7 @@ public static class Helper
             cnp = cnp.Replace(" ", "");
 
             // First a quick check to see if we have a numeric cnp of exactly 13 digits
-            if (cnp.Length != 13 || !long.TryParse(cnp, out _))
+            if (cnp.Length != 13 || !long.TryParse(cnp, System.Globalization.NumberStyles.None, null, out _))
                 return false;
 
             // Next, calculate the birthday denoted by the cnp

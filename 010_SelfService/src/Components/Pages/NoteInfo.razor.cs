@@ -297,6 +297,11 @@ namespace SelfService.Components.Pages
 
         protected async Task Pay()
         {
+            // A second tap while a payment runs starts no second card transaction.
+            if (PaymentInProgress)
+            {
+                return;
+            }
             // The address is checked before the terminal is called, so a bad address never starts
             // a card transaction. Setting EmailError lets the next render show the ERROR_EMAIL
             // message.
@@ -306,6 +311,7 @@ namespace SelfService.Components.Pages
                 return;
             }
             EmailError = string.Empty;
+            PaymentInProgress = true;
 
             await JS.InvokeVoidAsync("console.log", "Payment started");
             // The progress overlay is shown before the terminal call, which can take as long as
@@ -340,6 +346,7 @@ namespace SelfService.Components.Pages
                 Error = response.ErrorMessage?.ToString() ?? "ERROR_PAYMENT_FAILED";
                 await JS.InvokeVoidAsync("hideProgress", "");
             }
+            PaymentInProgress = false;
         }
 
         protected override async Task OnInitializedAsync()

@@ -12,15 +12,20 @@ namespace SelfService.Components.Pages
         [Inject] private IStringLocalizer<StaticPage> Localizer { get; set; }
         [Inject] private IJSRuntime JS { get; set; }
 
+        private bool accordionSet;
         /// <summary>
-        /// Runs only after the first render so the accordion script finds the rendered sections;
-        /// the progress indicator stays up for 300 ms.
+        /// The accordion script runs once, after the render that shows the loaded sections, so it
+        /// finds them; after the first render the progress indicator stays up for 300 ms.
         /// </summary>
         protected override async Task OnAfterRenderAsync(bool firstRender)
         {
+            if (!accordionSet && staticPages.Any())
+            {
+                accordionSet = true;
+                await JS.InvokeVoidAsync("initAccordion", "");
+            }
             if (firstRender)
             {
-                await JS.InvokeVoidAsync("initAccordion", "");
                 await JS.InvokeVoidAsync("showProgress", "");
                 await Task.Delay(300);
                 await JS.InvokeVoidAsync("hideProgress", "");

@@ -189,11 +189,11 @@ public partial class BPIRequestInfoPF
             var userRole = await bpiService.GetUserRole();
 
             // Both the role id and the organization id come from the first role with this exact
-            // name.
+            // name. Without such a role both stay null and BPI refuses the saved request.
             var role = userRole.roles.Where(x => x.roleName == "Prelucrare CFPJ IXRIDEX").FirstOrDefault();
 
-            RoleId = role.idRole;
-            OrganizationId = role.idOrganization;
+            RoleId = role?.idRole;
+            OrganizationId = role?.idOrganization;
 
             var counties = await bpiService.GetCounties();
 

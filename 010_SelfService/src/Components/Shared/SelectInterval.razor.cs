@@ -172,10 +172,11 @@ namespace SelfService.Components.Shared
         }
 
         /// <summary>
-        /// The host receives an anonymous object and must read its members by name. ToLocalTime
-        /// treats a Kind of Unspecified as UTC, so a picked date may move by the local offset.
+        /// The host receives an anonymous object and must read its members by name. A picked date
+        /// has a Kind of Unspecified, which ToUniversalTime takes as local time, so it reaches the
+        /// host as picked; the UTC defaults are converted to local time.
         /// </summary>
         public async Task Next() =>
-            await OnSelect.InvokeAsync(new { PeriodType, StartDate = StartDate?.ToLocalTime(), EndDate = EndDate?.ToLocalTime(), Reason });
+            await OnSelect.InvokeAsync(new { PeriodType, StartDate = StartDate?.ToUniversalTime().ToLocalTime(), EndDate = EndDate?.ToUniversalTime().ToLocalTime(), Reason });
     }
 }
