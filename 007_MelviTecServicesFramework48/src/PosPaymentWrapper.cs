@@ -203,11 +203,11 @@ namespace MelviTec.Services.Framework48
                             continue;
                         }
 
-                        // Waits in one-second steps, 60 by default; a timer update from the
-                        // terminal replaces the remaining count with the value it sends.
-                        var extendTo = 60;
-                        // The wait ends only on a response or once noOfRetries reaches 10, and
-                        // each expiry of the countdown adds one while it stays at or below zero.
+                        // Waits in one-second steps, posTimeout by default; a timer update from
+                        // the terminal replaces the remaining count with the value it sends.
+                        var extendTo = (int)posTimeout.TotalSeconds;
+                        // The wait ends on a response, or when the countdown expires, which adds
+                        // one to noOfRetries and moves on to the next attempt.
                         while (noOfRetries < 10)
                         {
                             if (transactionListener.IsRequest())
@@ -236,6 +236,7 @@ namespace MelviTec.Services.Framework48
                                 {
                                     logger.LogInformation("Transaction response WAS NOT received from POS in time for voucher " + voucher);
                                     noOfRetries++;
+                                    break;
                                 }
                             }
                         }

@@ -18,7 +18,7 @@ namespace MelviTec.Services.Framework48
             PrintCount printCount = new PrintCount();
             int currentPage = 0;
 
-            PrintDocument printDocument = new PrintDocument();
+            using PrintDocument printDocument = new PrintDocument();
             printDocument.PrinterSettings.PrinterName = printerName;
             // Checked before loading the file, so a wrong printer name fails without opening the
             // PDF.

@@ -1,5 +1,6 @@
 using Microsoft.Extensions.Logging;
 using MelviTec.Services.Framework48.Entities;
+using MelviTec.Infrastructure.Exceptions;
 using System;
 using System.IO;
 using System.Runtime.InteropServices;
@@ -68,7 +69,7 @@ namespace MelviTec.Services.Framework48
             //Attempt connection to pad
             if (WizCtl.PadConnect())
             {
-                // Set before the pad model is known, so it stays true even when no layout matches.
+                // Set before the pad model is known; cleared again when no layout matches.
                 SignatureScriptIsRunning = true;
 
                 logger.LogInformation("tPad detected: " + WizCtl.PadWidth + " x " + WizCtl.PadHeight); //Detect pad type and set parameters
@@ -103,10 +104,12 @@ namespace MelviTec.Services.Framework48
 
                     default:
                         {
-                            // tPad keeps its earlier value here, or stays null on the first
-                            // connect, and DisplayOnPad then reads from it.
+                            // No layout fits this pad, so the pad is released and nothing is
+                            // displayed.
                             logger.LogInformation("No compatible device found");
-                            break;
+                            SignatureScriptIsRunning = false;
+                            WizCtl.PadDisconnect();
+                            throw new HardwareAccessException("No compatible device found");
                         }
                 }
 

@@ -13,9 +13,9 @@ namespace MelviTec.Services.Framework48.Helpers
         /// container it owns.
         /// </summary>
         public TLVContainerCs TransactionResponse { get; private set; } = new TLVContainerCs();
-        private bool requestReceived;
+        private volatile bool requestReceived;
         private int extendToSec;
-        private bool txnDone;
+        private volatile bool txnDone;
         private readonly ILogger<PosPaymentWrapper> logger;
 
         internal TransactionResponseListener(ILogger<PosPaymentWrapper> logger)
@@ -29,11 +29,10 @@ namespace MelviTec.Services.Framework48.Helpers
         /// <param name="response"></param>
         public override void onComplete(TLVContainerCs response)
         {
-            // Set before TransactionResponse is replaced, so a poller may see true while the old
-            // empty container is still in place.
-            txnDone = true;
+            // Set after TransactionResponse is replaced, so a poller that sees true reads the copy.
             logger.LogInformation("Final response received");
             TransactionResponse = new TLVContainerCs(response);
+            txnDone = true;
         }
 
         /// <summary>
