@@ -165,8 +165,7 @@ namespace soldetec
         {
             SOLNORIXConfig* ptr =config;
             if (IntPtr.Zero != (IntPtr)ptr) {
-                // This reads the data-bits accessor, so it returns the same value as getDataBits.
-                return Rallelin.SOLNORIX.getDataBitsCs(ptr);
+                return Rallelin.SOLNORIX.getModeCs(ptr);
             }
             return 0;
         }

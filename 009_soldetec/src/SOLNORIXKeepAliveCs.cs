@@ -17,6 +17,8 @@ namespace soldetec
         public unsafe SOLNORIXKeepAliveCs op_Assign(SOLNORIXKeepAliveCs o)
         {
             SOLNORIXKeepAlive* alive;
+            // Read before the old block is freed, since o may be this object.
+            int interval = o.getInterval(), inactivityTimeout = o.getInactivityTimeout();
             SOLNORIXKeepAlive* old = config;
             if (old != null)
             {
@@ -31,7 +33,7 @@ namespace soldetec
             {
                 if (alive2 != null)
                 {
-                    alive = Rallelin.SOLNORIXKeepAlive.configCs(alive2, o.getInterval(), o.getInactivityTimeout());
+                    alive = Rallelin.SOLNORIXKeepAlive.configCs(alive2, interval, inactivityTimeout);
                     flag = true;
                 }
                 else

@@ -113,8 +113,8 @@ namespace soldetec
         }
 
         /// <summary>
-        /// Destructs and then frees the native object. The pointer is not reset afterwards, so
-        /// disposing twice would free it twice.
+        /// Destructs and then frees the native object. The pointer is reset afterwards, so a
+        /// second Dispose does nothing.
         /// </summary>
         private unsafe void InternalDispose()
         {
@@ -125,6 +125,7 @@ namespace soldetec
                 TLVContainer* ptr2 = ptr;
                 Module1.TLVContainer_destruct(ptr2);
                 Module1.delete(ptr2, 4u);
+                this.tlvContainer = null;
             }
             GC.KeepAlive(this);
         }

@@ -287,6 +287,7 @@ namespace soldetec
             public static sbyte* getComNameCs(SOLNORIXConfig* config) => Of(config).ComName;
             public static int getDataBitsCs(SOLNORIXConfig* config) => Of(config).DataBits;
             public static sbyte* getHostCs(SOLNORIXConfig* config) => Of(config).Host;
+            public static int getModeCs(SOLNORIXConfig* config) => Of(config).Mode;
             public static sbyte* getParityCs(SOLNORIXConfig* config) => Of(config).Parity;
             public static int getPortCs(SOLNORIXConfig* config) => Of(config).Port;
             public static int getSpeedCs(SOLNORIXConfig* config) => Of(config).Speed;
