@@ -57,7 +57,7 @@ namespace SelfServiceApp
         {
             try
             {
-                var doc = System.Text.Json.JsonDocument.Parse(e.WebMessageAsJson);
+                using var doc = System.Text.Json.JsonDocument.Parse(e.WebMessageAsJson);
                 var root = doc.RootElement;
 
                 // Handle call command

@@ -44,8 +44,11 @@ namespace SelfServiceApp
                 }
                 else
                 {
+                    _oskProcess?.Dispose();
+                    _oskProcess = null;
                     foreach (var proc in Process.GetProcessesByName("osk"))
-                        proc.Kill();
+                        using (proc)
+                            proc.Kill();
                 }
             }
             catch (Exception ex)
