@@ -104,9 +104,9 @@ namespace MelviTec
 			// The current tick count is passed as the third argument.
 			PosMessage paymentResponse = await new PosPaymentService(tempConfig, _posLogger).Pay(amount, DateTime.Now.Ticks, currencyCode);
 			paymentResponse.VoucherNumber = voucherNumber;
-			// The saved record always carries 946 and "RON", whatever currencyCode was passed in.
-			paymentResponse.Currency = 946;
-			paymentResponse.CurrencyISO = "RON";
+			// The saved record carries the currency the sale was made in; only 946 has its ISO code here.
+			paymentResponse.Currency = (int)currencyCode;
+			paymentResponse.CurrencyISO = currencyCode == 946 ? "RON" : null;
 			// The payment is saved before the response is built, then read back by voucher number.
 			// The returned values are therefore what was stored.
 			LiteDbService.Save(paymentResponse);
@@ -192,13 +192,13 @@ namespace MelviTec
 		/// <returns>The status of the print queue after printing.</returns>
 		private string InternalPrintLaser(Stream pdfContent, ILogger logger, CancellationToken token)
 		{
-			PDFDocument pdfDocument = new PDFDocument
+			using PDFDocument pdfDocument = new PDFDocument
 			{
 				SerialNumber = PdfDocumentLicense,
 				PrerenderDocumentPages = false,
 				IncrementalLoad = false
 			};
-			pdfDocument.Load("./MyPDF.pdf");
+			pdfDocument.Load(pdfContent);
 
 			Exception exception = null;
 			var printStatus = "";
@@ -208,7 +208,8 @@ namespace MelviTec
 			{
 				try
 				{
-					var queue = new PrintQueue(new PrintServer(), "Brother DCP-T720DW Printer");
+					using var printServer = new PrintServer();
+					using var queue = new PrintQueue(printServer, "Brother DCP-T720DW Printer");
 					pdfDocument.Print(new PDFPrintSettings(queue));
 					printStatus = PrintStatus.GetPrintQueueStatus(queue);
 				}
@@ -371,9 +372,8 @@ namespace MelviTec
 		/// <remarks>This function will stop the proximity sensor.</remarks>
 		public void StopProximityTimer()
 		{
-			// A period of 0 makes the timer fire a single further check straight away instead of
-			// stopping at once.
-			_proximityTimer.Change(0, 0);
+			// Infinite due time and period stop the timer at once, with no further check.
+			_proximityTimer.Change(Timeout.Infinite, Timeout.Infinite);
 		}
 
 		/// <summary>

@@ -80,8 +80,13 @@ namespace MelviTec
             // that decodes legacy single-byte text.
             Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
             // Created without a due time, so the timer stays idle until StartProximityTimer is
-            // called.
-            _proximityTimer = new Timer(state => CheckProximityPresence());
+            // called. A failed check is logged, as an exception on the timer thread would end the
+            // process.
+            _proximityTimer = new Timer(state =>
+            {
+                try { CheckProximityPresence(); }
+                catch (Exception ex) { _logger.LogWarning(ex, "Proximity check failed."); }
+            });
         }        
 
         public Task OpenScannerDoor(CancellationToken token) =>
@@ -127,10 +132,10 @@ namespace MelviTec
                 // The current tick count is passed to the terminal as the transaction identifier.
                 var paymentResponse = await _paymentService.Pay(amount, DateTime.Now.Ticks, currencyCode);
                 paymentResponse.VoucherNumber = voucherNumber;
-                // The stored currency is always fixed here, whatever currencyCode was sent to the
-                // terminal.
-                paymentResponse.Currency = 946;
-                paymentResponse.CurrencyISO = "RON";
+                // The stored currency is the one sent to the terminal; only 946 has its ISO code
+                // here.
+                paymentResponse.Currency = (int) currencyCode;
+                paymentResponse.CurrencyISO = currencyCode == 946 ? "RON" : null;
                 // Save throws on a duplicate voucher number because of the unique index, so the
                 // same voucher cannot be recorded twice.
                 LiteDbService.Save(paymentResponse);
@@ -177,11 +182,11 @@ namespace MelviTec
         public Task<FileScan> ReadSignature(CancellationToken token) =>
             LogLockAndExecute(token, async logger =>
             {
-                var waitForSignature = new ManualResetEvent(false);
+                using var waitForSignature = new ManualResetEvent(false);
                 FileScan fileScan = null;
-                // The handler is added on every call and never removed, so earlier handlers stay
-                // subscribed and fire again on later signatures.
-                _signatureService.FinishSigningEvent += (sender, args) =>
+                // The handler is added on every call and removed once this signature is read, so
+                // only this call's handler reads the file.
+                EventHandler<FileEventArgs> finishSigning = (sender, args) =>
                 {
                     fileScan = new FileScan
                     {
@@ -190,10 +195,18 @@ namespace MelviTec
                     };
                     waitForSignature.Set();
                 };
-                _signatureService.ActivatePadScreen();
-                // Blocks a pool thread until the pad raises its finish event; there is no timeout
-                // and the token is not observed.
-                await Task.Run(() => waitForSignature.WaitOne());
+                _signatureService.FinishSigningEvent += finishSigning;
+                try
+                {
+                    _signatureService.ActivatePadScreen();
+                    // Blocks a pool thread until the pad raises its finish event; there is no
+                    // timeout and the token is not observed.
+                    await Task.Run(() => waitForSignature.WaitOne());
+                }
+                finally
+                {
+                    _signatureService.FinishSigningEvent -= finishSigning;
+                }
                 return fileScan;
             });
 
@@ -335,7 +348,7 @@ namespace MelviTec
         {
             var status = _microController.QueryStatus(2);
             logger.LogDebug(
-                $"Inainte de verificare foi depuse {status.PaperSensors[2]}");
+                $"Inainte de verificare foi depuse {status?.PaperSensors[2]}");
             if (status != null && status.PaperSensors[2] != 0) // Check to see if there are papers to process.
             {
                 token.ThrowIfCancellationRequested();
@@ -355,7 +368,7 @@ namespace MelviTec
                 for (int i = 0; i < 15; i++)
                 {
                     var printStatus = _microController.QueryStatus(2);
-                    if (status != null && printStatus.PageCounter > initialPageCounter)
+                    if (printStatus != null && printStatus.PageCounter > initialPageCounter)
                     {
                         await Task.Delay(1000);
                         break;
@@ -431,7 +444,7 @@ namespace MelviTec
         private string InternalPrintLaser(Stream pdfContent, ILogger logger, CancellationToken token)
         {
             // Pages are loaded and rendered on demand instead of prerendered.
-            var pdfDocument = new PDFDocument
+            using var pdfDocument = new PDFDocument
             {
                 SerialNumber = PdfDocumentLicense, PrerenderDocumentPages = false, IncrementalLoad = false
             };
@@ -444,8 +457,9 @@ namespace MelviTec
             {
                 try
                 {
-                    var printQueue =
-                        new PrintQueue(new PrintServer(), _deviceConfig.LaserPrinterName);
+                    using var printServer = new PrintServer();
+                    using var printQueue =
+                        new PrintQueue(printServer, _deviceConfig.LaserPrinterName);
                         pdfDocument.Print(new PDFPrintSettings(printQueue));
                     printStatus = PrintStatus.GetPrintQueueStatus(printQueue);
                 }

@@ -1,4 +1,5 @@
 using System.Printing;
+using System.Threading;
 
 namespace MelviTec.Services
 {
@@ -13,7 +14,7 @@ namespace MelviTec.Services
             // not the state when the queue object was obtained.
             pq.Refresh();
 
-            PrintJobInfoCollection pjic = pq.GetPrintJobInfoCollection();
+            using PrintJobInfoCollection pjic = pq.GetPrintJobInfoCollection();
             // Jobs are examined in order, and the first problem flag found on any job ends the
             // scan. An empty queue returns Success.
             foreach (PrintSystemJobInfo job in pjic)
@@ -67,6 +68,15 @@ namespace MelviTec.Services
                     else
                     {
                         attampts = attampts + 1;
+                    }
+
+                    if (flag && attampts < 10)
+                    {
+                        // Wait, then read the job's status again; the spooler drops a job once it
+                        // has printed, so a job it no longer knows is done.
+                        Thread.Sleep(1000);
+                        try { job.Refresh(); }
+                        catch (PrintJobException) { flag = false; }
                     }
                 }
             }
