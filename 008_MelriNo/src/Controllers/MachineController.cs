@@ -11,16 +11,16 @@ namespace MelriNo.Controllers
     public class MachineController : ControllerBase
     {
         /// <summary>
-        /// Static so every request shares one source; StopAllOperations cancels it and swaps in a
-        /// fresh one, so only operations that read the token before the swap are cancelled.
+        /// Static so every request shares one source; StopAllOperations swaps in a fresh one and
+        /// cancels the old, so only operations that read the token before the swap are cancelled.
         /// </summary>
         internal static CancellationTokenSource TokenSource = new();
         private readonly IHpAndDrumService _hpAndDrumService;
         /// <summary>
-        /// This lock is per controller instance, and ASP.NET Core creates a controller per request,
-        /// so it does not serialize concurrent StopAllOperations calls across requests.
+        /// Static like the source it guards, as ASP.NET Core creates a controller per request, so
+        /// concurrent StopAllOperations calls across requests are serialized.
         /// </summary>
-        private readonly object _stopAllLock = new object();
+        private static readonly object _stopAllLock = new object();
         private readonly ICmsInteractionService _cmsService;
 
         public MachineController(IHpAndDrumService hpAndDrumService,
@@ -41,10 +41,11 @@ namespace MelriNo.Controllers
         {
             lock (_stopAllLock)
             {
-                // Cancel before replacing, so operations holding the old token see cancellation
-                // while later requests get an uncancelled token.
-                TokenSource.Cancel();
+                // Replace before cancelling, so operations holding the old token see cancellation
+                // while requests reading the source meanwhile get an uncancelled token.
+                var oldTokenSource = TokenSource;
                 TokenSource = new CancellationTokenSource();
+                oldTokenSource.Cancel();
             }
         }
 

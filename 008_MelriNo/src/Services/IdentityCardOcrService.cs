@@ -55,13 +55,12 @@ public class IdentityCardOcrService : IDisposable
                                    GraphicsUnit.Pixel);
 
                 var doubleBmp = ImageManipulation.DoubleSize(image);
-                var sharpened = ImageManipulation.Sharpen(doubleBmp, 1);
+                using var sharpened = ImageManipulation.Sharpen(doubleBmp, 1);
                 ImageManipulation.ToGrayScale(sharpened);
 
-                sharpened.Save("./MyFile2.bmp");
                 LogMessageEvent?.Invoke(this, "ImageSize: " + sharpened.Size.ToString());
 
-                Pix pix = BitmapToTesseractPix(sharpened);
+                using Pix pix = BitmapToTesseractPix(sharpened);
 
                 using (var page = engine.Process(pix, PageSegMode.SparseText))
                 {
@@ -78,6 +77,8 @@ public class IdentityCardOcrService : IDisposable
                                 do
                                 {
                                     var currentText = iterator.GetText(PageIteratorLevel.TextLine);
+                                    if (currentText == null)
+                                        continue;
                                     currentText = currentText.Replace(" ", "");
                                     currentText = currentText.Replace("\n", "");
                                     if (currentText.Length == 36)
