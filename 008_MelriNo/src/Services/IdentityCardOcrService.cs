@@ -58,6 +58,9 @@ public class IdentityCardOcrService : IDisposable
                 using var sharpened = ImageManipulation.Sharpen(doubleBmp, 1);
                 ImageManipulation.ToGrayScale(sharpened);
 
+                // The processed image goes to a temporary file of its own, removed when this read ends.
+                using var processedImageFile = new FileStream(Path.GetTempFileName(), FileMode.Create, FileAccess.Write, FileShare.None, 4096, FileOptions.DeleteOnClose);
+                sharpened.Save(processedImageFile, ImageFormat.Bmp);
                 LogMessageEvent?.Invoke(this, "ImageSize: " + sharpened.Size.ToString());
 
                 using Pix pix = BitmapToTesseractPix(sharpened);
