@@ -347,7 +347,7 @@ public class HpAndDrumService : IHpAndDrumService, IHostedService, IDisposable
     public async Task StopProximityTimer()
     {
         await Task.Delay(1); // Simulate some asynchronous work if necessary.
-        proximityTimer.Change(0, 0);
+        proximityTimer.Change(Timeout.Infinite, Timeout.Infinite);
     }
 
     /// <summary>
@@ -505,7 +505,7 @@ public class HpAndDrumService : IHpAndDrumService, IHostedService, IDisposable
                 await cmsInteractionService.SendNotification(PrinterNotifications.PrintFailureStatus,
                     PrinterNotifications.BlockStaplerStatus);
             }, token);
-            throw new HardwareOperationException(PrinterNotifications.BlockPrintStatus);
+            throw new HardwareOperationException(PrinterNotifications.BlockStaplerStatus);
         }
         if (await staplerService.IsLevelReachedAsync(currentStaplersCount, staplerOptions.Warninglevel, token))
         {
@@ -544,7 +544,7 @@ public class HpAndDrumService : IHpAndDrumService, IHostedService, IDisposable
     private async Task InternalPrintAndDeposit(IFormFile formFile, CancellationToken token)
     {
         var controllerStatus = await serialMicroController.QueryStatusAsync(2, token);
-        logger?.LogInformation("Document pagini depuse {status.PaperSensors[2]}", controllerStatus.PaperSensors[2]);
+        logger?.LogInformation("Document pagini depuse {status.PaperSensors[2]}", controllerStatus?.PaperSensors[2]);
         // A zero reading on sensor 2 means no document was deposited to print against.
         if (controllerStatus == null || controllerStatus.PaperSensors[2] == 0)
         {

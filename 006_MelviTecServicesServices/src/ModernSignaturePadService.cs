@@ -22,11 +22,11 @@ public class ModernSignaturePadService : IModernSignaturePadService
 
     public async Task<FileScan> ReadSignatureAsync()
     {
-        var waitForSignature = new ManualResetEvent(false);
+        using var waitForSignature = new ManualResetEvent(false);
         FileScan fileScanned = null;
-        // A handler is added on every call and never removed, so each earlier call's handler also
-        // runs when signing finishes.
-        legacyWrapper.FinishSigningEvent += (_, args) =>
+        // The handler is removed again when this call ends, so a later signing runs only the later
+        // call's handler.
+        EventHandler<FileEventArgs> finishSigning = (_, args) =>
         {
             fileScanned = new FileScan
             {
@@ -36,12 +36,20 @@ public class ModernSignaturePadService : IModernSignaturePadService
 
             waitForSignature.Set();
         };
+        legacyWrapper.FinishSigningEvent += finishSigning;
 
-        legacyWrapper.ActivatePadScreen();
+        try
+        {
+            legacyWrapper.ActivatePadScreen();
 
-        // The blocking wait runs on a pool thread so the caller is not blocked; with no signing
-        // event it never returns.
-        await Task.Run(() => waitForSignature.WaitOne());
+            // The blocking wait runs on a pool thread so the caller is not blocked; with no signing
+            // event it never returns.
+            await Task.Run(() => waitForSignature.WaitOne());
+        }
+        finally
+        {
+            legacyWrapper.FinishSigningEvent -= finishSigning;
+        }
 
         return fileScanned;
     }

@@ -8,6 +8,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Drawing2D;
+using System.Drawing.Imaging;
 using System.IO;
 using System.Runtime.Versioning;
 using System.Threading.Tasks;
@@ -115,15 +116,17 @@ internal class OcrService : IOcrService
                 soursceRectangle, GraphicsUnit.Pixel);
 
             // If sharpening returns null the unsharpened crop is denoised instead.
-            var no_noise = ImageManipulation.RemoveNoise(ImageManipulation.Sharpen(croppedImage, 1.0) ?? croppedImage);
-            no_noise.Save("./MyFile2.bmp");
+            using var no_noise = ImageManipulation.RemoveNoise(ImageManipulation.Sharpen(croppedImage, 1.0) ?? croppedImage);
+            // The processed image goes to a temporary file of its own, removed when this scan ends.
+            using var processedImageFile = new FileStream(Path.GetTempFileName(), FileMode.Create, FileAccess.Write, FileShare.None, 4096, FileOptions.DeleteOnClose);
+            no_noise.Save(processedImageFile, ImageFormat.Bmp);
 
             logMessageEvent?.Invoke("ProcessByOrientation", "ImageSize: " + no_noise.Size);
 
             if (engine != null)
             {
 
-            var pix = await OcrHelper.BitmapToTesseractPix(no_noise);
+            using var pix = await OcrHelper.BitmapToTesseractPix(no_noise);
 
             using (var page = engine.Process(pix, PageSegMode.SparseText))
             {

@@ -43,11 +43,15 @@ public class OperationHandler : IOperationHandler
     {
         // An unknown device id throws KeyNotFoundException before anything is locked.
         var semaphore = deviceSemaphores[deviceId];
-        // Failing to get the device within the timeout throws instead of returning a result, and
-        // cancellation while waiting throws too; neither enters the try, so no release happens.
+        // Failing to get the device within the timeout returns an unsuccessful result, while
+        // cancellation while waiting throws; neither enters the try, so no release happens.
         if (!await semaphore.WaitAsync(timeout, cancellationToken))
         {
-            throw new DeviceTimeoutException($"Operation timeout after {timeout.TotalSeconds} seconds");
+            return new ApiResult<T>
+            {
+                IsSuccess = false,
+                ErrorMessage = $"Operation timeout after {timeout.TotalSeconds} seconds"
+            };
         }
 
         try
@@ -136,7 +140,11 @@ public class OperationHandler : IOperationHandler
 
         if (!await semaphore.WaitAsync(timeout, cancellationToken))
         {
-            throw new DeviceTimeoutException($"Operation timeout after {timeout.TotalSeconds} seconds");
+            return new ApiResult()
+            {
+                IsSuccess = false,
+                ErrorMessage = $"Operation timeout after {timeout.TotalSeconds} seconds"
+            };
         }
 
         try

@@ -44,15 +44,15 @@ public class PosPaymentService : IPosPaymentService
         // even for the same voucher.
         var posMessage = await posPaymentWrapper.Pay(amount, DateTime.Now.Ticks, currencyCode, voucherNumber);
         logger.LogInformation("Pay finished, saving: voucher {voucherNumber}", voucherNumber);
-        // Currency is stored as 946 / "RON" whatever currencyCode was passed to the terminal, so
-        // the stored record and the response always report that currency.
+        // Currency is stored as the currencyCode passed to the terminal; only 946 has its ISO code
+        // ("RON") here, any other is stored without one.
         var posMessageNew = new PosMessage
         {
             Amount = amount,
             Code = posMessage.Code,
             CRN = posMessage.CRN,
-            Currency = 946,
-            CurrencyISO = "RON",
+            Currency = (int)currencyCode,
+            CurrencyISO = currencyCode == 946 ? "RON" : string.Empty,
             Date = posMessage.Date,
             Message = posMessage.Message,
             Operation = posMessage.Operation,
@@ -78,16 +78,26 @@ public class PosPaymentService : IPosPaymentService
             VoucherNumber = voucherNumber
         };
 
-        // The card has already been charged at this point; if saving fails, the exception escapes
-        // with no stored record, and the next request for this voucher will charge again.
-        await this.paymentStorageService.SaveAsync(posMessageNew);
-        logger.LogInformation("Save to local database finished, returning result: voucher {voucherNumber}", voucherNumber);
+        // The card has already been charged at this point; if saving fails, the terminal's record
+        // is returned instead of the stored row, so the caller still gets the charge it made.
+        var isSaved = true;
+        try
+        {
+            await this.paymentStorageService.SaveAsync(posMessageNew);
+            logger.LogInformation("Save to local database finished, returning result: voucher {voucherNumber}", voucherNumber);
+        }
+        catch (Exception exception)
+        {
+            logger.LogError(exception, "Save to local database failed, returning the POS result: voucher {voucherNumber}", voucherNumber);
+            isSaved = false;
+        }
 
         //only for TESTING to see if the inserted row is the same as the row sent in the abouve method
-        await Task.Delay(2000, token);
-        // Reads the row back rather than returning posMessageNew, so the caller sees exactly what
-        // the database holds.
-        var storedPayment = await this.paymentStorageService.GetAsync(voucherNumber, false);
+        // The card is charged by now, so a cancellation no longer stops its result.
+        await Task.Delay(2000);
+        // Reads a saved row back rather than returning posMessageNew, so the caller sees exactly
+        // what the database holds.
+        var storedPayment = isSaved ? await this.paymentStorageService.GetAsync(voucherNumber, false) : posMessageNew;
 
         // A null here means the terminal charged the card but the row cannot be read back.
         if (storedPayment == null)

@@ -53,24 +53,25 @@ public class PrintJobMonitorService : IDisposable
 
     /// <summary>
     /// Must stay in step with the error list in PrintService, which sends a failure notification
-    /// for every terminal status except "Completed".
+    /// for every terminal status except "Completed"; low toner and the statuses the printer does
+    /// not name are no error there and no end here.
     /// </summary>
     private static bool IsTerminalStatus(string status)
     {
         return status switch
         {
+            "Toner Low" or
+            "Unknown" or
+            "Other" => false,
             "Completed" or
             "Paper Jam" or
             "Paper Out" or
             "Door Open" or
-            "Toner Low" or
             "Paper Problem" or
             "Printer Error" or
             "Offline" or
-            "Unknown" or
             "No Toner" or
             "Error" or
-            "Other" or
             "Stopped Printing" => true,
             _ => false
         };
@@ -87,9 +88,8 @@ public class PrintJobMonitorService : IDisposable
         // Escapes backslashes and quotes so the name can sit inside the WQL string literal.
         string escapedPrinterName = settings.PrinterName.Replace("\\", "\\\\").Replace("'", "\\'");
 
-        // LIKE with wildcards on both sides also matches printers whose names merely contain this
-        // one; only the first match is read.
-        using (var searcher = new ManagementObjectSearcher($"SELECT * FROM Win32_Printer WHERE Name LIKE '%{escapedPrinterName}%'"))
+        // Only the printer of this very name is read.
+        using (var searcher = new ManagementObjectSearcher($"SELECT * FROM Win32_Printer WHERE Name = '{escapedPrinterName}'"))
         using (var printers = searcher.Get())
         {
             foreach (ManagementObject printer in printers)

@@ -24,9 +24,9 @@ public class PrintService : IPrintService
     public async Task<KeyValuePair<int, string>> PrintPdfAsync(IFormFile formFile, string printerName, CancellationToken token)
     {
         var taskCompletionSource = new TaskCompletionSource<KeyValuePair<int, string>>();
-        // GetTempFileName creates an empty file that is left behind; only the ".pdf" copy is
-        // deleted in finally.
-        string tempFilePath = Path.GetTempFileName() + ".pdf";
+        // GetTempFileName creates the empty file that the upload is written into and that finally
+        // deletes.
+        string tempFilePath = Path.GetTempFileName();
         int totalPages = 0;
         int printedPages = 0;
 
@@ -56,17 +56,19 @@ public class PrintService : IPrintService
                         var result = status switch
                         {
                             "Completed" => taskCompletionSource.TrySetResult(new KeyValuePair<int, string>(totalPages, "Completed")),
+                            // Low toner and a status the printer does not name don't stop a job, so
+                            // the page count below decides its outcome.
+                            "Toner Low" or
+                            "Unknown" or
+                            "Other" => false,
                             "Paper Jam" or
                             "Paper Out" or
                             "Door Open" or
-                            "Toner Low" or
                             "Paper Problem" or
                             "Printer Error" or
                             "Offline" or
-                            "Unknown" or
                             "No Toner" or
                             "Error" or
-                            "Other" or
                             "Stopped Printing" => SetError(status),
                             _ => false
                         };

@@ -58,22 +58,22 @@ public class ManagementClass : ManagementObject
 public class ManagementObjectSearcher : IDisposable
 {
     private readonly string className;
-    private readonly string nameContains;
+    private readonly string nameIs;
 
     /// <summary>
-    /// The class after FROM and a WHERE Name LIKE '%text%' filter (text with WQL's backslash escapes)
+    /// The class after FROM and a WHERE Name = 'text' filter (text with WQL's backslash escapes)
     /// are read; the query's columns are not.
     /// </summary>
     public ManagementObjectSearcher(string queryString)
     {
         var words = queryString.Split(' ', StringSplitOptions.RemoveEmptyEntries);
         className = words.SkipWhile(word => !word.Equals("FROM", StringComparison.OrdinalIgnoreCase)).Skip(1).FirstOrDefault() ?? "";
-        var like = Regex.Match(queryString, @"\sWHERE\s+Name\s+LIKE\s+'%(.*)%'\s*$", RegexOptions.IgnoreCase);
-        nameContains = like.Success ? Regex.Replace(like.Groups[1].Value, @"\\(.)", "$1") : null;
+        var equals = Regex.Match(queryString, @"\sWHERE\s+Name\s*=\s*'(.*)'\s*$", RegexOptions.IgnoreCase);
+        nameIs = equals.Success ? Regex.Replace(equals.Groups[1].Value, @"\\(.)", "$1") : null;
     }
 
     public ManagementObjectCollection Get() => new(Instances.Of(className)
-        .Where(instance => nameContains == null || (instance["Name"] as string ?? "").Contains(nameContains, StringComparison.OrdinalIgnoreCase)).ToList());
+        .Where(instance => nameIs == null || string.Equals(instance["Name"] as string, nameIs, StringComparison.OrdinalIgnoreCase)).ToList());
 
     public void Dispose() { }
 }

@@ -187,6 +187,9 @@ public class DepositDrumTests(BoardServer server) : IClassFixture<BoardServer>
 
         Assert.True(seen > 0);
         Assert.Equal(seen, updates);
+        await client.PostAsync("Machine/StopProximityTimer", null);
+        await Task.Delay(1500);
+        Assert.Equal(seen, updates);
     }
 
     [Fact]
@@ -196,8 +199,14 @@ public class DepositDrumTests(BoardServer server) : IClassFixture<BoardServer>
 
         Assert.Equal(HttpStatusCode.BadRequest, (await client.PostAsync("Machine/PrintDocument", new MultipartFormDataContent { { new StringContent(""), "other" } })).StatusCode);
         Assert.Equal("Expecting PDF file", (await Post(client, "PrintDocument", Upload("notes.txt", "text"u8.ToArray()))).ErrorMessage);
-        Assert.Equal("Failed to print [0, Error: Error printing file in wrapper]",
-            (await Post(client, "PrintDocument", Upload("notes.pdf", "not a PDF"u8.ToArray()))).ErrorMessage);
+        var tmpDir = Environment.GetEnvironmentVariable("TMPDIR");
+        var temp = Directory.CreateTempSubdirectory().FullName;
+        Environment.SetEnvironmentVariable("TMPDIR", temp);
+        var notAPdf = await Post(client, "PrintDocument", Upload("notes.pdf", "not a PDF"u8.ToArray()));
+        Environment.SetEnvironmentVariable("TMPDIR", tmpDir);
+        Assert.Equal("Failed to print [0, Error: Error printing file in wrapper]", notAPdf.ErrorMessage);
+        Assert.Empty(Directory.GetFiles(temp));
+        Directory.Delete(temp);
     }
 
     [Fact]

@@ -1,6 +1,11 @@
 using System.Text.Json;
+using MelviTec.AplicationCore.Contracts;
+using MelviTec.Domain.Entities;
+using MelviTec.Infrastructure.Exceptions;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Mvc.Testing;
+using Microsoft.AspNetCore.TestHost;
+using Microsoft.Extensions.DependencyInjection;
 
 namespace MachineApi.Tests;
 
@@ -52,6 +57,28 @@ public class PosPaymentTests(MachineApiServer server) : IClassFixture<MachineApi
 
         Assert.Equal("13", declined.GetProperty("data").GetProperty("posResponse").GetProperty("responseCode").GetString());
         Assert.True(paid.GetProperty("isSuccess").GetBoolean());
+    }
+
+    [Fact]
+    public async Task ChargedPaymentReachesTheCallerWhenCancelledOnceStoredOrWhenItCannotBeStored()
+    {
+        using var cancel = new CancellationTokenSource(TimeSpan.FromSeconds(1));
+        var paid = await server.Factory.Services.GetRequiredService<IPosPaymentService>().PayWithPosAsync(7, Guid.NewGuid().ToString("N"), 946, cancel.Token);
+        var factory = server.Factory.WithWebHostBuilder(builder => builder.ConfigureTestServices(services =>
+            services.AddSingleton<IPaymentStorageRepository, StoreThatCannotSave>()));
+        var unsaved = await Post(factory, $"PayWithPos?amount=4&voucherNumber={Guid.NewGuid():N}");
+
+        Assert.True(paid.Result);
+        Assert.Equal(7m, paid.Amount);
+        Assert.True(unsaved.GetProperty("isSuccess").GetBoolean());
+        Assert.Equal(12, unsaved.GetProperty("data").GetProperty("posResponse").GetProperty("rrn").GetString()!.Length);
+    }
+
+    private class StoreThatCannotSave : IPaymentStorageRepository
+    {
+        public Task<PosMessage> GetAsync(string correlationNumber, bool checkForSuccess) => Task.FromResult<PosMessage>(null!);
+
+        public Task SaveAsync(PosMessage posMessage) => throw new HardwareAccessException("Database error");
     }
 
     [Fact]

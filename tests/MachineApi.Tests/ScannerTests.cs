@@ -68,10 +68,12 @@ public class ScannerTests(ScanServer scanner) : IClassFixture<ScanServer>
     [Fact]
     public async Task OldCardScanReadsNameCnpAndCardNumber()
     {
+        File.Delete("MyFile2.bmp");
         var result = (await Scan<ScanAndReadResult<IdentityCardData>>("Machine/ScanIdentityCard", "card-old/front.png")).Data;
 
         Assert.EndsWith("_front.png", result.FileScan.FileName);
         Assert.Equal("Nume: POPESCU ION MIHAI, CNP: 1850312400012, Valid: True, CI: RX 123456\n", result.ReadInformation.ToString());
+        Assert.False(File.Exists("MyFile2.bmp"));
     }
 
     [Fact]
