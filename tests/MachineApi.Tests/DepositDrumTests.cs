@@ -190,6 +190,34 @@ public class DepositDrumTests(BoardServer server) : IClassFixture<BoardServer>
     }
 
     [Fact]
+    public async Task MotorCommandsSentWhileTheStatusIsReadEachGetTheirOwnAnswer()
+    {
+        var client = server.Client();
+        server.Control("depth 120");
+
+        var depths = Enumerable.Range(0, 5).Select(_ => client.PostAsync("Machine/MeasureDocumentDepth", null)).ToArray();
+        var stops = Enumerable.Range(0, 5).Select(_ => client.PostAsync("Machine/TestStopMotor?index=3", null)).ToArray();
+
+        foreach (var depth in depths)
+            Assert.Equal("{\"isAvailable\":true,\"depth\":120}", await (await depth).Content.ReadAsStringAsync());
+        foreach (var stop in stops)
+            Assert.Equal(HttpStatusCode.OK, (await stop).StatusCode);
+    }
+
+    [Fact]
+    public async Task WithoutTheBoardAStatusQueryFailsInsteadOfWaitingForever()
+    {
+        using var factory = server.Factory.WithWebHostBuilder(builder => builder
+            .UseSetting("MachineSettings:ComPortSettings:MicroControllerCom", $"/tmp/kiosk-board-none-{Environment.ProcessId}"));
+        var client = factory.CreateClient(new WebApplicationFactoryClientOptions { BaseAddress = new Uri("https://localhost") });
+        client.DefaultRequestHeaders.Add("X-API-KEY", "kiosk-machine-api-key");
+
+        var response = await client.PostAsync("Machine/MeasureDocumentDepth", null).WaitAsync(TimeSpan.FromSeconds(30));
+
+        Assert.Equal(HttpStatusCode.InternalServerError, response.StatusCode);
+    }
+
+    [Fact]
     public async Task PrintDocumentRefusesAFileThatIsNotAPdf()
     {
         var client = server.Client();

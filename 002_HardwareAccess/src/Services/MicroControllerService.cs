@@ -96,8 +96,9 @@ namespace HardwareAccess.Services
 
 
         /// <summary>
-        /// async void: callers do not wait for reconnection, and the semaphore is held across every
-        /// retry delay. It retries once per second until the port opens, with no limit.
+        /// async void: callers do not wait for reconnection. The semaphore is held for each attempt
+        /// and released across every retry delay, so other callers are answered meanwhile. It
+        /// retries once per second until the port opens, with no limit.
         /// </summary>
         private async void Reconnect()
         {
@@ -135,7 +136,9 @@ namespace HardwareAccess.Services
                             _logger.LogDebug("Failed to open serial port: " + ex.Message);
                         }
 
+                        lockObject.Release();
                         await Task.Delay(1000);
+                        await lockObject.WaitAsync();
                     }
                     isReconnecting = false;
                 }
@@ -181,8 +184,9 @@ namespace HardwareAccess.Services
 
                     _logger.LogDebug($"Get status -> reconnect");
                     // The semaphore is released so Reconnect can take it. Because Reconnect is not
-                    // awaited, the retry can run before the port has opened again. Each retry
-                    // costs one attempt, and none are left after 2.
+                    // awaited, the retry can run before the port has opened again (Reconnect gives
+                    // the semaphore up between its attempts). Each retry costs one attempt, and none
+                    // are left after 2.
                     lockObject.Release();
                     try
                     {
@@ -217,10 +221,18 @@ namespace HardwareAccess.Services
 
                     // The command looks like "M1R=2": the motor index, then the destination value
                     // as an int.
-                    _serialPort.WriteLine($"M{motorIndex}R={(int)destination}");
-                    var response = _serialPort.ReadLine();
+                    lockObject.Wait();
+                    try
+                    {
+                        _serialPort.WriteLine($"M{motorIndex}R={(int)destination}");
+                        var response = _serialPort.ReadLine();
 
-                    if ("K".Equals(response)) result = true;
+                        if ("K".Equals(response)) result = true;
+                    }
+                    finally
+                    {
+                        lockObject.Release();
+                    }
                 }
                 catch (Exception ex)
                 {
@@ -242,6 +254,7 @@ namespace HardwareAccess.Services
             var result = false;
             if (_serialPort != null && _serialPort.IsOpen)
             {
+                lockObject.Wait();
                 try
                 {
                     // The command looks like "M1U=1" to power a motor on and "M1U=0" to power it
@@ -254,6 +267,10 @@ namespace HardwareAccess.Services
                 catch (Exception ex)
                 {
                     throw new HardwareAccessException($"Could not power {(on==1?"on":"off")} motor {motorIndex}.", ex);
+                }
+                finally
+                {
+                    lockObject.Release();
                 }
             }
             else
@@ -269,6 +286,7 @@ namespace HardwareAccess.Services
             var result = false;
             if (_serialPort != null && _serialPort.IsOpen)
             {
+                lockObject.Wait();
                 try
                 {
                     int on = isOn ? 1 : 0;
@@ -283,6 +301,10 @@ namespace HardwareAccess.Services
                 {
                     throw new HardwareAccessException("Could not turn " + (isOn ? "on" : "off") + " the power stapler.", ex);
                 }
+                finally
+                {
+                    lockObject.Release();
+                }
             }
 
             if (!result) throw new HardwareAccessException("Could not turn " + (isOn ? "on" : "off") + " the power stapler.");
@@ -293,6 +315,7 @@ namespace HardwareAccess.Services
             var result = false;
             if (_serialPort != null && _serialPort.IsOpen)
             {
+                lockObject.Wait();
                 try
                 {
                     _serialPort.WriteLine("O");
@@ -304,6 +327,10 @@ namespace HardwareAccess.Services
                 {
                     throw new HardwareAccessException("Could not execute dummy command.", ex);
                 }
+                finally
+                {
+                    lockObject.Release();
+                }
             }
 
             if (!result) throw new HardwareAccessException("Could not execute dummy command. Bad response.");
@@ -314,6 +341,7 @@ namespace HardwareAccess.Services
             var result = false;
             if (_serialPort != null && _serialPort.IsOpen)
             {
+                lockObject.Wait();
                 try
                 {
                     _serialPort.WriteLine("A");
@@ -325,6 +353,10 @@ namespace HardwareAccess.Services
                 {
                     throw new HardwareAccessException("Could not initialize uController board.", ex);
                 }
+                finally
+                {
+                    lockObject.Release();
+                }
             }
 
             if (!result) throw new HardwareAccessException("Could not initialize uController board. Bad response.");
@@ -335,6 +367,7 @@ namespace HardwareAccess.Services
             var result = false;
             if (_serialPort != null && _serialPort.IsOpen)
             {
+                lockObject.Wait();
                 try
                 {
                     _serialPort.WriteLine("B");
@@ -345,6 +378,10 @@ namespace HardwareAccess.Services
                 catch (Exception ex)
                 {
                     throw new HardwareAccessException("Could not reset paper counter.", ex);
+                }
+                finally
+                {
+                    lockObject.Release();
                 }
             }
 
@@ -388,8 +425,8 @@ namespace HardwareAccess.Services
 
         /// <summary>
         /// Expects a JSON array whose second element holds at least five arrays. Malformed JSON
-        /// returns a default status, but missing elements or wrong types throw exceptions other
-        /// than JsonException, and those are not caught.
+        /// returns null, as no status was read, but missing elements or wrong types throw
+        /// exceptions other than JsonException, and those are not caught.
         /// </summary>
         public static MicroControllerStatus ProcessStatusJson(string json)
         {
@@ -426,6 +463,7 @@ namespace HardwareAccess.Services
             catch (JsonException jex)
             {
                 Trace.WriteLine(jex);
+                return null;
             }
 
             return status;

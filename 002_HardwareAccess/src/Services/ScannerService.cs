@@ -74,7 +74,7 @@ namespace HardwareAccess.Services
                 logger.LogDebug("TCPClient ConnectedEvent");
                 StartScanMessage message = new StartScanMessage
                 {
-                    MessageType = scanType == ScanType.Document ? MessageType.ScanDocument : MessageType.ScanIdentityCard,
+                    MessageType = scanType == ScanType.Document ? MessageType.StartScan : MessageType.StartScanCI,
                     Directory = scanDirectory
                 };
 
@@ -148,11 +148,12 @@ namespace HardwareAccess.Services
                 }
                 catch (Exception ex)
                 {
-                    // A message that fails to parse ends the wait and leaves the connection to the
-                    // server open.
+                    // A message that fails to parse ends the wait and shuts the connection to the
+                    // server down, as the other final messages do.
                     errorMessage = "Scanner error handling MessageReceivedEvent: " + ex.Message;
                     
                     logger.LogDebug(errorMessage);
+                    tcpClient.shutDown();
                     scanCompletedEvent.Set();
                 }
             };
@@ -164,6 +165,7 @@ namespace HardwareAccess.Services
                 // This waits with no timeout. If the server never sends a final message, the task
                 // never finishes and this scan type stays locked.
                 scanCompletedEvent.WaitOne();
+                scanCompletedEvent.Dispose();
 
                 // The scan for specific scanType is finished here. Therefore, update it
                 // in the boolean.

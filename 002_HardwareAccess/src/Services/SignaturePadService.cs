@@ -58,9 +58,8 @@ namespace HardwareAccess.Services
                 SignatureScriptIsRunning = true;
                 _logger.LogDebug("_pad detected: " + WizCtl.PadWidth.ToString() + " x " + WizCtl.PadHeight.ToString());
 
-                // The layout is chosen from the reported pad width. For an unmatched width _pad
-                // stays null, or keeps a previous session's layout, and DisplayOnPad still reads
-                // from it.
+                // The layout is chosen from the reported pad width. An unmatched width has no
+                // layout, so the session is closed again: the pad is cleared and disconnected.
                 switch (WizCtl.PadWidth)
                 {
                     case 396: // STU-300
@@ -80,7 +79,8 @@ namespace HardwareAccess.Services
                         break;
                     default:
                         _logger.LogDebug("No compatible device found");
-                        break;
+                        CloseSignWizard();
+                        return;
                 }
 
                 DisplayOnPad();

@@ -43,8 +43,8 @@ namespace MelviTec.Infrastructure.Helpers
         {
             try
             {
-                ManagementClass mangnmt = new ManagementClass("win32_processor");
-                ManagementObjectCollection mcol = mangnmt.GetInstances();
+                using ManagementClass mangnmt = new ManagementClass("win32_processor");
+                using ManagementObjectCollection mcol = mangnmt.GetInstances();
                 using (var e = mcol.GetEnumerator())
                 {
                     if (e.MoveNext())

@@ -19,7 +19,9 @@ namespace MelviTec.Infrastructure.Helpers
                 if (applicationPath != null)
                 {
                     var scanServerPath = Path.Combine(applicationPath, "ScannerClient", "TwainScanServer.exe");
-                    var alreadyRunning = Process.GetProcessesByName("TwainScanServer").Length != 0;
+                    var running = Process.GetProcessesByName("TwainScanServer");
+                    var alreadyRunning = running.Length != 0;
+                    foreach (var process in running) process.Dispose();
                     var serverExists = File.Exists(scanServerPath);
 
                     // Returns silently in both cases, so success does not prove the server was
@@ -33,7 +35,8 @@ namespace MelviTec.Infrastructure.Helpers
                         CreateNoWindow = true
                     };
 
-                    Process.Start(psi);
+                    // The server runs on; only this handle to it is released.
+                    Process.Start(psi)?.Dispose();
                 }
             }
             catch
@@ -57,9 +60,12 @@ namespace MelviTec.Infrastructure.Helpers
                     {
                         proc.Kill();
                         proc.WaitForExit();
-                        proc.Dispose();
                     }
                     catch { }
+                    finally
+                    {
+                        proc.Dispose();
+                    }
                 }
             }
         }

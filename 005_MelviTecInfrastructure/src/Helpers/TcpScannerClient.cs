@@ -144,6 +144,7 @@ namespace MelviTec.Infrastructure.Helpers
                 catch (Exception ex)
                 {
                     logger.LogDebug("Scanner connection error " + ex.StackTrace + " " + ex.Message);
+                    serverConnectionSocket?.Dispose();
                     ConnectErrorEvent?.Invoke(this, System.EventArgs.Empty);
                 }
             });
