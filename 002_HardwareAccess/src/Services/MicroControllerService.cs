@@ -97,7 +97,7 @@ namespace HardwareAccess.Services
 
         /// <summary>
         /// async void: callers do not wait for reconnection. The semaphore is held for each attempt
-        /// and released across every retry delay, so other callers are answered meanwhile. It
+        /// and released across every retry delay, so other callers are not kept waiting. It
         /// retries once per second until the port opens, with no limit.
         /// </summary>
         private async void Reconnect()
