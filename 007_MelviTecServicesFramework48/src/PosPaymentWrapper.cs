@@ -206,8 +206,9 @@ namespace MelviTec.Services.Framework48
                         // Waits in one-second steps, posTimeout by default; a timer update from
                         // the terminal replaces the remaining count with the value it sends.
                         var extendTo = (int)posTimeout.TotalSeconds;
-                        // The wait ends on a response, or when the countdown expires, which adds
-                        // one to noOfRetries and moves on to the next attempt.
+                        // The wait ends on a response, or when the countdown expires: the sale is
+                        // then not started again, as the terminal may still complete the one it has
+                        // and the card would be charged twice.
                         while (noOfRetries < 10)
                         {
                             if (transactionListener.IsRequest())
@@ -236,7 +237,7 @@ namespace MelviTec.Services.Framework48
                                 {
                                     logger.LogInformation("Transaction response WAS NOT received from POS in time for voucher " + voucher);
                                     noOfRetries++;
-                                    break;
+                                    throw new HardwareOperationException("Transaction response was not received from POS in time.");
                                 }
                             }
                         }
