@@ -60,9 +60,6 @@ public class PrintJobMonitorService : IDisposable
     {
         return status switch
         {
-            "Toner Low" or
-            "Unknown" or
-            "Other" => false,
             "Completed" or
             "Paper Jam" or
             "Paper Out" or

@@ -56,11 +56,6 @@ public class PrintService : IPrintService
                         var result = status switch
                         {
                             "Completed" => taskCompletionSource.TrySetResult(new KeyValuePair<int, string>(totalPages, "Completed")),
-                            // Low toner and a status the printer does not name don't stop a job, so
-                            // the page count below decides its outcome.
-                            "Toner Low" or
-                            "Unknown" or
-                            "Other" => false,
                             "Paper Jam" or
                             "Paper Out" or
                             "Door Open" or
@@ -70,6 +65,8 @@ public class PrintService : IPrintService
                             "No Toner" or
                             "Error" or
                             "Stopped Printing" => SetError(status),
+                            // Low toner and a status the printer does not name ("Unknown", "Other")
+                            // don't stop a job, so the page count below decides its outcome.
                             _ => false
                         };
                     };
