@@ -1,4 +1,4 @@
-// A stand-in for 002's WindowMessagingUtility, whose user32 calls (FindWindow, SendMessage) have no
+// A stand-in for HardwareAccess's WindowMessagingUtility, whose user32 calls (FindWindow, SendMessage) have no
 // Linux form: there are no Win32 top-level windows here, so no title is ever found, which the
 // original reports as "Window not found".
 using HardwareAccess.Domain.Enum;

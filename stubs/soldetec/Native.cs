@@ -1,4 +1,4 @@
-// A stand-in for the native card-terminal library that 009's wrappers call (the global Module1
+// A stand-in for the native card-terminal library that soldetec's wrappers call (the global Module1
 // functions, soldetec.Rallelin and the native structs). Each native object is a small block whose
 // first four bytes hold a handle to the state kept here. The library also acts as the terminal on
 // its link (the configured host and port, or an existing serial device): a sale is answered at once

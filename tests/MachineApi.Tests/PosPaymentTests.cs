@@ -11,7 +11,7 @@ namespace MachineApi.Tests;
 
 /// <summary>
 /// Card payments through PosController, the payment service, LiteDB (the server's MyData.db, with a
-/// new voucher number per run) and the terminal stand-in behind 009.
+/// new voucher number per run) and the terminal stand-in behind soldetec.
 /// </summary>
 public class PosPaymentTests(MachineApiServer server) : IClassFixture<MachineApiServer>
 {
