@@ -19,7 +19,7 @@ namespace AxFiScnLib
                 _DFiScnEvents_ScanToDibEventHandler previous;
                 // Seeding the first snapshot with a plain read is enough. A stale value only costs
                 // one more pass, because the exchange checks it against the current field.
-                _DFiScnEvents_ScanToDibEventHandler scanToDibEventSink = this.a;
+                _DFiScnEvents_ScanToDibEventHandler scanToDibEventSink = this.scanToDibHandler;
                 // This loop is a lock-free add. Each pass snapshots the field, builds the combined
                 // handler list and tries to publish it. If another thread subscribed or
                 // unsubscribed in between, the exchange fails and the pass repeats with the newer
@@ -31,14 +31,14 @@ namespace AxFiScnLib
                     // so the new list is built from the snapshot in previous. CompareExchange
                     // stores it only if the field still holds that same snapshot, and it always
                     // returns what the field held at the moment of the call.
-                    scanToDibEventSink = Interlocked.CompareExchange<_DFiScnEvents_ScanToDibEventHandler>(ref this.a, (_DFiScnEvents_ScanToDibEventHandler) Delegate.Combine(previous, value), previous);
+                    scanToDibEventSink = Interlocked.CompareExchange<_DFiScnEvents_ScanToDibEventHandler>(ref this.scanToDibHandler, (_DFiScnEvents_ScanToDibEventHandler) Delegate.Combine(previous, value), previous);
                 }
                 while (!object.ReferenceEquals(scanToDibEventSink, previous));
             }
             remove
             {
                 _DFiScnEvents_ScanToDibEventHandler previous;
-                _DFiScnEvents_ScanToDibEventHandler scanToDibEventSink = this.a;
+                _DFiScnEvents_ScanToDibEventHandler scanToDibEventSink = this.scanToDibHandler;
                 // The remove loop follows the same retry rule as add. A failed exchange means the
                 // list changed under us, so the removal is computed again from the fresh snapshot.
                 do
@@ -48,7 +48,7 @@ namespace AxFiScnLib
                     // is not in the list, it returns the list unchanged. When value was the only
                     // handler, it returns null, so the field can become null and anyone raising
                     // the event must check for that.
-                    scanToDibEventSink = Interlocked.CompareExchange<_DFiScnEvents_ScanToDibEventHandler>(ref this.a, (_DFiScnEvents_ScanToDibEventHandler) Delegate.Remove(previous, value), previous);
+                    scanToDibEventSink = Interlocked.CompareExchange<_DFiScnEvents_ScanToDibEventHandler>(ref this.scanToDibHandler, (_DFiScnEvents_ScanToDibEventHandler) Delegate.Remove(previous, value), previous);
                 }
                 while (!object.ReferenceEquals(scanToDibEventSink, previous));
             }
@@ -59,22 +59,22 @@ namespace AxFiScnLib
             add
             {
                 _DFiScnEvents_ScanToRawEventHandler previous;
-                _DFiScnEvents_ScanToRawEventHandler scanToRawEventSink = this.b;
+                _DFiScnEvents_ScanToRawEventHandler scanToRawEventSink = this.scanToRawHandler;
                 do
                 {
                     previous = scanToRawEventSink;
-                    scanToRawEventSink = Interlocked.CompareExchange<_DFiScnEvents_ScanToRawEventHandler>(ref this.b, (_DFiScnEvents_ScanToRawEventHandler) Delegate.Combine(previous, value), previous);
+                    scanToRawEventSink = Interlocked.CompareExchange<_DFiScnEvents_ScanToRawEventHandler>(ref this.scanToRawHandler, (_DFiScnEvents_ScanToRawEventHandler) Delegate.Combine(previous, value), previous);
                 }
                 while (!object.ReferenceEquals(scanToRawEventSink, previous));
             }
             remove
             {
                 _DFiScnEvents_ScanToRawEventHandler previous;
-                _DFiScnEvents_ScanToRawEventHandler scanToRawEventSink = this.b;
+                _DFiScnEvents_ScanToRawEventHandler scanToRawEventSink = this.scanToRawHandler;
                 do
                 {
                     previous = scanToRawEventSink;
-                    scanToRawEventSink = Interlocked.CompareExchange<_DFiScnEvents_ScanToRawEventHandler>(ref this.b, (_DFiScnEvents_ScanToRawEventHandler) Delegate.Remove(previous, value), previous);
+                    scanToRawEventSink = Interlocked.CompareExchange<_DFiScnEvents_ScanToRawEventHandler>(ref this.scanToRawHandler, (_DFiScnEvents_ScanToRawEventHandler) Delegate.Remove(previous, value), previous);
                 }
                 while (!object.ReferenceEquals(scanToRawEventSink, previous));
             }
@@ -89,22 +89,22 @@ namespace AxFiScnLib
             add
             {
                 EventHandler previous;
-                EventHandler detectJobSeparatorEventSink = this.c;
+                EventHandler detectJobSeparatorEventSink = this.detectJobSeparatorHandler;
                 do
                 {
                     previous = detectJobSeparatorEventSink;
-                    detectJobSeparatorEventSink = Interlocked.CompareExchange<EventHandler>(ref this.c, (EventHandler) Delegate.Combine(previous, value), previous);
+                    detectJobSeparatorEventSink = Interlocked.CompareExchange<EventHandler>(ref this.detectJobSeparatorHandler, (EventHandler) Delegate.Combine(previous, value), previous);
                 }
                 while (!object.ReferenceEquals(detectJobSeparatorEventSink, previous));
             }
             remove
             {
                 EventHandler previous;
-                EventHandler detectJobSeparatorEventSink = this.c;
+                EventHandler detectJobSeparatorEventSink = this.detectJobSeparatorHandler;
                 do
                 {
                     previous = detectJobSeparatorEventSink;
-                    detectJobSeparatorEventSink = Interlocked.CompareExchange<EventHandler>(ref this.c, (EventHandler) Delegate.Remove(previous, value), previous);
+                    detectJobSeparatorEventSink = Interlocked.CompareExchange<EventHandler>(ref this.detectJobSeparatorHandler, (EventHandler) Delegate.Remove(previous, value), previous);
                 }
                 while (!object.ReferenceEquals(detectJobSeparatorEventSink, previous));
             }
@@ -115,22 +115,22 @@ namespace AxFiScnLib
             add
             {
                 EventHandler previous;
-                EventHandler negotiateCapabilitiesEventSink = this.d;
+                EventHandler negotiateCapabilitiesEventSink = this.negotiateCapabilitiesHandler;
                 do
                 {
                     previous = negotiateCapabilitiesEventSink;
-                    negotiateCapabilitiesEventSink = Interlocked.CompareExchange<EventHandler>(ref this.d, (EventHandler) Delegate.Combine(previous, value), previous);
+                    negotiateCapabilitiesEventSink = Interlocked.CompareExchange<EventHandler>(ref this.negotiateCapabilitiesHandler, (EventHandler) Delegate.Combine(previous, value), previous);
                 }
                 while (!object.ReferenceEquals(negotiateCapabilitiesEventSink, previous));
             }
             remove
             {
                 EventHandler previous;
-                EventHandler negotiateCapabilitiesEventSink = this.d;
+                EventHandler negotiateCapabilitiesEventSink = this.negotiateCapabilitiesHandler;
                 do
                 {
                     previous = negotiateCapabilitiesEventSink;
-                    negotiateCapabilitiesEventSink = Interlocked.CompareExchange<EventHandler>(ref this.d, (EventHandler) Delegate.Remove(previous, value), previous);
+                    negotiateCapabilitiesEventSink = Interlocked.CompareExchange<EventHandler>(ref this.negotiateCapabilitiesHandler, (EventHandler) Delegate.Remove(previous, value), previous);
                 }
                 while (!object.ReferenceEquals(negotiateCapabilitiesEventSink, previous));
             }
@@ -141,22 +141,22 @@ namespace AxFiScnLib
             add
             {
                 _DFiScnEvents_ScanToFileEventHandler previous;
-                _DFiScnEvents_ScanToFileEventHandler scanToFileEventSink = this.f;
+                _DFiScnEvents_ScanToFileEventHandler scanToFileEventSink = this.scanToFileHandler;
                 do
                 {
                     previous = scanToFileEventSink;
-                    scanToFileEventSink = Interlocked.CompareExchange<_DFiScnEvents_ScanToFileEventHandler>(ref this.f, (_DFiScnEvents_ScanToFileEventHandler) Delegate.Combine(previous, value), previous);
+                    scanToFileEventSink = Interlocked.CompareExchange<_DFiScnEvents_ScanToFileEventHandler>(ref this.scanToFileHandler, (_DFiScnEvents_ScanToFileEventHandler) Delegate.Combine(previous, value), previous);
                 }
                 while (!object.ReferenceEquals(scanToFileEventSink, previous));
             }
             remove
             {
                 _DFiScnEvents_ScanToFileEventHandler previous;
-                _DFiScnEvents_ScanToFileEventHandler scanToFileEventSink = this.f;
+                _DFiScnEvents_ScanToFileEventHandler scanToFileEventSink = this.scanToFileHandler;
                 do
                 {
                     previous = scanToFileEventSink;
-                    scanToFileEventSink = Interlocked.CompareExchange<_DFiScnEvents_ScanToFileEventHandler>(ref this.f, (_DFiScnEvents_ScanToFileEventHandler) Delegate.Remove(previous, value), previous);
+                    scanToFileEventSink = Interlocked.CompareExchange<_DFiScnEvents_ScanToFileEventHandler>(ref this.scanToFileHandler, (_DFiScnEvents_ScanToFileEventHandler) Delegate.Remove(previous, value), previous);
                 }
                 while (!object.ReferenceEquals(scanToFileEventSink, previous));
             }
@@ -167,22 +167,22 @@ namespace AxFiScnLib
             add
             {
                 EventHandler previous;
-                EventHandler beforeScanEventSink = this.g;
+                EventHandler beforeScanEventSink = this.beforeScanHandler;
                 do
                 {
                     previous = beforeScanEventSink;
-                    beforeScanEventSink = Interlocked.CompareExchange<EventHandler>(ref this.g, (EventHandler) Delegate.Combine(previous, value), previous);
+                    beforeScanEventSink = Interlocked.CompareExchange<EventHandler>(ref this.beforeScanHandler, (EventHandler) Delegate.Combine(previous, value), previous);
                 }
                 while (!object.ReferenceEquals(beforeScanEventSink, previous));
             }
             remove
             {
                 EventHandler previous;
-                EventHandler beforeScanEventSink = this.g;
+                EventHandler beforeScanEventSink = this.beforeScanHandler;
                 do
                 {
                     previous = beforeScanEventSink;
-                    beforeScanEventSink = Interlocked.CompareExchange<EventHandler>(ref this.g, (EventHandler) Delegate.Remove(previous, value), previous);
+                    beforeScanEventSink = Interlocked.CompareExchange<EventHandler>(ref this.beforeScanHandler, (EventHandler) Delegate.Remove(previous, value), previous);
                 }
                 while (!object.ReferenceEquals(beforeScanEventSink, previous));
             }
@@ -193,22 +193,22 @@ namespace AxFiScnLib
             add
             {
                 _DFiScnEvents_DetectBarcodeEventHandler previous;
-                _DFiScnEvents_DetectBarcodeEventHandler detectBarcodeEventSink = this.h;
+                _DFiScnEvents_DetectBarcodeEventHandler detectBarcodeEventSink = this.detectBarcodeHandler;
                 do
                 {
                     previous = detectBarcodeEventSink;
-                    detectBarcodeEventSink = Interlocked.CompareExchange<_DFiScnEvents_DetectBarcodeEventHandler>(ref this.h, (_DFiScnEvents_DetectBarcodeEventHandler) Delegate.Combine(previous, value), previous);
+                    detectBarcodeEventSink = Interlocked.CompareExchange<_DFiScnEvents_DetectBarcodeEventHandler>(ref this.detectBarcodeHandler, (_DFiScnEvents_DetectBarcodeEventHandler) Delegate.Combine(previous, value), previous);
                 }
                 while (!object.ReferenceEquals(detectBarcodeEventSink, previous));
             }
             remove
             {
                 _DFiScnEvents_DetectBarcodeEventHandler previous;
-                _DFiScnEvents_DetectBarcodeEventHandler detectBarcodeEventSink = this.h;
+                _DFiScnEvents_DetectBarcodeEventHandler detectBarcodeEventSink = this.detectBarcodeHandler;
                 do
                 {
                     previous = detectBarcodeEventSink;
-                    detectBarcodeEventSink = Interlocked.CompareExchange<_DFiScnEvents_DetectBarcodeEventHandler>(ref this.h, (_DFiScnEvents_DetectBarcodeEventHandler) Delegate.Remove(previous, value), previous);
+                    detectBarcodeEventSink = Interlocked.CompareExchange<_DFiScnEvents_DetectBarcodeEventHandler>(ref this.detectBarcodeHandler, (_DFiScnEvents_DetectBarcodeEventHandler) Delegate.Remove(previous, value), previous);
                 }
                 while (!object.ReferenceEquals(detectBarcodeEventSink, previous));
             }
@@ -219,22 +219,22 @@ namespace AxFiScnLib
             add
             {
                 _DFiScnEvents_DetectPatchCodeEventHandler previous;
-                _DFiScnEvents_DetectPatchCodeEventHandler detectPatchCodeEventSink = this.i;
+                _DFiScnEvents_DetectPatchCodeEventHandler detectPatchCodeEventSink = this.detectPatchCodeHandler;
                 do
                 {
                     previous = detectPatchCodeEventSink;
-                    detectPatchCodeEventSink = Interlocked.CompareExchange<_DFiScnEvents_DetectPatchCodeEventHandler>(ref this.i, (_DFiScnEvents_DetectPatchCodeEventHandler) Delegate.Combine(previous, value), previous);
+                    detectPatchCodeEventSink = Interlocked.CompareExchange<_DFiScnEvents_DetectPatchCodeEventHandler>(ref this.detectPatchCodeHandler, (_DFiScnEvents_DetectPatchCodeEventHandler) Delegate.Combine(previous, value), previous);
                 }
                 while (!object.ReferenceEquals(detectPatchCodeEventSink, previous));
             }
             remove
             {
                 _DFiScnEvents_DetectPatchCodeEventHandler previous;
-                _DFiScnEvents_DetectPatchCodeEventHandler detectPatchCodeEventSink = this.i;
+                _DFiScnEvents_DetectPatchCodeEventHandler detectPatchCodeEventSink = this.detectPatchCodeHandler;
                 do
                 {
                     previous = detectPatchCodeEventSink;
-                    detectPatchCodeEventSink = Interlocked.CompareExchange<_DFiScnEvents_DetectPatchCodeEventHandler>(ref this.i, (_DFiScnEvents_DetectPatchCodeEventHandler) Delegate.Remove(previous, value), previous);
+                    detectPatchCodeEventSink = Interlocked.CompareExchange<_DFiScnEvents_DetectPatchCodeEventHandler>(ref this.detectPatchCodeHandler, (_DFiScnEvents_DetectPatchCodeEventHandler) Delegate.Remove(previous, value), previous);
                 }
                 while (!object.ReferenceEquals(detectPatchCodeEventSink, previous));
             }
@@ -245,22 +245,22 @@ namespace AxFiScnLib
             add
             {
                 _DFiScnEvents_DetectBarcodeDetailEventHandler previous;
-                _DFiScnEvents_DetectBarcodeDetailEventHandler detectBarcodeDetailEventSink = this.j;
+                _DFiScnEvents_DetectBarcodeDetailEventHandler detectBarcodeDetailEventSink = this.detectBarcodeDetailHandler;
                 do
                 {
                     previous = detectBarcodeDetailEventSink;
-                    detectBarcodeDetailEventSink = Interlocked.CompareExchange<_DFiScnEvents_DetectBarcodeDetailEventHandler>(ref this.j, (_DFiScnEvents_DetectBarcodeDetailEventHandler) Delegate.Combine(previous, value), previous);
+                    detectBarcodeDetailEventSink = Interlocked.CompareExchange<_DFiScnEvents_DetectBarcodeDetailEventHandler>(ref this.detectBarcodeDetailHandler, (_DFiScnEvents_DetectBarcodeDetailEventHandler) Delegate.Combine(previous, value), previous);
                 }
                 while (!object.ReferenceEquals(detectBarcodeDetailEventSink, previous));
             }
             remove
             {
                 _DFiScnEvents_DetectBarcodeDetailEventHandler previous;
-                _DFiScnEvents_DetectBarcodeDetailEventHandler detectBarcodeDetailEventSink = this.j;
+                _DFiScnEvents_DetectBarcodeDetailEventHandler detectBarcodeDetailEventSink = this.detectBarcodeDetailHandler;
                 do
                 {
                     previous = detectBarcodeDetailEventSink;
-                    detectBarcodeDetailEventSink = Interlocked.CompareExchange<_DFiScnEvents_DetectBarcodeDetailEventHandler>(ref this.j, (_DFiScnEvents_DetectBarcodeDetailEventHandler) Delegate.Remove(previous, value), previous);
+                    detectBarcodeDetailEventSink = Interlocked.CompareExchange<_DFiScnEvents_DetectBarcodeDetailEventHandler>(ref this.detectBarcodeDetailHandler, (_DFiScnEvents_DetectBarcodeDetailEventHandler) Delegate.Remove(previous, value), previous);
                 }
                 while (!object.ReferenceEquals(detectBarcodeDetailEventSink, previous));
             }
@@ -271,22 +271,22 @@ namespace AxFiScnLib
             add
             {
                 _DFiScnEvents_PropertySettingMultiImageEventHandler previous;
-                _DFiScnEvents_PropertySettingMultiImageEventHandler propertySettingMultiImageEventSink = this.k;
+                _DFiScnEvents_PropertySettingMultiImageEventHandler propertySettingMultiImageEventSink = this.propertySettingMultiImageHandler;
                 do
                 {
                     previous = propertySettingMultiImageEventSink;
-                    propertySettingMultiImageEventSink = Interlocked.CompareExchange<_DFiScnEvents_PropertySettingMultiImageEventHandler>(ref this.k, (_DFiScnEvents_PropertySettingMultiImageEventHandler) Delegate.Combine(previous, value), previous);
+                    propertySettingMultiImageEventSink = Interlocked.CompareExchange<_DFiScnEvents_PropertySettingMultiImageEventHandler>(ref this.propertySettingMultiImageHandler, (_DFiScnEvents_PropertySettingMultiImageEventHandler) Delegate.Combine(previous, value), previous);
                 }
                 while (!object.ReferenceEquals(propertySettingMultiImageEventSink, previous));
             }
             remove
             {
                 _DFiScnEvents_PropertySettingMultiImageEventHandler previous;
-                _DFiScnEvents_PropertySettingMultiImageEventHandler propertySettingMultiImageEventSink = this.k;
+                _DFiScnEvents_PropertySettingMultiImageEventHandler propertySettingMultiImageEventSink = this.propertySettingMultiImageHandler;
                 do
                 {
                     previous = propertySettingMultiImageEventSink;
-                    propertySettingMultiImageEventSink = Interlocked.CompareExchange<_DFiScnEvents_PropertySettingMultiImageEventHandler>(ref this.k, (_DFiScnEvents_PropertySettingMultiImageEventHandler) Delegate.Remove(previous, value), previous);
+                    propertySettingMultiImageEventSink = Interlocked.CompareExchange<_DFiScnEvents_PropertySettingMultiImageEventHandler>(ref this.propertySettingMultiImageHandler, (_DFiScnEvents_PropertySettingMultiImageEventHandler) Delegate.Remove(previous, value), previous);
                 }
                 while (!object.ReferenceEquals(propertySettingMultiImageEventSink, previous));
             }
@@ -297,22 +297,22 @@ namespace AxFiScnLib
             add
             {
                 _DFiScnEvents_NegotiateCapabilitiesMultiImageEventHandler previous;
-                _DFiScnEvents_NegotiateCapabilitiesMultiImageEventHandler negotiateCapabilitiesMultiImageEventSink = this.l;
+                _DFiScnEvents_NegotiateCapabilitiesMultiImageEventHandler negotiateCapabilitiesMultiImageEventSink = this.negotiateCapabilitiesMultiImageHandler;
                 do
                 {
                     previous = negotiateCapabilitiesMultiImageEventSink;
-                    negotiateCapabilitiesMultiImageEventSink = Interlocked.CompareExchange<_DFiScnEvents_NegotiateCapabilitiesMultiImageEventHandler>(ref this.l, (_DFiScnEvents_NegotiateCapabilitiesMultiImageEventHandler) Delegate.Combine(previous, value), previous);
+                    negotiateCapabilitiesMultiImageEventSink = Interlocked.CompareExchange<_DFiScnEvents_NegotiateCapabilitiesMultiImageEventHandler>(ref this.negotiateCapabilitiesMultiImageHandler, (_DFiScnEvents_NegotiateCapabilitiesMultiImageEventHandler) Delegate.Combine(previous, value), previous);
                 }
                 while (!object.ReferenceEquals(negotiateCapabilitiesMultiImageEventSink, previous));
             }
             remove
             {
                 _DFiScnEvents_NegotiateCapabilitiesMultiImageEventHandler previous;
-                _DFiScnEvents_NegotiateCapabilitiesMultiImageEventHandler negotiateCapabilitiesMultiImageEventSink = this.l;
+                _DFiScnEvents_NegotiateCapabilitiesMultiImageEventHandler negotiateCapabilitiesMultiImageEventSink = this.negotiateCapabilitiesMultiImageHandler;
                 do
                 {
                     previous = negotiateCapabilitiesMultiImageEventSink;
-                    negotiateCapabilitiesMultiImageEventSink = Interlocked.CompareExchange<_DFiScnEvents_NegotiateCapabilitiesMultiImageEventHandler>(ref this.l, (_DFiScnEvents_NegotiateCapabilitiesMultiImageEventHandler) Delegate.Remove(previous, value), previous);
+                    negotiateCapabilitiesMultiImageEventSink = Interlocked.CompareExchange<_DFiScnEvents_NegotiateCapabilitiesMultiImageEventHandler>(ref this.negotiateCapabilitiesMultiImageHandler, (_DFiScnEvents_NegotiateCapabilitiesMultiImageEventHandler) Delegate.Remove(previous, value), previous);
                 }
                 while (!object.ReferenceEquals(negotiateCapabilitiesMultiImageEventSink, previous));
             }
@@ -323,22 +323,22 @@ namespace AxFiScnLib
             add
             {
                 _DFiScnEvents_ScanToDib2EventHandler previous;
-                _DFiScnEvents_ScanToDib2EventHandler scanToDib2EventSink = this.m;
+                _DFiScnEvents_ScanToDib2EventHandler scanToDib2EventSink = this.scanToDib2Handler;
                 do
                 {
                     previous = scanToDib2EventSink;
-                    scanToDib2EventSink = Interlocked.CompareExchange<_DFiScnEvents_ScanToDib2EventHandler>(ref this.m, (_DFiScnEvents_ScanToDib2EventHandler) Delegate.Combine(previous, value), previous);
+                    scanToDib2EventSink = Interlocked.CompareExchange<_DFiScnEvents_ScanToDib2EventHandler>(ref this.scanToDib2Handler, (_DFiScnEvents_ScanToDib2EventHandler) Delegate.Combine(previous, value), previous);
                 }
                 while (!object.ReferenceEquals(scanToDib2EventSink, previous));
             }
             remove
             {
                 _DFiScnEvents_ScanToDib2EventHandler previous;
-                _DFiScnEvents_ScanToDib2EventHandler scanToDib2EventSink = this.m;
+                _DFiScnEvents_ScanToDib2EventHandler scanToDib2EventSink = this.scanToDib2Handler;
                 do
                 {
                     previous = scanToDib2EventSink;
-                    scanToDib2EventSink = Interlocked.CompareExchange<_DFiScnEvents_ScanToDib2EventHandler>(ref this.m, (_DFiScnEvents_ScanToDib2EventHandler) Delegate.Remove(previous, value), previous);
+                    scanToDib2EventSink = Interlocked.CompareExchange<_DFiScnEvents_ScanToDib2EventHandler>(ref this.scanToDib2Handler, (_DFiScnEvents_ScanToDib2EventHandler) Delegate.Remove(previous, value), previous);
                 }
                 while (!object.ReferenceEquals(scanToDib2EventSink, previous));
             }
@@ -349,22 +349,22 @@ namespace AxFiScnLib
             add
             {
                 _DFiScnEvents_ScanToRaw2EventHandler previous;
-                _DFiScnEvents_ScanToRaw2EventHandler scanToRaw2EventSink = this.n;
+                _DFiScnEvents_ScanToRaw2EventHandler scanToRaw2EventSink = this.scanToRaw2Handler;
                 do
                 {
                     previous = scanToRaw2EventSink;
-                    scanToRaw2EventSink = Interlocked.CompareExchange<_DFiScnEvents_ScanToRaw2EventHandler>(ref this.n, (_DFiScnEvents_ScanToRaw2EventHandler) Delegate.Combine(previous, value), previous);
+                    scanToRaw2EventSink = Interlocked.CompareExchange<_DFiScnEvents_ScanToRaw2EventHandler>(ref this.scanToRaw2Handler, (_DFiScnEvents_ScanToRaw2EventHandler) Delegate.Combine(previous, value), previous);
                 }
                 while (!object.ReferenceEquals(scanToRaw2EventSink, previous));
             }
             remove
             {
                 _DFiScnEvents_ScanToRaw2EventHandler previous;
-                _DFiScnEvents_ScanToRaw2EventHandler scanToRaw2EventSink = this.n;
+                _DFiScnEvents_ScanToRaw2EventHandler scanToRaw2EventSink = this.scanToRaw2Handler;
                 do
                 {
                     previous = scanToRaw2EventSink;
-                    scanToRaw2EventSink = Interlocked.CompareExchange<_DFiScnEvents_ScanToRaw2EventHandler>(ref this.n, (_DFiScnEvents_ScanToRaw2EventHandler) Delegate.Remove(previous, value), previous);
+                    scanToRaw2EventSink = Interlocked.CompareExchange<_DFiScnEvents_ScanToRaw2EventHandler>(ref this.scanToRaw2Handler, (_DFiScnEvents_ScanToRaw2EventHandler) Delegate.Remove(previous, value), previous);
                 }
                 while (!object.ReferenceEquals(scanToRaw2EventSink, previous));
             }
@@ -375,22 +375,22 @@ namespace AxFiScnLib
             add
             {
                 EventHandler previous;
-                EventHandler pagePartitionEventSink = this.o;
+                EventHandler pagePartitionEventSink = this.pagePartitionHandler;
                 do
                 {
                     previous = pagePartitionEventSink;
-                    pagePartitionEventSink = Interlocked.CompareExchange<EventHandler>(ref this.o, (EventHandler) Delegate.Combine(previous, value), previous);
+                    pagePartitionEventSink = Interlocked.CompareExchange<EventHandler>(ref this.pagePartitionHandler, (EventHandler) Delegate.Combine(previous, value), previous);
                 }
                 while (!object.ReferenceEquals(pagePartitionEventSink, previous));
             }
             remove
             {
                 EventHandler previous;
-                EventHandler pagePartitionEventSink = this.o;
+                EventHandler pagePartitionEventSink = this.pagePartitionHandler;
                 do
                 {
                     previous = pagePartitionEventSink;
-                    pagePartitionEventSink = Interlocked.CompareExchange<EventHandler>(ref this.o, (EventHandler) Delegate.Remove(previous, value), previous);
+                    pagePartitionEventSink = Interlocked.CompareExchange<EventHandler>(ref this.pagePartitionHandler, (EventHandler) Delegate.Remove(previous, value), previous);
                 }
                 while (!object.ReferenceEquals(pagePartitionEventSink, previous));
             }
@@ -401,22 +401,22 @@ namespace AxFiScnLib
             add
             {
                 _DFiScnEvents_ScanToDibExEventHandler previous;
-                _DFiScnEvents_ScanToDibExEventHandler scanToDibExEventSink = this.p;
+                _DFiScnEvents_ScanToDibExEventHandler scanToDibExEventSink = this.scanToDibExHandler;
                 do
                 {
                     previous = scanToDibExEventSink;
-                    scanToDibExEventSink = Interlocked.CompareExchange<_DFiScnEvents_ScanToDibExEventHandler>(ref this.p, (_DFiScnEvents_ScanToDibExEventHandler) Delegate.Combine(previous, value), previous);
+                    scanToDibExEventSink = Interlocked.CompareExchange<_DFiScnEvents_ScanToDibExEventHandler>(ref this.scanToDibExHandler, (_DFiScnEvents_ScanToDibExEventHandler) Delegate.Combine(previous, value), previous);
                 }
                 while (!object.ReferenceEquals(scanToDibExEventSink, previous));
             }
             remove
             {
                 _DFiScnEvents_ScanToDibExEventHandler previous;
-                _DFiScnEvents_ScanToDibExEventHandler scanToDibExEventSink = this.p;
+                _DFiScnEvents_ScanToDibExEventHandler scanToDibExEventSink = this.scanToDibExHandler;
                 do
                 {
                     previous = scanToDibExEventSink;
-                    scanToDibExEventSink = Interlocked.CompareExchange<_DFiScnEvents_ScanToDibExEventHandler>(ref this.p, (_DFiScnEvents_ScanToDibExEventHandler) Delegate.Remove(previous, value), previous);
+                    scanToDibExEventSink = Interlocked.CompareExchange<_DFiScnEvents_ScanToDibExEventHandler>(ref this.scanToDibExHandler, (_DFiScnEvents_ScanToDibExEventHandler) Delegate.Remove(previous, value), previous);
                 }
                 while (!object.ReferenceEquals(scanToDibExEventSink, previous));
             }
@@ -427,22 +427,22 @@ namespace AxFiScnLib
             add
             {
                 _DFiScnEvents_ScanToRawExEventHandler previous;
-                _DFiScnEvents_ScanToRawExEventHandler scanToRawExEventSink = this.q;
+                _DFiScnEvents_ScanToRawExEventHandler scanToRawExEventSink = this.scanToRawExHandler;
                 do
                 {
                     previous = scanToRawExEventSink;
-                    scanToRawExEventSink = Interlocked.CompareExchange<_DFiScnEvents_ScanToRawExEventHandler>(ref this.q, (_DFiScnEvents_ScanToRawExEventHandler) Delegate.Combine(previous, value), previous);
+                    scanToRawExEventSink = Interlocked.CompareExchange<_DFiScnEvents_ScanToRawExEventHandler>(ref this.scanToRawExHandler, (_DFiScnEvents_ScanToRawExEventHandler) Delegate.Combine(previous, value), previous);
                 }
                 while (!object.ReferenceEquals(scanToRawExEventSink, previous));
             }
             remove
             {
                 _DFiScnEvents_ScanToRawExEventHandler previous;
-                _DFiScnEvents_ScanToRawExEventHandler scanToRawExEventSink = this.q;
+                _DFiScnEvents_ScanToRawExEventHandler scanToRawExEventSink = this.scanToRawExHandler;
                 do
                 {
                     previous = scanToRawExEventSink;
-                    scanToRawExEventSink = Interlocked.CompareExchange<_DFiScnEvents_ScanToRawExEventHandler>(ref this.q, (_DFiScnEvents_ScanToRawExEventHandler) Delegate.Remove(previous, value), previous);
+                    scanToRawExEventSink = Interlocked.CompareExchange<_DFiScnEvents_ScanToRawExEventHandler>(ref this.scanToRawExHandler, (_DFiScnEvents_ScanToRawExEventHandler) Delegate.Remove(previous, value), previous);
                 }
                 while (!object.ReferenceEquals(scanToRawExEventSink, previous));
             }
