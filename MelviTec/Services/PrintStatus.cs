@@ -20,11 +20,11 @@ namespace MelviTec.Services
             foreach (PrintSystemJobInfo job in pjic)
             {
                 bool flag = true;
-                int attampts = 0;
+                int attempts = 0;
 
                 // At most 10 passes per job, so a job that stays Printing or in an unlisted state
                 // moves on after 10 attempts instead of looping forever.
-                while (flag && attampts < 10)
+                while (flag && attempts < 10)
                 {
                     // Completed or Printed is tested first, so a finished job that still carries
                     // another flag is treated as done.
@@ -35,7 +35,7 @@ namespace MelviTec.Services
                     }
                     else if ((job.JobStatus & PrintJobStatus.Printing) == PrintJobStatus.Printing)
                     {
-                        attampts = attampts + 1;
+                        attempts = attempts + 1;
                         flag = true;
                     }
                     else if ((job.JobStatus & PrintJobStatus.UserIntervention) == PrintJobStatus.UserIntervention)
@@ -67,10 +67,10 @@ namespace MelviTec.Services
                     }
                     else
                     {
-                        attampts = attampts + 1;
+                        attempts = attempts + 1;
                     }
 
-                    if (flag && attampts < 10)
+                    if (flag && attempts < 10)
                     {
                         // Wait, then read the job's status again; the spooler drops a job once it
                         // has printed, so a job it no longer knows is done.
