@@ -19,24 +19,24 @@ namespace MelviTec.Services
             // scan. An empty queue returns Success.
             foreach (PrintSystemJobInfo job in pjic)
             {
-                bool flag = true;
+                bool waitForJob = true;
                 int attempts = 0;
 
                 // At most 10 passes per job, so a job that stays Printing or in an unlisted state
                 // moves on after 10 attempts instead of looping forever.
-                while (flag && attempts < 10)
+                while (waitForJob && attempts < 10)
                 {
                     // Completed or Printed is tested first, so a finished job that still carries
                     // another flag is treated as done.
                     if ((job.JobStatus & PrintJobStatus.Completed) == PrintJobStatus.Completed ||
                         (job.JobStatus & PrintJobStatus.Printed) == PrintJobStatus.Printed)
                     {
-                        flag = false;
+                        waitForJob = false;
                     }
                     else if ((job.JobStatus & PrintJobStatus.Printing) == PrintJobStatus.Printing)
                     {
                         attempts = attempts + 1;
-                        flag = true;
+                        waitForJob = true;
                     }
                     else if ((job.JobStatus & PrintJobStatus.UserIntervention) == PrintJobStatus.UserIntervention)
                     {
@@ -70,13 +70,13 @@ namespace MelviTec.Services
                         attempts = attempts + 1;
                     }
 
-                    if (flag && attempts < 10)
+                    if (waitForJob && attempts < 10)
                     {
                         // Wait, then read the job's status again; the spooler drops a job once it
                         // has printed, so a job it no longer knows is done.
                         Thread.Sleep(1000);
                         try { job.Refresh(); }
-                        catch (PrintJobException) { flag = false; }
+                        catch (PrintJobException) { waitForJob = false; }
                     }
                 }
             }
