@@ -8,16 +8,16 @@ namespace MelviTec.Services
     /// against these fields rather than against PrintJobStatus flags.
     /// </summary>
     public class PrintStatus {
-        public static string GetPrintQueueStatus(PrintQueue pq)
+        public static string GetPrintQueueStatus(PrintQueue printQueue)
         {
             // Refresh before reading jobs so the collection reflects the spooler's current state,
             // not the state when the queue object was obtained.
-            pq.Refresh();
+            printQueue.Refresh();
 
-            using PrintJobInfoCollection pjic = pq.GetPrintJobInfoCollection();
+            using PrintJobInfoCollection printJobs = printQueue.GetPrintJobInfoCollection();
             // Jobs are examined in order, and the first problem flag found on any job ends the
             // scan. An empty queue returns Success.
-            foreach (PrintSystemJobInfo job in pjic)
+            foreach (PrintSystemJobInfo job in printJobs)
             {
                 bool waitForJob = true;
                 int attempts = 0;
