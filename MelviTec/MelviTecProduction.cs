@@ -491,13 +491,13 @@ namespace MelviTec
         public int MeasureDocumentDepthMm()
         {
             // Calculate the average of 3 readings
-            int average = 0;
+            int sum = 0;
             for (int i = 0; i < 3; i++)
             {
-                average += _microController.QueryStatus(2).DepthSensorMm;
+                sum += _microController.QueryStatus(2).DepthSensorMm;
             }
             // Integer division truncates; readings 10, 11, 11 give 10.
-            return average / 3;
+            return sum / 3;
         }
 
         /// <summary>
