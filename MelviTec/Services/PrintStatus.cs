@@ -8,35 +8,35 @@ namespace MelviTec.Services
     /// against these fields rather than against PrintJobStatus flags.
     /// </summary>
     public class PrintStatus {
-        public static string GetPrintQueueStatus(PrintQueue pq)
+        public static string GetPrintQueueStatus(PrintQueue printQueue)
         {
             // Refresh before reading jobs so the collection reflects the spooler's current state,
             // not the state when the queue object was obtained.
-            pq.Refresh();
+            printQueue.Refresh();
 
-            using PrintJobInfoCollection pjic = pq.GetPrintJobInfoCollection();
+            using PrintJobInfoCollection printJobs = printQueue.GetPrintJobInfoCollection();
             // Jobs are examined in order, and the first problem flag found on any job ends the
             // scan. An empty queue returns Success.
-            foreach (PrintSystemJobInfo job in pjic)
+            foreach (PrintSystemJobInfo job in printJobs)
             {
-                bool flag = true;
-                int attampts = 0;
+                bool waitForJob = true;
+                int attempts = 0;
 
                 // At most 10 passes per job, so a job that stays Printing or in an unlisted state
                 // moves on after 10 attempts instead of looping forever.
-                while (flag && attampts < 10)
+                while (waitForJob && attempts < 10)
                 {
                     // Completed or Printed is tested first, so a finished job that still carries
                     // another flag is treated as done.
                     if ((job.JobStatus & PrintJobStatus.Completed) == PrintJobStatus.Completed ||
                         (job.JobStatus & PrintJobStatus.Printed) == PrintJobStatus.Printed)
                     {
-                        flag = false;
+                        waitForJob = false;
                     }
                     else if ((job.JobStatus & PrintJobStatus.Printing) == PrintJobStatus.Printing)
                     {
-                        attampts = attampts + 1;
-                        flag = true;
+                        attempts = attempts + 1;
+                        waitForJob = true;
                     }
                     else if ((job.JobStatus & PrintJobStatus.UserIntervention) == PrintJobStatus.UserIntervention)
                     {
@@ -67,16 +67,16 @@ namespace MelviTec.Services
                     }
                     else
                     {
-                        attampts = attampts + 1;
+                        attempts = attempts + 1;
                     }
 
-                    if (flag && attampts < 10)
+                    if (waitForJob && attempts < 10)
                     {
                         // Wait, then read the job's status again; the spooler drops a job once it
                         // has printed, so a job it no longer knows is done.
                         Thread.Sleep(1000);
                         try { job.Refresh(); }
-                        catch (PrintJobException) { flag = false; }
+                        catch (PrintJobException) { waitForJob = false; }
                     }
                 }
             }
