@@ -167,9 +167,7 @@ namespace HardwareAccess.Services
 
                         _logger.LogDebug($"Status:{line}");
 
-                        MicroControllerStatus stats = ProcessStatusJson(line);                       
-                        
-                        return stats;
+                        return ProcessStatusJson(line);
                     }
                     catch (Exception ex)
                     {
