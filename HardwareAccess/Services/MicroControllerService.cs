@@ -432,13 +432,13 @@ namespace HardwareAccess.Services
 
             try
             {
-                JArray s = JArray.Parse(json);
-                JArray sx = (JArray)s[1];
-                JArray coversPaperSensors = (JArray)sx[0];
-                JArray esp2 = (JArray)sx[1];
-                JArray pn532 = (JArray)sx[2];
-                JArray vl53L0 = (JArray)sx[3];
-                JArray esp1 = (JArray)sx[4];
+                JArray reply = JArray.Parse(json);
+                JArray sensorGroups = (JArray)reply[1];
+                JArray coversPaperSensors = (JArray)sensorGroups[0];
+                JArray esp2 = (JArray)sensorGroups[1];
+                JArray pn532 = (JArray)sensorGroups[2];
+                JArray vl53L0 = (JArray)sensorGroups[3];
+                JArray esp1 = (JArray)sensorGroups[4];
 
                 for (int i = 0; i < status.PaperSensors.Length; i++)
                 {
