@@ -120,8 +120,8 @@ namespace HardwareAccess.Services
 
                             break;
                         case MessageType.ScanError:
-                            ScanErrorMessage errorMessage2 = MessageBase.FromString<ScanErrorMessage>(args.MessageString);
-                            errorMessage = "MessageType.ScanError: " + errorMessage2.Message;
+                            ScanErrorMessage scanErrorMessage = MessageBase.FromString<ScanErrorMessage>(args.MessageString);
+                            errorMessage = "MessageType.ScanError: " + scanErrorMessage.Message;
                             logger.LogDebug(errorMessage);
 
                             tcpClient.shutDown();
@@ -130,8 +130,8 @@ namespace HardwareAccess.Services
                         // An empty feeder is reported as a warning and ends the scan. The task
                         // throws HardwareOperationException for it, not HardwareAccessException.
                         case MessageType.FeederEmptyError:
-                            ScanErrorMessage warningMessage2 = MessageBase.FromString<ScanErrorMessage>(args.MessageString);
-                            warningMessage = "MessageType.FeederEmptyError: " + warningMessage2.Message;
+                            ScanErrorMessage feederEmptyMessage = MessageBase.FromString<ScanErrorMessage>(args.MessageString);
+                            warningMessage = "MessageType.FeederEmptyError: " + feederEmptyMessage.Message;
                             logger.LogInformation(warningMessage);
 
                             tcpClient.shutDown();
