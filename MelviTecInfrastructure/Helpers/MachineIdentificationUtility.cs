@@ -43,15 +43,15 @@ namespace MelviTec.Infrastructure.Helpers
         {
             try
             {
-                using ManagementClass mangnmt = new ManagementClass("win32_processor");
-                using ManagementObjectCollection mcol = mangnmt.GetInstances();
-                using (var e = mcol.GetEnumerator())
+                using ManagementClass processorClass = new ManagementClass("win32_processor");
+                using ManagementObjectCollection processors = processorClass.GetInstances();
+                using (var enumerator = processors.GetEnumerator())
                 {
-                    if (e.MoveNext())
+                    if (enumerator.MoveNext())
                     {
                         // A null property value throws here and is reported as the same exception
                         // as below.
-                        return e.Current.Properties["processorID"].Value.ToString();
+                        return enumerator.Current.Properties["processorID"].Value.ToString();
                     }
                 }
                 throw new HardwareOperationException("Must throw if cannot find CPU ID.");
