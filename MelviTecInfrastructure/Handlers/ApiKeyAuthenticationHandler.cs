@@ -34,10 +34,10 @@ public class ApiKeyAuthenticationHandler : AuthenticationHandler<ApiKeyOptions>
         {
             return AuthenticateResult.Fail("Invalid ApiKey or missing header.");
         }
-        var p = new ClaimsPrincipal();
+        var principal = new ClaimsPrincipal();
         // The identity has an authentication type set, so IsAuthenticated is true while the
         // identity carries no claims.
-        p.AddIdentity(new ClaimsIdentity("crap"));
-        return AuthenticateResult.Success(new AuthenticationTicket(p, AUTHENTICATION_SCHEME));
+        principal.AddIdentity(new ClaimsIdentity("crap"));
+        return AuthenticateResult.Success(new AuthenticationTicket(principal, AUTHENTICATION_SCHEME));
     }
 }
