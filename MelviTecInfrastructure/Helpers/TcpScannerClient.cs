@@ -111,7 +111,7 @@ namespace MelviTec.Infrastructure.Helpers
                 {
                     // Loopback port of the local scanning service: 7575, or the setting TwainScanServer__Port
                     // (environment), which the scan server it starts reads too.
-                    IPEndPoint iPEnd = new IPEndPoint(IPAddress.Loopback, int.TryParse(Environment.GetEnvironmentVariable("TwainScanServer__Port"), out var port) ? port : 7575);
+                    IPEndPoint endPoint = new IPEndPoint(IPAddress.Loopback, int.TryParse(Environment.GetEnvironmentVariable("TwainScanServer__Port"), out var port) ? port : 7575);
 
                     // A refused connect is tried again for about two seconds, as Windows does on loopback,
                     // so a scan server that was just started has the time to listen.
@@ -121,7 +121,7 @@ namespace MelviTec.Infrastructure.Helpers
                         try
                         {
                             //conectare sincrona
-                            serverConnectionSocket.Connect(iPEnd);
+                            serverConnectionSocket.Connect(endPoint);
                             break;
                         }
                         catch (SocketException exception) when (exception.SocketErrorCode == SocketError.ConnectionRefused && attempt < 20)
@@ -177,10 +177,10 @@ namespace MelviTec.Infrastructure.Helpers
                 return;
             }
             {
-                SocketError SE;
-                int read = serverConnectionSocket.EndReceive(ar, out SE);
+                SocketError socketError;
+                int read = serverConnectionSocket.EndReceive(ar, out socketError);
                 // A socket error is handled like a closed connection, which shuts the client down.
-                if (SE != SocketError.Success)
+                if (socketError != SocketError.Success)
                 {
                     read = 0;
                 }
@@ -255,18 +255,18 @@ namespace MelviTec.Infrastructure.Helpers
         {
             logger.LogDebug("Client sendMessage " + message);
             byte[] data = Encoding.UTF8.GetBytes(message);
-            byte[] datalength = new byte[data.Length + 5];
+            byte[] frame = new byte[data.Length + 5];
 
             byte[] lengthArray = BitConverter.GetBytes(data.Length);
-            datalength[0] = (byte)PacketType.Message;
-            datalength[1] = lengthArray[0];
-            datalength[2] = lengthArray[1];
-            datalength[3] = lengthArray[2];
-            datalength[4] = lengthArray[3];
+            frame[0] = (byte)PacketType.Message;
+            frame[1] = lengthArray[0];
+            frame[2] = lengthArray[1];
+            frame[3] = lengthArray[2];
+            frame[4] = lengthArray[3];
 
-            Buffer.BlockCopy(data, 0, datalength, 5, data.Length);
+            Buffer.BlockCopy(data, 0, frame, 5, data.Length);
             //Send to local server
-            serverConnectionSocket.Send(datalength);
+            serverConnectionSocket.Send(frame);
         }
 
         #endregion
