@@ -255,7 +255,7 @@ namespace MelviTec.Infrastructure.Helpers
         {
             logger.LogDebug("Client sendMessage " + message);
             byte[] data = Encoding.UTF8.GetBytes(message);
-            byte[] frame = new byte[data.Length + 5];
+            byte[] frame = new byte[data.Length + Packet.HeaderSize];
 
             byte[] lengthArray = BitConverter.GetBytes(data.Length);
             frame[0] = (byte)PacketType.Message;
@@ -264,7 +264,7 @@ namespace MelviTec.Infrastructure.Helpers
             frame[3] = lengthArray[2];
             frame[4] = lengthArray[3];
 
-            Buffer.BlockCopy(data, 0, frame, 5, data.Length);
+            Buffer.BlockCopy(data, 0, frame, Packet.HeaderSize, data.Length);
             //Send to local server
             serverConnectionSocket.Send(frame);
         }
