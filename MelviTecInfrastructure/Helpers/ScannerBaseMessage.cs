@@ -17,14 +17,12 @@ namespace MelviTec.Infrastructure.Helpers
         /// </summary>
         public static string ToString<T>(T message)
         {
-            var result = Newtonsoft.Json.JsonConvert.SerializeObject(message);
-            return result;
+            return Newtonsoft.Json.JsonConvert.SerializeObject(message);
         }
 
         public static T FromString<T>(string bytes)
         {
-            var message = Newtonsoft.Json.JsonConvert.DeserializeObject<T>(bytes);
-            return message;
+            return Newtonsoft.Json.JsonConvert.DeserializeObject<T>(bytes);
         }
     }
 
