@@ -20,9 +20,9 @@ namespace MelviTec.Infrastructure.Helpers
             return Newtonsoft.Json.JsonConvert.SerializeObject(message);
         }
 
-        public static T FromString<T>(string bytes)
+        public static T FromString<T>(string json)
         {
-            return Newtonsoft.Json.JsonConvert.DeserializeObject<T>(bytes);
+            return Newtonsoft.Json.JsonConvert.DeserializeObject<T>(json);
         }
     }
 
