@@ -54,7 +54,7 @@ public class IdentityCardOcrService : IDisposable
                                    destRect,
                                    GraphicsUnit.Pixel);
 
-                var doubleBmp = ImageManipulation.DoubleSize(image);
+                var doubleBmp = ImageManipulation.TripleSize(image);
                 using var sharpened = ImageManipulation.Sharpen(doubleBmp, 1);
                 ImageManipulation.ToGrayScale(sharpened);
 

@@ -6,7 +6,7 @@ namespace MelviTec.Services.Helpers;
 
 public class ImageManipulation
 {
-    public static Bitmap DoubleSize(Bitmap original)
+    public static Bitmap TripleSize(Bitmap original)
     {
         Bitmap bmp = new Bitmap(original, new Size(original.Width * 3, original.Height * 3));
 
