@@ -8,9 +8,7 @@ public class ImageManipulation
 {
     public static Bitmap TripleSize(Bitmap original)
     {
-        Bitmap bmp = new Bitmap(original, new Size(original.Width * 3, original.Height * 3));
-
-        return bmp;
+        return new Bitmap(original, new Size(original.Width * 3, original.Height * 3));
     }
 
     public static void ToGrayScale(Bitmap Bmp)

@@ -80,9 +80,7 @@ public class StaplerService : IStaplerService
     {
         var json = await File.ReadAllTextAsync(GetStaplerConfigPath(), cancellationToken);
         // Returns null when the file holds JSON null; malformed JSON throws.
-        var config = JsonSerializer.Deserialize<StaplerConfig?>(json);
-
-        return config;
+        return JsonSerializer.Deserialize<StaplerConfig?>(json);
     }
     #endregion
 }
