@@ -93,15 +93,15 @@ public class ImageManipulation
                                     if (twidth >= width) twidth = twidth - width;
                                     if (theight >= height) theight = theight - height;
                                     var index = theight * bmpData.Stride + 3 * twidth;
-                                    Mr += ((int)buffer[index + 2] * gaussianBlur[xa, xb]);
-                                    Mg += ((int)buffer[index + 1] * gaussianBlur[xa, xb]);
-                                    Mb += ((int)buffer[index] * gaussianBlur[xa, xb]);
+                                    Mr += (buffer[index + 2] * gaussianBlur[xa, xb]);
+                                    Mg += (buffer[index + 1] * gaussianBlur[xa, xb]);
+                                    Mb += (buffer[index] * gaussianBlur[xa, xb]);
                                 }
 
                                 var iindex = yy * bmpData.Stride + 3 * xx;
-                                int rr = (int)Math.Min(Math.Max((int)(NewMultiplier * Mr + (NewBottom * buffer[iindex + 2])), 0), 255);
-                                int gg = (int)Math.Min(Math.Max((int)(NewMultiplier * Mg + (NewBottom * buffer[iindex + 1])), 0), 255);
-                                int bb = (int)Math.Min(Math.Max((int)(NewMultiplier * Mb + (NewBottom * buffer[iindex])), 0), 255);
+                                int rr = Math.Min(Math.Max((int)(NewMultiplier * Mr + (NewBottom * buffer[iindex + 2])), 0), 255);
+                                int gg = Math.Min(Math.Max((int)(NewMultiplier * Mg + (NewBottom * buffer[iindex + 1])), 0), 255);
+                                int bb = Math.Min(Math.Max((int)(NewMultiplier * Mb + (NewBottom * buffer[iindex])), 0), 255);
                                 // set the new value
                                 colorArray[xx, yy] = Color.FromArgb(rr, gg, bb);
                             }
