@@ -64,7 +64,7 @@ public class ImageManipulation
                 int width = image.Width;
                 int height = image.Height;
 
-                double[,] gaussianBlur = { { -1, -1, -1, -1, -1 }, { -1, 2, 2, 2, -1 }, { -1, 2, 16, 2, -1 }, { -1, 2, 2, 2, -1 }, { -1, -1, -1, -1, -1 } };
+                double[,] sharpenKernel = { { -1, -1, -1, -1, -1 }, { -1, 2, 2, 2, -1 }, { -1, 2, 16, 2, -1 }, { -1, 2, 2, 2, -1 }, { -1, -1, -1, -1, -1 } };
                 var NewBottom = 1.0 - strength;
                 var NewMultiplier = strength / 16;
                 Color[,] colorArray = new Color[image.Width, image.Height];
@@ -93,9 +93,9 @@ public class ImageManipulation
                                     if (twidth >= width) twidth = twidth - width;
                                     if (theight >= height) theight = theight - height;
                                     var index = theight * bmpData.Stride + 3 * twidth;
-                                    Mr += (buffer[index + 2] * gaussianBlur[xa, xb]);
-                                    Mg += (buffer[index + 1] * gaussianBlur[xa, xb]);
-                                    Mb += (buffer[index] * gaussianBlur[xa, xb]);
+                                    Mr += (buffer[index + 2] * sharpenKernel[xa, xb]);
+                                    Mg += (buffer[index + 1] * sharpenKernel[xa, xb]);
+                                    Mb += (buffer[index] * sharpenKernel[xa, xb]);
                                 }
 
                                 var iindex = yy * bmpData.Stride + 3 * xx;
