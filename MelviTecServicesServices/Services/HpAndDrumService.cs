@@ -574,11 +574,11 @@ public class HpAndDrumService : IHpAndDrumService, IHostedService, IDisposable
         token.ThrowIfCancellationRequested();
         await SendMotorWithDelayAsync(3, MotorDestinations.Open, token);
         token.ThrowIfCancellationRequested();
-        var recoveredPages = await ShakeIt(printedPagesCount, token);
+        var shakeRounds = await ShakeIt(printedPagesCount, token);
         // ShakeIt returns how many rounds it ran. That count reaches printedPagesCount only when
         // the sheets never settled, so this treats it as missing sheets. With zero printed pages
         // it always fails.
-        if (recoveredPages >= printedPagesCount)
+        if (shakeRounds >= printedPagesCount)
         {
             await Task.Run(async () =>
             {
