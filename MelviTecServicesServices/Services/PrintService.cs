@@ -44,12 +44,12 @@ public class PrintService : IPrintService
                     return new KeyValuePair<int, string>(0, "Invalid printer");
                 }
 
-                using (var printerService = new PrintJobMonitorService(printerSettings.PrinterName))
+                using (var printJobMonitor = new PrintJobMonitorService(printerSettings.PrinterName))
                 {
                     // Status events can arrive from the monitor thread at any time; TrySetResult
                     // keeps only the first outcome, whether it comes from here or from the page
                     // count below.
-                    printerService.OnJobStatusChange += (sender, status) =>
+                    printJobMonitor.OnJobStatusChange += (sender, status) =>
                     {
                         logger.LogInformation("Print status changed to: {status}", status);
 
@@ -93,7 +93,7 @@ public class PrintService : IPrintService
 
                     // Disposed before waiting, so later printer states no longer affect the
                     // result; the result is already set by this point.
-                    printerService.Dispose();
+                    printJobMonitor.Dispose();
 
                     using (var cts = CancellationTokenSource.CreateLinkedTokenSource(token))
                     {
