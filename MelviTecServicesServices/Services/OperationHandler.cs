@@ -60,18 +60,18 @@ public class OperationHandler : IOperationHandler
 
             var result = await handler();
             logger.LogInformation("Completed {MemberName}.", memberName);
-            var resultToReturn = true;
+            var isSuccess = true;
             // A payment result counts as unsuccessful when its device response reports failure,
             // even though no exception occurred.
             if (result is PosResult posResult)
             {
                 if (!posResult.PosResponse.Result)
-                    resultToReturn = false;
+                    isSuccess = false;
             }
 
             return new ApiResult<T>
             {
-                IsSuccess = resultToReturn,
+                IsSuccess = isSuccess,
                 Data = result
             };
         }
