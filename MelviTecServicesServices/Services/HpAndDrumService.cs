@@ -132,7 +132,7 @@ public class HpAndDrumService : IHpAndDrumService, IHostedService, IDisposable
         logger.LogInformation("HpAndDrumService Board Init:InitBoardAsync.");
         await serialMicroController.SendMotorToAsync(1, MotorDestinations.Normal, token);
         logger.LogInformation("HpAndDrumService Board Init:SendMotorToAsync.");
-        await Task.Delay(2000, token);
+        await Task.Delay(DelayBetweenCommands, token);
         await PowerMotorFrom1To4(token);
         logger.LogInformation("HpAndDrumService Board Init:PowerMotorFrom1To4.");
         // Set only after the whole sequence succeeds. This flag is what allows
