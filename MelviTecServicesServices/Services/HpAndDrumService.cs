@@ -650,7 +650,7 @@ public class HpAndDrumService : IHpAndDrumService, IHostedService, IDisposable
     }
 
     /// <summary>
-    /// Polls every 500 s… every 500 ms until PageCounter reaches the printed count, then waits 5 s
+    /// Polls every 500 ms until PageCounter reaches the printed count, then waits 5 s
     /// for the last sheet to settle. The 120 s limit is linked to the caller's token, and a timeout
     /// surfaces as an OperationCanceledException from the delay.
     /// </summary>
