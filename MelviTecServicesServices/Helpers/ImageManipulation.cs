@@ -6,11 +6,9 @@ namespace MelviTec.Services.Helpers;
 
 public class ImageManipulation
 {
-    public static Bitmap DoubleSize(Bitmap original)
+    public static Bitmap TripleSize(Bitmap original)
     {
-        Bitmap bmp = new Bitmap(original, new Size(original.Width * 3, original.Height * 3));
-
-        return bmp;
+        return new Bitmap(original, new Size(original.Width * 3, original.Height * 3));
     }
 
     public static void ToGrayScale(Bitmap Bmp)
@@ -66,7 +64,7 @@ public class ImageManipulation
                 int width = image.Width;
                 int height = image.Height;
 
-                double[,] gaussianBlur = { { -1, -1, -1, -1, -1 }, { -1, 2, 2, 2, -1 }, { -1, 2, 16, 2, -1 }, { -1, 2, 2, 2, -1 }, { -1, -1, -1, -1, -1 } };
+                double[,] sharpenKernel = { { -1, -1, -1, -1, -1 }, { -1, 2, 2, 2, -1 }, { -1, 2, 16, 2, -1 }, { -1, 2, 2, 2, -1 }, { -1, -1, -1, -1, -1 } };
                 var NewBottom = 1.0 - strength;
                 var NewMultiplier = strength / 16;
                 Color[,] colorArray = new Color[image.Width, image.Height];
@@ -95,15 +93,15 @@ public class ImageManipulation
                                     if (twidth >= width) twidth = twidth - width;
                                     if (theight >= height) theight = theight - height;
                                     var index = theight * bmpData.Stride + 3 * twidth;
-                                    Mr += ((int)buffer[index + 2] * gaussianBlur[xa, xb]);
-                                    Mg += ((int)buffer[index + 1] * gaussianBlur[xa, xb]);
-                                    Mb += ((int)buffer[index] * gaussianBlur[xa, xb]);
+                                    Mr += (buffer[index + 2] * sharpenKernel[xa, xb]);
+                                    Mg += (buffer[index + 1] * sharpenKernel[xa, xb]);
+                                    Mb += (buffer[index] * sharpenKernel[xa, xb]);
                                 }
 
                                 var iindex = yy * bmpData.Stride + 3 * xx;
-                                int rr = (int)Math.Min(Math.Max((int)(NewMultiplier * Mr + (NewBottom * buffer[iindex + 2])), 0), 255);
-                                int gg = (int)Math.Min(Math.Max((int)(NewMultiplier * Mg + (NewBottom * buffer[iindex + 1])), 0), 255);
-                                int bb = (int)Math.Min(Math.Max((int)(NewMultiplier * Mb + (NewBottom * buffer[iindex])), 0), 255);
+                                int rr = Math.Min(Math.Max((int)(NewMultiplier * Mr + (NewBottom * buffer[iindex + 2])), 0), 255);
+                                int gg = Math.Min(Math.Max((int)(NewMultiplier * Mg + (NewBottom * buffer[iindex + 1])), 0), 255);
+                                int bb = Math.Min(Math.Max((int)(NewMultiplier * Mb + (NewBottom * buffer[iindex])), 0), 255);
                                 // set the new value
                                 colorArray[xx, yy] = Color.FromArgb(rr, gg, bb);
                             }

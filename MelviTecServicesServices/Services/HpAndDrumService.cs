@@ -132,7 +132,7 @@ public class HpAndDrumService : IHpAndDrumService, IHostedService, IDisposable
         logger.LogInformation("HpAndDrumService Board Init:InitBoardAsync.");
         await serialMicroController.SendMotorToAsync(1, MotorDestinations.Normal, token);
         logger.LogInformation("HpAndDrumService Board Init:SendMotorToAsync.");
-        await Task.Delay(2000, token);
+        await Task.Delay(DelayBetweenCommands, token);
         await PowerMotorFrom1To4(token);
         logger.LogInformation("HpAndDrumService Board Init:PowerMotorFrom1To4.");
         // Set only after the whole sequence succeeds. This flag is what allows
@@ -574,11 +574,11 @@ public class HpAndDrumService : IHpAndDrumService, IHostedService, IDisposable
         token.ThrowIfCancellationRequested();
         await SendMotorWithDelayAsync(3, MotorDestinations.Open, token);
         token.ThrowIfCancellationRequested();
-        var recoveredPages = await ShakeIt(printedPagesCount, token);
+        var shakeRounds = await ShakeIt(printedPagesCount, token);
         // ShakeIt returns how many rounds it ran. That count reaches printedPagesCount only when
         // the sheets never settled, so this treats it as missing sheets. With zero printed pages
         // it always fails.
-        if (recoveredPages >= printedPagesCount)
+        if (shakeRounds >= printedPagesCount)
         {
             await Task.Run(async () =>
             {
@@ -650,7 +650,7 @@ public class HpAndDrumService : IHpAndDrumService, IHostedService, IDisposable
     }
 
     /// <summary>
-    /// Polls every 500 s… every 500 ms until PageCounter reaches the printed count, then waits 5 s
+    /// Polls every 500 ms until PageCounter reaches the printed count, then waits 5 s
     /// for the last sheet to settle. The 120 s limit is linked to the caller's token, and a timeout
     /// surfaces as an OperationCanceledException from the delay.
     /// </summary>
