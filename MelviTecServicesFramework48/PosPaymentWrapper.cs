@@ -168,11 +168,11 @@ namespace MelviTec.Services.Framework48
             for (int i = 0; i < maxNoOfTries; ++i)
             {
                 logger.LogInformation("Payment attempt {index} for voucher {voucher}", i, voucher);
-                using (var tlv_command = request.encode())
+                using (var tlvCommand = request.encode())
                 {
                     using (var transactionListener = new TransactionResponseListener(logger))
                     {
-                        var executeResult = posModule.start(tlv_command, transactionListener);
+                        var executeResult = posModule.start(tlvCommand, transactionListener);
 
                         switch (executeResult)
                         {
