@@ -196,7 +196,7 @@ namespace MelviTec.Services.Framework48
         {
             logger.LogInformation("scriptCompleted = true;");
 
-            bool renderSignature;
+            bool signatureRendered;
             string renderPath;
             Florentis.SigObj sigObj;
             // The signature is read from SigCtl, which the wizard's signature object is bound to.
@@ -208,11 +208,11 @@ namespace MelviTec.Services.Framework48
 
                 // Save the signature - save in the main signatures dir
                 renderPath = string.Format("{0}/sign_{1}.png", signaturesDir, DateTime.Now.Ticks);
-                renderSignature = RenderSignature(sigObj, renderPath);
+                signatureRendered = RenderSignature(sigObj, renderPath);
 
                 // With no capture or a failed render, no event is raised but the wizard is still
                 // closed.
-                if (renderSignature)
+                if (signatureRendered)
                 {                  
                     FinishSigningEvent?.Invoke(this, new FileEventArgs { FilePath = renderPath });
                 }
