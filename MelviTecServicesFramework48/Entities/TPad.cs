@@ -92,15 +92,15 @@ namespace MelviTec.Services.Framework48.Entities
         /// </summary>
         stdole.IFontDisp setFontProperties(String fontName, int fontSize)
         {
-            stdole.IFontDisp fd = null;
-            if ((fd = Activator.CreateInstance(Florentis.Marshal.GetTypeFromCLSID(new Guid("0BE35203-8F91-11CE-9DE3-00AA004BB851"))) as stdole.IFontDisp) != null)
+            stdole.IFontDisp font = null;
+            if ((font = Activator.CreateInstance(Florentis.Marshal.GetTypeFromCLSID(new Guid("0BE35203-8F91-11CE-9DE3-00AA004BB851"))) as stdole.IFontDisp) != null)
             {
-                fd.Name = fontName;
+                font.Name = fontName;
                 // The whole-number size is stored as the font's Size value.
-                fd.Size = fontSize;
+                font.Size = fontSize;
             }
 
-            return fd;
+            return font;
         }
 
     }
