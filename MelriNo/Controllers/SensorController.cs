@@ -10,26 +10,26 @@ namespace MelriNo.Controllers;
 [Authorize]
 [ApiController]
 [Route("Machine")]
-public class SensorController(IHpAndDrumService melviTec, IOptions<DeviceConfigurationOptions> deviceConfigurationOptions) : ControllerBase
+public class SensorController(IHpAndDrumService hpAndDrumService, IOptions<DeviceConfigurationOptions> deviceConfigurationOptions) : ControllerBase
 {
     /// <summary>
     /// The proximity timer actions return nothing and bypass the operation handler, so their
     /// failures reach the caller as raw exceptions.
     /// </summary>
-    private readonly IHpAndDrumService melviTec = melviTec;
+    private readonly IHpAndDrumService hpAndDrumService = hpAndDrumService;
     private readonly DeviceConfigurationOptions deviceConfigurationOptions = deviceConfigurationOptions.Value;
     private readonly CancellationTokenSource cancellationTokenSource = CancellationTokenSource.CreateLinkedTokenSource(MachineController.TokenSource.Token);
 
     [HttpPost("[action]")]
     public void StartProximityTimer()
     {
-        melviTec.StartProximityTimer();
+        hpAndDrumService.StartProximityTimer();
     }
 
     [HttpPost("[action]")]
     public void StopProximityTimer()
     {
-        melviTec.StopProximityTimer();
+        hpAndDrumService.StopProximityTimer();
     }
 
     [HttpPost("[action]")]
@@ -40,7 +40,7 @@ public class SensorController(IHpAndDrumService melviTec, IOptions<DeviceConfigu
         {
             // A null reading counts as undecided and the loop tries again; the first true or false
             // ends it at once.
-            bool? userPresence = await melviTec.CheckProximityPresence(cancellationTokenSource.Token);
+            bool? userPresence = await hpAndDrumService.CheckProximityPresence(cancellationTokenSource.Token);
 
             // ProximityMinimumChecks of 3 allows 5 readings in total before giving up.
             if (userPresence is not null)
