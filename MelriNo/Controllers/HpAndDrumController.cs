@@ -51,35 +51,31 @@ namespace MelriNo.Controllers
         [HttpPost("[action]")]
         public async Task<ApiResult> OpenDepositDoor() 
         {
-            ApiResult apiResult = await operationHandler.ExecuteAsync<HpAndDrumController>(
+            return await operationHandler.ExecuteAsync<HpAndDrumController>(
                 async () => await hpAndDrumService.OpenDepositDoorAsync(cancellationTokenSource.Token),
                 logger,
                 "HpAndDrum",
                 TimeSpan.FromSeconds(120),
                 cancellationTokenSource.Token,
                 nameof(OpenDepositDoor));
-
-            return apiResult;
         }
 
         [HttpPost("[action]")]
         public async Task<ApiResult> CloseDepositDoor()
         {
-            ApiResult apiResult = await operationHandler.ExecuteAsync<HpAndDrumController>(
+            return await operationHandler.ExecuteAsync<HpAndDrumController>(
                 async () => await hpAndDrumService.CloseDepositDoorAsync(cancellationTokenSource.Token),
                 logger,
                 "HpAndDrum",
                 TimeSpan.FromSeconds(120),
                 cancellationTokenSource.Token,
                 nameof(CloseDepositDoor));
-
-            return apiResult;
         }
 
         [HttpPost("[action]")]
         public async Task<ApiResult> PrintDocument(IFormFile file)
         {
-            ApiResult apiResult = await operationHandler.ExecuteAsync<HpAndDrumController>(
+            return await operationHandler.ExecuteAsync<HpAndDrumController>(
                 async () =>
                 {
                     // Only the name's ending is checked, case-insensitively, so "report.PDF"
@@ -94,8 +90,6 @@ namespace MelriNo.Controllers
                 TimeSpan.FromSeconds(120),
                 cancellationTokenSource.Token,
                 nameof(PrintDocument));
-
-            return apiResult;
         }
 
         [HttpPost("[action]")]
@@ -138,29 +132,25 @@ namespace MelriNo.Controllers
               
             };
 
-            ApiResult apiResult = await operationHandler.ExecuteAsync<HpAndDrumController>(
+            return await operationHandler.ExecuteAsync<HpAndDrumController>(
             printAndDeposit,
             logger,
             "HpAndDrum",
             TimeSpan.FromSeconds(120),
             cancellationTokenSource.Token,
             nameof(PrintAndDeposit));
-
-            return apiResult;
         }
 
         [HttpPost("[action]")]
         public async Task<ApiResult> ResetMechanics()
         {
-            ApiResult apiResult = await operationHandler.ExecuteAsync<HpAndDrumController>(
+            return await operationHandler.ExecuteAsync<HpAndDrumController>(
                 async () => await hpAndDrumService.ResetMechanicsAsync(cancellationTokenSource.Token),
                 logger,
                 "HpAndDrum",
                 TimeSpan.FromSeconds(120),
                 cancellationTokenSource.Token,
                 nameof(ResetMechanics));
-
-            return apiResult;
         }
 
         [HttpPost("[action]")]

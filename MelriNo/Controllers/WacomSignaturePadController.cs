@@ -28,7 +28,7 @@ public class WacomSignaturePadController(
 
         // The reading goes through the operation handler under the "Wacom" label with a 90 second
         // limit; the signature comes back as a single file, not an array.
-        var result = await operationHandler.ExecuteAsync<FileScan, WacomSignaturePadController>(
+        return await operationHandler.ExecuteAsync<FileScan, WacomSignaturePadController>(
             async () =>
             {
 
@@ -38,7 +38,5 @@ public class WacomSignaturePadController(
             "Wacom",
             TimeSpan.FromSeconds(90),
             cancellationTokenSource.Token);
-
-        return result;
     }
 }
