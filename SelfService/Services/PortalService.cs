@@ -166,10 +166,10 @@ namespace SelfService.Services
                     using var responseStream = await response.Content.ReadAsStreamAsync();
                     using var currReader = new StreamReader(responseStream);
                     var result = currReader.ReadToEnd();
-                    JObject? wy = JsonConvert.DeserializeObject<JObject>(result);
+                    JObject? tncDocument = JsonConvert.DeserializeObject<JObject>(result);
                     // This throws if the body has no docHtml, and the catch then returns the error
                     // marker.
-                    return wy!.SelectToken("docHtml")!.Value<string>()!;
+                    return tncDocument!.SelectToken("docHtml")!.Value<string>()!;
                 }
                 else
                 {
