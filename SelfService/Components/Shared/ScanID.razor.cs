@@ -238,14 +238,14 @@ namespace SelfService.Components.Shared
                         await JS.InvokeVoidAsync("hideProgress", "");
                         return;
                     }
-                    BPIApplicationTypes app = await bpiService.GetApplicationTypes();
+                    BPIApplicationTypes applicationTypes = await bpiService.GetApplicationTypes();
                     // The debtor lookup needs the id of the application type whose mnemonic is
                     // "IBPF"; if no such type is listed, or the list cannot be read, the search is
                     // reported as unavailable.
-                    var cnp = app?.data.Where(x => x.mnemonic == "IBPF").Select(x => x.id).FirstOrDefault();
-                    if (cnp != null)
+                    var applicationTypeId = applicationTypes?.data.Where(x => x.mnemonic == "IBPF").Select(x => x.id).FirstOrDefault();
+                    if (applicationTypeId != null)
                     {
-                        BPIDebtorPerson debtor = await bpiService.GetPersonDebtor(IDData.IdentityNumber, cnp);
+                        BPIDebtorPerson debtor = await bpiService.GetPersonDebtor(IDData.IdentityNumber, applicationTypeId);
                         // Same rule as the address check: a non-null debtor with null data passes,
                         // and only an empty data list is treated as not found.
                         if (debtor != null && debtor?.data?.Any() != false)
