@@ -65,9 +65,9 @@ namespace SelfService.Models.BPI
     /// wire names.
     /// </summary>
     [JsonProperty("countyId")]
-    public string CountryId { get; set; }
+    public string CountyId { get; set; }
     [JsonProperty("countyName")]
-    public string CountryName { get; set; }
+    public string CountyName { get; set; }
 
     [JsonProperty("localityId")]
     public string LocalityId { get; set; }
