@@ -285,9 +285,7 @@ public partial class BPIRequestInfoPF
             { "[solutionDate]" , "[solutionDate]" },
         };
 
-        var responseMessage = await responseMessageService.ComposeResponseMessage("recipisa", templateVariables);
-
-        return responseMessage;
+        return await responseMessageService.ComposeResponseMessage("recipisa", templateVariables);
     }
 
     /// <summary>
