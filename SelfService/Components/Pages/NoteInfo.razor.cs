@@ -343,7 +343,7 @@ namespace SelfService.Components.Pages
                 NotePaymentSuccess = false;
                 // Error only needs to be non-blank. The details view always shows the fixed
                 // ERROR_PAYMENT_FAILED message, whatever text is stored here.
-                Error = response.ErrorMessage?.ToString() ?? "ERROR_PAYMENT_FAILED";
+                Error = response.ErrorMessage ?? "ERROR_PAYMENT_FAILED";
                 await JS.InvokeVoidAsync("hideProgress", "");
             }
             PaymentInProgress = false;
