@@ -51,8 +51,8 @@ public static class Helper
             int sum = 0;
             for (int i = 0; i < 12; i++)
             {
-                int num = int.Parse(cnp[i].ToString());
-                sum += num * CnpHash[i];
+                int digit = int.Parse(cnp[i].ToString());
+                sum += digit * CnpHash[i];
             }
             // Remainder 10 maps to check digit 1, so the thirteenth digit is always 0 to 9.
             sum %= 11;
