@@ -15,9 +15,9 @@ public static class Helper
         }
 
         /// <summary>
-        /// Weights for the first 12 digits, in order; digit i is multiplied by CnpHash[i].
+        /// Weights for the first 12 digits, in order; digit i is multiplied by CnpWeights[i].
         /// </summary>
-        static readonly int[] CnpHash = { 2, 7, 9, 1, 4, 6, 3, 5, 8, 2, 7, 9 };
+        static readonly int[] CnpWeights = { 2, 7, 9, 1, 4, 6, 3, 5, 8, 2, 7, 9 };
 
         public static bool IsRomanianCnp(string cnp)
         {
@@ -52,7 +52,7 @@ public static class Helper
             for (int i = 0; i < 12; i++)
             {
                 int digit = int.Parse(cnp[i].ToString());
-                sum += digit * CnpHash[i];
+                sum += digit * CnpWeights[i];
             }
             // Remainder 10 maps to check digit 1, so the thirteenth digit is always 0 to 9.
             sum %= 11;
