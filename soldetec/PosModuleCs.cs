@@ -128,7 +128,7 @@ namespace soldetec
 
     public abstract partial class SOLNORIXIoHandlerCs
     {
-        private void InternalDispose2()
+        private void InternalFinalize()
         {
         }
     }

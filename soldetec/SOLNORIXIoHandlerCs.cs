@@ -8,7 +8,7 @@ namespace soldetec
     {
         private void InternalDispose()
         {
-            this.InternalDispose2();
+            this.InternalFinalize();
         }
 
         /// <summary>
@@ -28,7 +28,7 @@ namespace soldetec
             }
             else
             {
-                this.InternalDispose2();
+                this.InternalFinalize();
             }
         }
 
