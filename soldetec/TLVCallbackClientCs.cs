@@ -10,7 +10,7 @@ namespace soldetec
         /// Callback wrapper; native code reaches onResponse and onError through callOnResponse and
         /// callOnError.
         /// </summary>
-        unsafe TLVCallbackClient* tlvCallbackclient = null;
+        unsafe TLVCallbackClient* tlvCallbackClient = null;
 
 
         private void Dispose_()
@@ -22,7 +22,7 @@ namespace soldetec
 
         internal unsafe TLVCallbackClient* getTlvCallbackClient()
         {
-            return tlvCallbackclient;
+            return tlvCallbackClient;
         }
 
         /// <summary>
@@ -30,7 +30,7 @@ namespace soldetec
         /// </summary>
         internal unsafe void callOnError(int errCode)
         {
-            if ((IntPtr)tlvCallbackclient == IntPtr.Zero)
+            if ((IntPtr)tlvCallbackClient == IntPtr.Zero)
             {
                 return;
             }
@@ -43,7 +43,7 @@ namespace soldetec
         /// </summary>
         internal unsafe void callOnResponse(TLVContainer* response, int channelId)
         {
-            if ((IntPtr)tlvCallbackclient == IntPtr.Zero)
+            if ((IntPtr)tlvCallbackClient == IntPtr.Zero)
             {
                 return;
             }
