@@ -17,9 +17,9 @@ namespace soldetec
             EcrModule* module = ecrModule;
             if (IntPtr.Zero != (IntPtr)module)
             {
-                int num= Rallelin.EcrModule.openCs(module);
+                int result = Rallelin.EcrModule.openCs(module);
                 GC.KeepAlive(this);
-                return num;
+                return result;
             }
             GC.KeepAlive(this);
             return 1;
@@ -31,9 +31,9 @@ namespace soldetec
             EcrModule* module = ecrModule;
             if (IntPtr.Zero != (IntPtr)module)
             {
-                bool flag = Rallelin.EcrModule.isConnectedCs(module);
+                bool connected = Rallelin.EcrModule.isConnectedCs(module);
                 GC.KeepAlive(this);
-                return flag;
+                return connected;
             }
             GC.KeepAlive(this);
             return false;

@@ -21,7 +21,7 @@ namespace soldetec
         /// </summary>
         public unsafe int start(TLVContainerCs request, ResponseCallbackCs callback)
         {
-            int num = Rallelin.PosModule.startCs(posModule, request.getTlvContainer(),
+            int result = Rallelin.PosModule.startCs(posModule, request.getTlvContainer(),
                 response =>
                 {
                     // The callback copies what it keeps, so the response is freed once it returns.
@@ -30,7 +30,7 @@ namespace soldetec
                 },
                 callback.onInternalError, callback.onTimerUpdate);
             GC.KeepAlive(this);
-            return num;
+            return result;
         }
 
         public unsafe void Dispose()

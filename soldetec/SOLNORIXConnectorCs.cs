@@ -15,9 +15,9 @@ namespace soldetec
             SOLNORIXConnector* connector = this.solnoRixConnector;
             if (IntPtr.Zero != (IntPtr)connector)
             {
-                int num= Rallelin.SOLNORIXConnector.openCs(connector);
+                int result = Rallelin.SOLNORIXConnector.openCs(connector);
                 GC.KeepAlive(this);
-                return num;
+                return result;
             }
             GC.KeepAlive(this);
             return -1;
@@ -45,9 +45,9 @@ namespace soldetec
             SOLNORIXConnector* connector = solnoRixConnector;
             if (IntPtr.Zero != (IntPtr)connector)
             {
-                int num= Rallelin.SOLNORIXConnector.executeCs(this.solnoRixConnector, request.getTlvContainer(), response.getTlvContainer(), channelId, timeout);
+                int result = Rallelin.SOLNORIXConnector.executeCs(this.solnoRixConnector, request.getTlvContainer(), response.getTlvContainer(), channelId, timeout);
                 GC.KeepAlive(this);
-                return num;
+                return result;
             }
             GC.KeepAlive(this);
             return -1;
@@ -58,9 +58,9 @@ namespace soldetec
             SOLNORIXConnector* connector = solnoRixConnector;
             if (IntPtr.Zero != (IntPtr)connector)
             {
-                int num = Rallelin.SOLNORIXConnector.setTLVCallbackCs(connector, callback.getTlvCallbackClient(), channelId);
+                int result = Rallelin.SOLNORIXConnector.setTLVCallbackCs(connector, callback.getTlvCallbackClient(), channelId);
                 GC.KeepAlive(this);
-                return num;
+                return result;
             }
             GC.KeepAlive(this);
             return -1;
@@ -71,9 +71,9 @@ namespace soldetec
             SOLNORIXConnector* connector = this.solnoRixConnector;
             if (IntPtr.Zero != (IntPtr)connector)
             {
-                int num = Rallelin.SOLNORIXConnector.setTLVCallbackCs(connector, callback.getTlvCallbackServer(), channelId);
+                int result = Rallelin.SOLNORIXConnector.setTLVCallbackCs(connector, callback.getTlvCallbackServer(), channelId);
                 GC.KeepAlive(this);
-                return num;
+                return result;
             }
             GC.KeepAlive(this);
             return -1;
@@ -85,9 +85,9 @@ namespace soldetec
             SOLNORIXConnector* connector = solnoRixConnector;
             if (IntPtr.Zero != (IntPtr)connector)
             {
-                bool flag = Rallelin.SOLNORIXConnector.isConnectedCs(connector);
+                bool connected = Rallelin.SOLNORIXConnector.isConnectedCs(connector);
                 GC.KeepAlive(this);
-                return flag;
+                return connected;
             }
             GC.KeepAlive(this);
             return false;
@@ -98,9 +98,9 @@ namespace soldetec
             SOLNORIXConnector* connector = this.solnoRixConnector;
             if (IntPtr.Zero != (IntPtr)connector)
             {
-                int num= Rallelin.SOLNORIXConnector.getStatusCs(connector);
+                int status = Rallelin.SOLNORIXConnector.getStatusCs(connector);
                 GC.KeepAlive(this);
-                return num;
+                return status;
             }
             GC.KeepAlive(this);
             return 0;
@@ -114,9 +114,9 @@ namespace soldetec
             SOLNORIXConnector* connector = this.solnoRixConnector;
             if (IntPtr.Zero != (IntPtr)connector)
             {
-                int num = Rallelin.SOLNORIXConnector.closeCs(connector);
+                int result = Rallelin.SOLNORIXConnector.closeCs(connector);
                 GC.KeepAlive(this);
-                return num;
+                return result;
             }
             GC.KeepAlive(this);
             return 0;
