@@ -16,7 +16,7 @@ namespace soldetec
         [SpecialName]
         public unsafe SOLNORIXKeepAliveCs op_Assign(SOLNORIXKeepAliveCs o)
         {
-            SOLNORIXKeepAlive* alive;
+            SOLNORIXKeepAlive* configured;
             // Read before the old block is freed, since o may be this object.
             int interval = o.getInterval(), inactivityTimeout = o.getInactivityTimeout();
             SOLNORIXKeepAlive* old = config;
@@ -27,31 +27,31 @@ namespace soldetec
                 Rallelin.SOLNORIXKeepAlive.destructCs(old);
                 Rallelin.SOLNORIXKeepAlive.deleteCs(old, 8u);
             }
-            SOLNORIXKeepAlive* alive2 = (SOLNORIXKeepAlive*)Rallelin.SOLNORIXKeepAlive.newCs(8u);
-            bool flag = false;
+            SOLNORIXKeepAlive* block = (SOLNORIXKeepAlive*)Rallelin.SOLNORIXKeepAlive.newCs(8u);
+            bool created = false;
             try
             {
-                if (alive2 != null)
+                if (block != null)
                 {
-                    alive = Rallelin.SOLNORIXKeepAlive.configCs(alive2, interval, inactivityTimeout);
-                    flag = true;
+                    configured = Rallelin.SOLNORIXKeepAlive.configCs(block, interval, inactivityTimeout);
+                    created = true;
                 }
                 else
                 {
-                    alive = null;
-                    flag = true;
+                    configured = null;
+                    created = true;
                 }
             }
             finally
             {
-                // flag stays false only if configCs threw, and then the new block is freed here
+                // created stays false only if configCs threw, and then the new block is freed here
                 // before config is assigned.
-                if (!flag)
+                if (!created)
                 {
-                    Rallelin.SOLNORIXKeepAlive.deleteCs(alive2, 8u);
+                    Rallelin.SOLNORIXKeepAlive.deleteCs(block, 8u);
                 }
             }
-            config = alive;
+            config = configured;
             // Keeps this alive until config is stored, so finalization cannot run partway through.
             GC.KeepAlive(this);
             return this;
@@ -59,13 +59,11 @@ namespace soldetec
 
         private unsafe void Dispose_()
         {
-            SOLNORIXKeepAlive* alive;
-            SOLNORIXKeepAlive* alive2 = config;
-            if (alive2 != null)
+            SOLNORIXKeepAlive* block = config;
+            if (block != null)
             {
-                alive = alive2;
-                Rallelin.SOLNORIXKeepAlive.destructCs(alive);
-                Rallelin.SOLNORIXKeepAlive.deleteCs(alive, 8u);
+                Rallelin.SOLNORIXKeepAlive.destructCs(block);
+                Rallelin.SOLNORIXKeepAlive.deleteCs(block, 8u);
                 config = null;
             }
         }
@@ -73,33 +71,33 @@ namespace soldetec
         public unsafe int getInterval()
         {
             SOLNORIXKeepAlive* config = this.config;
-            int num;
+            int interval;
             if (config != null)
             {
-                num = Rallelin.SOLNORIXKeepAlive.getIntervalCs(config);
+                interval = Rallelin.SOLNORIXKeepAlive.getIntervalCs(config);
             }
             else
             {
-                num = 0;
+                interval = 0;
             }
             GC.KeepAlive(this);
-            return num;
+            return interval;
         }
 
         public unsafe int getInactivityTimeout()
         {
             SOLNORIXKeepAlive* config = this.config;
-            int num;
+            int inactivityTimeout;
             if (config != null)
             {
-                num = Rallelin.SOLNORIXKeepAlive.getInactivityTimeoutCs(config);
+                inactivityTimeout = Rallelin.SOLNORIXKeepAlive.getInactivityTimeoutCs(config);
             }
             else
             {
-                num = 0;
+                inactivityTimeout = 0;
             }
             GC.KeepAlive(this);
-            return num;
+            return inactivityTimeout;
         }
 
         internal unsafe SOLNORIXKeepAlive* getConfig()
