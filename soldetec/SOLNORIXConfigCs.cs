@@ -18,8 +18,7 @@ namespace soldetec
         public unsafe SOLNORIXConfigCs(int uuid, SOLNORIXIoHandlerCs transport)
         {
             string logFileName = "ecr.log";
-            string path = logFileName;
-            IntPtr ptr = Marshal.StringToHGlobalAnsi(path);
+            IntPtr ptr = Marshal.StringToHGlobalAnsi(logFileName);
             sbyte* sbytePtr = (sbyte*)ptr.ToPointer();
             // The 48-byte size passed to newCs must match the one passed to deleteCs here and in
             // Dispose_.
@@ -61,8 +60,7 @@ namespace soldetec
             IntPtr ptrparity = Marshal.StringToHGlobalAnsi(parity);
             sbyte* parity2 = (sbyte*)ptrparity.ToPointer();
 
-            string path = logFileName;
-            IntPtr ptr2 = Marshal.StringToHGlobalAnsi(path);
+            IntPtr ptr2 = Marshal.StringToHGlobalAnsi(logFileName);
             sbyte* sbytePtr = (sbyte*)ptr2.ToPointer();
             SOLNORIXConfig* memory = (SOLNORIXConfig*)Rallelin.SOLNORIX.newCs(48u);
             bool created = false;
@@ -89,8 +87,7 @@ namespace soldetec
             string logFileName = "ecr.log";
             IntPtr ptr = Marshal.StringToHGlobalAnsi(host);
             sbyte* str = (sbyte*)ptr.ToPointer();
-            string path = logFileName;
-            IntPtr ptr2 = Marshal.StringToHGlobalAnsi(path);
+            IntPtr ptr2 = Marshal.StringToHGlobalAnsi(logFileName);
             sbyte* sbytePtr = (sbyte*)ptr2.ToPointer();
             SOLNORIXConfig* memory = (SOLNORIXConfig*)Rallelin.SOLNORIX.newCs(48u);
             bool created = false;
@@ -135,8 +132,7 @@ namespace soldetec
         {
             SOLNORIXConfig* ptr =config;
             if (IntPtr.Zero != (IntPtr)ptr) {
-                string cs = new String(Rallelin.SOLNORIX.getComNameCs(ptr));
-                return cs;
+                return new String(Rallelin.SOLNORIX.getComNameCs(ptr));
             }
             return null;
 }
@@ -155,8 +151,7 @@ namespace soldetec
         {
             SOLNORIXConfig* ptr =config;
             if (IntPtr.Zero != (IntPtr)ptr) {
-                string cs = new String(Rallelin.SOLNORIX.getHostCs(ptr));
-                return cs;
+                return new String(Rallelin.SOLNORIX.getHostCs(ptr));
             }
             return null;
         }
@@ -175,8 +170,7 @@ namespace soldetec
         {
             SOLNORIXConfig* ptr =config;
             if (IntPtr.Zero != (IntPtr)ptr) {
-                string cs = new string(Rallelin.SOLNORIX.getParityCs(ptr));
-                return cs;
+                return new string(Rallelin.SOLNORIX.getParityCs(ptr));
             }
             return null;
         }
