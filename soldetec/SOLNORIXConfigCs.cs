@@ -18,8 +18,8 @@ namespace soldetec
         public unsafe SOLNORIXConfigCs(int uuid, SOLNORIXIoHandlerCs transport)
         {
             string logFileName = "ecr.log";
-            IntPtr ptr = Marshal.StringToHGlobalAnsi(logFileName);
-            sbyte* sbytePtr = (sbyte*)ptr.ToPointer();
+            IntPtr logFilePtr = Marshal.StringToHGlobalAnsi(logFileName);
+            sbyte* logFileAnsi = (sbyte*)logFilePtr.ToPointer();
             // The 48-byte size passed to newCs must match the one passed to deleteCs here and in
             // Dispose_.
             SOLNORIXConfig* memory = (SOLNORIXConfig*)Rallelin.SOLNORIX.newCs(48u);
@@ -28,7 +28,7 @@ namespace soldetec
             {
                 // If newCs returned null, config stays null and the object acts as unconfigured
                 // rather than throwing.
-                config = memory != null ? Rallelin.SOLNORIX.configCs(memory, uuid, transport.getTransport(), sbytePtr, 5) : null;
+                config = memory != null ? Rallelin.SOLNORIX.configCs(memory, uuid, transport.getTransport(), logFileAnsi, 5) : null;
                 created = true;
             }
             finally
@@ -55,18 +55,18 @@ namespace soldetec
         public unsafe SOLNORIXConfigCs(int uuid, String comName, int speed, int dataBits, String parity, int stopBits)
         {
             string logFileName = "ecr.log"; 
-            IntPtr ptr = Marshal.StringToHGlobalAnsi(comName);
-            sbyte* str = (sbyte*)ptr.ToPointer();
-            IntPtr ptrparity = Marshal.StringToHGlobalAnsi(parity);
-            sbyte* parity2 = (sbyte*)ptrparity.ToPointer();
+            IntPtr comNamePtr = Marshal.StringToHGlobalAnsi(comName);
+            sbyte* comNameAnsi = (sbyte*)comNamePtr.ToPointer();
+            IntPtr parityPtr = Marshal.StringToHGlobalAnsi(parity);
+            sbyte* parityAnsi = (sbyte*)parityPtr.ToPointer();
 
-            IntPtr ptr2 = Marshal.StringToHGlobalAnsi(logFileName);
-            sbyte* sbytePtr = (sbyte*)ptr2.ToPointer();
+            IntPtr logFilePtr = Marshal.StringToHGlobalAnsi(logFileName);
+            sbyte* logFileAnsi = (sbyte*)logFilePtr.ToPointer();
             SOLNORIXConfig* memory = (SOLNORIXConfig*)Rallelin.SOLNORIX.newCs(48u);
             bool created = false;
             try
             {
-                config = memory != null ? Rallelin.SOLNORIX.configCs(memory, uuid, str, speed, dataBits, parity2, stopBits, sbytePtr, 5) : null;
+                config = memory != null ? Rallelin.SOLNORIX.configCs(memory, uuid, comNameAnsi, speed, dataBits, parityAnsi, stopBits, logFileAnsi, 5) : null;
                 created = true;
             }
             finally
@@ -85,15 +85,15 @@ namespace soldetec
         public unsafe SOLNORIXConfigCs(int uuid, String host, int port, int mode)
         {
             string logFileName = "ecr.log";
-            IntPtr ptr = Marshal.StringToHGlobalAnsi(host);
-            sbyte* str = (sbyte*)ptr.ToPointer();
-            IntPtr ptr2 = Marshal.StringToHGlobalAnsi(logFileName);
-            sbyte* sbytePtr = (sbyte*)ptr2.ToPointer();
+            IntPtr hostPtr = Marshal.StringToHGlobalAnsi(host);
+            sbyte* hostAnsi = (sbyte*)hostPtr.ToPointer();
+            IntPtr logFilePtr = Marshal.StringToHGlobalAnsi(logFileName);
+            sbyte* logFileAnsi = (sbyte*)logFilePtr.ToPointer();
             SOLNORIXConfig* memory = (SOLNORIXConfig*)Rallelin.SOLNORIX.newCs(48u);
             bool created = false;
             try
             {
-                config = memory != null ? Rallelin.SOLNORIX.configCs(memory, uuid, str, port, mode, sbytePtr, 5) : null;
+                config = memory != null ? Rallelin.SOLNORIX.configCs(memory, uuid, hostAnsi, port, mode, logFileAnsi, 5) : null;
                 created = true;
             }
             finally
