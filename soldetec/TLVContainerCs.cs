@@ -10,35 +10,35 @@ namespace soldetec
     public class TLVContainerCs : IDisposable
     {
         private unsafe TLVContainer* tlvContainer;
-        internal unsafe TLVContainerCs(ref TLVContainer owner)
+        internal unsafe TLVContainerCs(ref TLVContainer other)
         {
-            // If TLVContainer_construct throws, flag stays false and the finally block frees the
-            // raw allocation, so nothing leaks when construction fails.
+            // If TLVContainer_construct throws, constructed stays false and the finally block frees
+            // the raw allocation, so nothing leaks when construction fails.
             TLVContainer* ptr = (TLVContainer*)Module1.@new(4u);
-            bool flag = false;
-            TLVContainer* containerOwner;
+            bool constructed = false;
+            TLVContainer* container;
             try
             {
                 if (ptr != null)
                 {
-                    containerOwner = Module1.TLVContainer_construct(ptr, ref owner);
+                    container = Module1.TLVContainer_construct(ptr, ref other);
                 }
                 else
                 {
-                    containerOwner = null;
+                    container = null;
                 }
-                flag = true;
+                constructed = true;
             }
             finally
             {
-                if (!flag)
+                if (!constructed)
                 {
                     Module1.delete(ptr, 4u);
                 }
             }
             // Assigned only after construction succeeds; KeepAlive holds this object until the
             // pointer is stored.
-            this.tlvContainer = containerOwner;
+            this.tlvContainer = container;
             GC.KeepAlive(this);
         }
 
@@ -46,9 +46,9 @@ namespace soldetec
         /// Wraps an existing native pointer without copying it; InternalDispose will later destruct
         /// and delete it, so the caller hands over ownership.
         /// </summary>
-        internal unsafe TLVContainerCs(TLVContainer* owner)
+        internal unsafe TLVContainerCs(TLVContainer* container)
         {
-            this.tlvContainer = owner;
+            this.tlvContainer = container;
         }
 
         /// <summary>
@@ -58,57 +58,57 @@ namespace soldetec
         public unsafe TLVContainerCs(TLVContainerCs tlvContainer)
         {
             TLVContainer* ptr = (TLVContainer*)Module1.@new(4u);
-            bool flag = false;
-            TLVContainer* containerOwner;
+            bool constructed = false;
+            TLVContainer* container;
             try
             {
                 if (ptr != null)
                 {
                     TLVContainer* tlvContainer2 = tlvContainer.tlvContainer;
-                    containerOwner = Module1.TLVContainer_construct(ptr, ref *tlvContainer2);
+                    container = Module1.TLVContainer_construct(ptr, ref *tlvContainer2);
                 }
                 else
                 {
-                    containerOwner = null;
+                    container = null;
                 }
-                flag = true;
+                constructed = true;
             }
             finally
             {
-                if (!flag)
+                if (!constructed)
                 {
                     Module1.delete(ptr, 4u);
                 }
             }
-            this.tlvContainer = containerOwner;
+            this.tlvContainer = container;
             GC.KeepAlive(this);
         }
 
         public unsafe TLVContainerCs()
         {
             TLVContainer* ptr = (TLVContainer*)Module1.@new(4u);
-            bool flag = false;
-            TLVContainer* containerOwner;
+            bool constructed = false;
+            TLVContainer* container;
             try
             {
                 if (ptr != null)
                 {
-                    containerOwner = Module1.TLVContainer_construct(ptr);
+                    container = Module1.TLVContainer_construct(ptr);
                 }
                 else
                 {
-                    containerOwner = null;
+                    container = null;
                 }
-                flag = true;
+                constructed = true;
             }
             finally
             {
-                if (!flag)
+                if (!constructed)
                 {
                     Module1.delete(ptr, 4u);
                 }
             }
-            this.tlvContainer = containerOwner;
+            this.tlvContainer = container;
             GC.KeepAlive(this);
         }
 
