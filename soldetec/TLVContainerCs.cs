@@ -64,8 +64,7 @@ namespace soldetec
             {
                 if (ptr != null)
                 {
-                    TLVContainer* tlvContainer2 = tlvContainer.tlvContainer;
-                    container = Module1.TLVContainer_construct(ptr, ref *tlvContainer2);
+                    container = Module1.TLVContainer_construct(ptr, ref *tlvContainer.tlvContainer);
                 }
                 else
                 {
@@ -119,12 +118,10 @@ namespace soldetec
         private unsafe void InternalDispose()
         {
             TLVContainer* ptr = this.tlvContainer;
-            bool flag = ptr != null;
-            if (flag)
+            if (ptr != null)
             {
-                TLVContainer* ptr2 = ptr;
-                Module1.TLVContainer_destruct(ptr2);
-                Module1.delete(ptr2, 4u);
+                Module1.TLVContainer_destruct(ptr);
+                Module1.delete(ptr, 4u);
                 this.tlvContainer = null;
             }
             GC.KeepAlive(this);
@@ -133,8 +130,7 @@ namespace soldetec
         public unsafe void add(ushort tag, long value)
         {
             TLVContainer* ptr = this.tlvContainer;
-            bool flag = ptr != null;
-            if (flag)
+            if (ptr != null)
             {
                 Module1.TLVContainer_add(ptr, tag, value);
             }
@@ -148,8 +144,7 @@ namespace soldetec
         public unsafe void add(ushort tag, uint value)
         {
             TLVContainer* ptr = this.tlvContainer;
-            bool flag = ptr != null;
-            if (flag)
+            if (ptr != null)
             {
                 Module1.TLVContainer_add(ptr, tag, (int)value);
             }
@@ -159,8 +154,7 @@ namespace soldetec
         public unsafe void add(ushort tag, int value)
         {
             TLVContainer* ptr = this.tlvContainer;
-            bool flag = ptr != null;
-            if (flag)
+            if (ptr != null)
             {
                 Module1.TLVContainer_add(ptr, tag, value);
             }
@@ -173,8 +167,7 @@ namespace soldetec
         public unsafe void add(ushort tag, ushort value)
         {
             TLVContainer* ptr = this.tlvContainer;
-            bool flag = ptr != null;
-            if (flag)
+            if (ptr != null)
             {
                 Module1.TLVContainer_add(ptr, tag, (short)value);
             }
@@ -184,8 +177,7 @@ namespace soldetec
         public unsafe void add(ushort tag, short value)
         {
             TLVContainer* ptr = this.tlvContainer;
-            bool flag = ptr != null;
-            if (flag)
+            if (ptr != null)
             {
                 Module1.TLVContainer_add(ptr, tag, value);
             }
@@ -198,8 +190,7 @@ namespace soldetec
         public unsafe void add(ushort tag, byte value)
         {
             TLVContainer* ptr = this.tlvContainer;
-            bool flag = ptr != null;
-            if (flag)
+            if (ptr != null)
             {
                 Module1.TLVContainer_add(ptr, tag, (sbyte)value);
             }
@@ -250,8 +241,7 @@ namespace soldetec
         public unsafe void clear()
         {
             TLVContainer* ptr = this.tlvContainer;
-            bool flag = ptr != null;
-            if (flag)
+            if (ptr != null)
             {
                 Module1.TLVContainer_clear(ptr);
             }
