@@ -11,13 +11,11 @@ namespace soldetec
         /// </summary>
         public unsafe long getCrn()
         {
-            bool flag = this.request != null;
             long result;
-            if (flag)
+            if (this.request != null)
             {
-                long num = Module1.BaseRequest_getCrn(this.request);
+                result = Module1.BaseRequest_getCrn(this.request);
                 GC.KeepAlive(this);
-                result = num;
             }
             else
             {

@@ -10,13 +10,11 @@ namespace soldetec
         public unsafe long getCrn()
         {
             // Each getter checks for a missing native response and then returns 0 or null.
-            bool responseIsEcrSdk = this.response != null;
             long result;
-            if (responseIsEcrSdk)
+            if (this.response != null)
             {
-                long num = Module1.BaseResponse_getCrn(this.response);
+                result = Module1.BaseResponse_getCrn(this.response);
                 GC.KeepAlive(this);
-                result = num;
             }
             else
             {
@@ -27,9 +25,7 @@ namespace soldetec
         }
         public unsafe string getRespCode()
         {
-            bool responseIsEcrSdk = this.response != null;
-            string result;
-            if (responseIsEcrSdk)
+            if (this.response != null)
             {
                 std.basic_string* ptr = Module1.BaseResponse_getRespCode(this.response);
                 // Reads the native string directly: the word at byte offset 20 is its capacity.
@@ -45,25 +41,19 @@ namespace soldetec
                 {
                     chars = (sbyte*)ptr;
                 }
-                sbyte* text = chars;
-                bool flag3 = text != null;
-                if (flag3)
+                if (chars != null)
                 {
                     GC.KeepAlive(this);
                     // Decodes the bytes through the sbyte* string constructor, which reads up to
                     // the first zero byte.
-                    result = new string(text);
-                    return result;
+                    return new string(chars);
                 }
             }
-            result = null;
-            return result;
+            return null;
         }
         public unsafe string getMessage()
         {
-            bool responseIsEcrSdk = this.response != null;
-            string result;
-            if (responseIsEcrSdk)
+            if (this.response != null)
             {
                 std.basic_string* ptr = Module1.BaseResponse_getText(this.response);
                 bool hasLongString = *(uint*)((byte*)ptr + 20) > 15u;
@@ -76,17 +66,13 @@ namespace soldetec
                 {
                     chars = (sbyte*)ptr;
                 }
-                sbyte* text = chars;
-                bool flag3 = text != null;
-                if (flag3)
+                if (chars != null)
                 {
                     GC.KeepAlive(this);
-                    result = new string(text);
-                    return result;
+                    return new string(chars);
                 }
             }
-            result = null;
-            return result;
+            return null;
         }
         /// <summary>
         /// Returns 0 when there is no response, the same value as EcrConstantsCs.ResponseNoError,
@@ -94,13 +80,11 @@ namespace soldetec
         /// </summary>
         public unsafe uint getResult()
         {
-            bool responseIsEcrSdk = this.response != null;
             uint result;
-            if (responseIsEcrSdk)
+            if (this.response != null)
             {
-                uint num = Module1.BaseResponse_getResult(this.response);
+                result = Module1.BaseResponse_getResult(this.response);
                 GC.KeepAlive(this);
-                result = num;
             }
             else
             {
