@@ -10,13 +10,11 @@ namespace soldetec
     {
         public unsafe long getAmount()
         {
-            bool flag = this.request != null;
             long result;
-            if (flag)
+            if (this.request != null)
             {
-                long num = Module1.BillPaymentRequest_getAmount((BillPaymentRequest*)this.request);
+                result = Module1.BillPaymentRequest_getAmount((BillPaymentRequest*)this.request);
                 GC.KeepAlive(this);
-                result = num;
             }
             else
             {
@@ -28,13 +26,11 @@ namespace soldetec
 
         public unsafe uint getCurrency()
         {
-            bool flag = this.request != null;
             uint result;
-            if (flag)
+            if (this.request != null)
             {
-                uint num = Module1.BillPaymentRequest_getCurrency((BillPaymentRequest*)this.request);
+                result = Module1.BillPaymentRequest_getCurrency((BillPaymentRequest*)this.request);
                 GC.KeepAlive(this);
-                result = num;
             }
             else
             {

@@ -10,13 +10,11 @@ namespace soldetec
     {
         public unsafe long getAmount()
         {
-            bool flag = this.response != null;
             long result;
-            if (flag)
+            if (this.response != null)
             {
-                long num = Module1.BillPaymentResponse_getAmount((BillPaymentResponse*)this.response);
+                result = Module1.BillPaymentResponse_getAmount((BillPaymentResponse*)this.response);
                 GC.KeepAlive(this);
-                result = num;
             }
             else
             {
@@ -28,9 +26,7 @@ namespace soldetec
 
         public unsafe string getReceipt()
         {
-            bool flag = this.response != null;
-            string result;
-            if (flag)
+            if (this.response != null)
             {
                 std.basic_string* ptr = Module1.BillPaymentResponse_getReceipt((BillPaymentResponse*)this.response);
                 // Same layout test as the base class: capacity at offset 20, and above 15 the
@@ -45,17 +41,13 @@ namespace soldetec
                 {
                     chars = (sbyte*)ptr;
                 }
-                sbyte* text = chars;
-                bool flag3 = text != null;
-                if (flag3)
+                if (chars != null)
                 {
                     GC.KeepAlive(this);
-                    result = new string(text);
-                    return result;
+                    return new string(chars);
                 }
             }
-            result = null;
-            return result;
+            return null;
         }
     }
 }

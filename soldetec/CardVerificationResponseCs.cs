@@ -10,9 +10,7 @@ namespace soldetec
     {
         public unsafe string getReceipt()
         {
-            bool flag = this.response != null;
-            string result;
-            if (flag)
+            if (this.response != null)
             {
                 std.basic_string* ptr = Module1.CardVerificationResponse_getReceipt((CardVerificationResponse*)this.response);
                 // Same test as the base class: a capacity above 15 means the characters are read
@@ -27,17 +25,13 @@ namespace soldetec
                 {
                     chars = (sbyte*)ptr;
                 }
-                sbyte* text = chars;
-                bool flag3 = text != null;
-                if (flag3)
+                if (chars != null)
                 {
                     GC.KeepAlive(this);
-                    result = new string(text);
-                    return result;
+                    return new string(chars);
                 }
             }
-            result = null;
-            return result;
+            return null;
         }
     }
 }

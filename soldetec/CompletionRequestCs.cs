@@ -10,13 +10,11 @@ namespace soldetec
     {
         public unsafe long getAmount()
         {
-            bool flag = this.request != null;
             long result;
-            if (flag)
+            if (this.request != null)
             {
-                long num = Module1.CompletionRequest_getAmount((CompletionRequest*)this.request);
+                result = Module1.CompletionRequest_getAmount((CompletionRequest*)this.request);
                 GC.KeepAlive(this);
-                result = num;
             }
             else
             {
@@ -28,13 +26,11 @@ namespace soldetec
 
         public unsafe uint getCurrency()
         {
-            bool flag = this.request != null;
             uint result;
-            if (flag)
+            if (this.request != null)
             {
-                uint num = Module1.CompletionRequest_getCurrency((CompletionRequest*)this.request);
+                result = Module1.CompletionRequest_getCurrency((CompletionRequest*)this.request);
                 GC.KeepAlive(this);
-                result = num;
             }
             else
             {
