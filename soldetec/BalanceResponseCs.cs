@@ -31,9 +31,9 @@ namespace soldetec
                 std.basic_string* ptr = Module1.BalanceResponse_getReceipt((BalanceResponse*)this.response);
                 // Uses the same inline-versus-heap test as BaseResponseCs: a capacity above 15
                 // means the text is in a separate buffer.
-                bool flag2 = *(uint*)((byte*)ptr + 20) > 15u;
+                bool hasLongString = *(uint*)((byte*)ptr + 20) > 15u;
                 sbyte* chars;
-                if (flag2)
+                if (hasLongString)
                 {
                     chars = *(sbyte**)ptr;
                 }

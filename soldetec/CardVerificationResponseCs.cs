@@ -15,9 +15,9 @@ namespace soldetec
                 std.basic_string* ptr = Module1.CardVerificationResponse_getReceipt((CardVerificationResponse*)this.response);
                 // Same test as the base class: a capacity above 15 means the characters are read
                 // through the heap pointer.
-                bool flag2 = *(uint*)((byte*)ptr + 20) > 15u;
+                bool hasLongString = *(uint*)((byte*)ptr + 20) > 15u;
                 sbyte* chars;
-                if (flag2)
+                if (hasLongString)
                 {
                     chars = *(sbyte**)ptr;
                 }

@@ -31,9 +31,9 @@ namespace soldetec
                 std.basic_string* ptr = Module1.CompletionResponse_getReceipt((CompletionResponse*)this.response);
                 // Same layout test as the base class: capacity at offset 20, and above 15 the text
                 // is on the heap.
-                bool flag2 = *(uint*)((byte*)ptr + 20) > 15u;
+                bool hasLongString = *(uint*)((byte*)ptr + 20) > 15u;
                 sbyte* chars;
-                if (flag2)
+                if (hasLongString)
                 {
                     chars = *(sbyte**)ptr;
                 }
