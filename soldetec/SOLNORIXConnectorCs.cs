@@ -53,7 +53,7 @@ namespace soldetec
             return -1;
         }
 
-        public unsafe int setTLVCallBack(TLVCallbackClientCs callback, int channelId)
+        public unsafe int setTLVCallback(TLVCallbackClientCs callback, int channelId)
         {
             SOLNORIXConnector* connector = solnoRixConnector;
             if (IntPtr.Zero != (IntPtr)connector)
