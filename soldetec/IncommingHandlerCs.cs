@@ -17,7 +17,7 @@ namespace soldetec
             this.Release_();
         }
 
-        public abstract int onRequest(TLVContainerCs response);
+        public abstract int onRequest(TLVContainerCs request);
 
         public abstract void onCancel();
 
@@ -29,13 +29,13 @@ namespace soldetec
         /// <summary>
         /// Returns 2 once the native handler pointer is null; otherwise the result from onRequest.
         /// </summary>
-        internal unsafe int callOnRequest(TLVContainer* response)
+        internal unsafe int callOnRequest(TLVContainer* request)
         {
             if (IntPtr.Zero == (IntPtr)incommingHandler)
             {
                 return 2;
             }
-            return onRequest(new TLVContainerCs(response));
+            return onRequest(new TLVContainerCs(request));
         }
 
         internal unsafe void callOnCancel()
