@@ -14,11 +14,11 @@ namespace soldetec
         unsafe SOLNORIXKeepAlive* config = null;
 
         [SpecialName]
-        public unsafe SOLNORIXKeepAliveCs op_Assign(SOLNORIXKeepAliveCs o)
+        public unsafe SOLNORIXKeepAliveCs op_Assign(SOLNORIXKeepAliveCs other)
         {
             SOLNORIXKeepAlive* configured;
-            // Read before the old block is freed, since o may be this object.
-            int interval = o.getInterval(), inactivityTimeout = o.getInactivityTimeout();
+            // Read before the old block is freed, since other may be this object.
+            int interval = other.getInterval(), inactivityTimeout = other.getInactivityTimeout();
             SOLNORIXKeepAlive* old = config;
             if (old != null)
             {
