@@ -10,16 +10,14 @@ namespace soldetec
     {
         public unsafe string getReceipt()
         {
-            bool flag = this.response != null;
-            string result;
-            if (flag)
+            if (this.response != null)
             {
                 std.basic_string* ptr = Module1.CardVerificationResponse_getReceipt((CardVerificationResponse*)this.response);
                 // Same test as the base class: a capacity above 15 means the characters are read
                 // through the heap pointer.
-                bool flag2 = *(uint*)((byte*)ptr + 20) > 15u;
+                bool hasLongString = *(uint*)((byte*)ptr + 20) > 15u;
                 sbyte* chars;
-                if (flag2)
+                if (hasLongString)
                 {
                     chars = *(sbyte**)ptr;
                 }
@@ -27,17 +25,13 @@ namespace soldetec
                 {
                     chars = (sbyte*)ptr;
                 }
-                sbyte* text = chars;
-                bool flag3 = text != null;
-                if (flag3)
+                if (chars != null)
                 {
                     GC.KeepAlive(this);
-                    result = new string(text);
-                    return result;
+                    return new string(chars);
                 }
             }
-            result = null;
-            return result;
+            return null;
         }
     }
 }

@@ -10,35 +10,35 @@ namespace soldetec
     public class TLVContainerCs : IDisposable
     {
         private unsafe TLVContainer* tlvContainer;
-        internal unsafe TLVContainerCs(ref TLVContainer owner)
+        internal unsafe TLVContainerCs(ref TLVContainer other)
         {
-            // If TLVContainer_construct throws, flag stays false and the finally block frees the
-            // raw allocation, so nothing leaks when construction fails.
+            // If TLVContainer_construct throws, constructed stays false and the finally block frees
+            // the raw allocation, so nothing leaks when construction fails.
             TLVContainer* ptr = (TLVContainer*)Module1.@new(4u);
-            bool flag = false;
-            TLVContainer* containerOwner;
+            bool constructed = false;
+            TLVContainer* container;
             try
             {
                 if (ptr != null)
                 {
-                    containerOwner = Module1.TLVContainer_construct(ptr, ref owner);
+                    container = Module1.TLVContainer_construct(ptr, ref other);
                 }
                 else
                 {
-                    containerOwner = null;
+                    container = null;
                 }
-                flag = true;
+                constructed = true;
             }
             finally
             {
-                if (!flag)
+                if (!constructed)
                 {
                     Module1.delete(ptr, 4u);
                 }
             }
             // Assigned only after construction succeeds; KeepAlive holds this object until the
             // pointer is stored.
-            this.tlvContainer = containerOwner;
+            this.tlvContainer = container;
             GC.KeepAlive(this);
         }
 
@@ -46,9 +46,9 @@ namespace soldetec
         /// Wraps an existing native pointer without copying it; InternalDispose will later destruct
         /// and delete it, so the caller hands over ownership.
         /// </summary>
-        internal unsafe TLVContainerCs(TLVContainer* owner)
+        internal unsafe TLVContainerCs(TLVContainer* container)
         {
-            this.tlvContainer = owner;
+            this.tlvContainer = container;
         }
 
         /// <summary>
@@ -58,57 +58,56 @@ namespace soldetec
         public unsafe TLVContainerCs(TLVContainerCs tlvContainer)
         {
             TLVContainer* ptr = (TLVContainer*)Module1.@new(4u);
-            bool flag = false;
-            TLVContainer* containerOwner;
+            bool constructed = false;
+            TLVContainer* container;
             try
             {
                 if (ptr != null)
                 {
-                    TLVContainer* tlvContainer2 = tlvContainer.tlvContainer;
-                    containerOwner = Module1.TLVContainer_construct(ptr, ref *tlvContainer2);
+                    container = Module1.TLVContainer_construct(ptr, ref *tlvContainer.tlvContainer);
                 }
                 else
                 {
-                    containerOwner = null;
+                    container = null;
                 }
-                flag = true;
+                constructed = true;
             }
             finally
             {
-                if (!flag)
+                if (!constructed)
                 {
                     Module1.delete(ptr, 4u);
                 }
             }
-            this.tlvContainer = containerOwner;
+            this.tlvContainer = container;
             GC.KeepAlive(this);
         }
 
         public unsafe TLVContainerCs()
         {
             TLVContainer* ptr = (TLVContainer*)Module1.@new(4u);
-            bool flag = false;
-            TLVContainer* containerOwner;
+            bool constructed = false;
+            TLVContainer* container;
             try
             {
                 if (ptr != null)
                 {
-                    containerOwner = Module1.TLVContainer_construct(ptr);
+                    container = Module1.TLVContainer_construct(ptr);
                 }
                 else
                 {
-                    containerOwner = null;
+                    container = null;
                 }
-                flag = true;
+                constructed = true;
             }
             finally
             {
-                if (!flag)
+                if (!constructed)
                 {
                     Module1.delete(ptr, 4u);
                 }
             }
-            this.tlvContainer = containerOwner;
+            this.tlvContainer = container;
             GC.KeepAlive(this);
         }
 
@@ -119,12 +118,10 @@ namespace soldetec
         private unsafe void InternalDispose()
         {
             TLVContainer* ptr = this.tlvContainer;
-            bool flag = ptr != null;
-            if (flag)
+            if (ptr != null)
             {
-                TLVContainer* ptr2 = ptr;
-                Module1.TLVContainer_destruct(ptr2);
-                Module1.delete(ptr2, 4u);
+                Module1.TLVContainer_destruct(ptr);
+                Module1.delete(ptr, 4u);
                 this.tlvContainer = null;
             }
             GC.KeepAlive(this);
@@ -133,8 +130,7 @@ namespace soldetec
         public unsafe void add(ushort tag, long value)
         {
             TLVContainer* ptr = this.tlvContainer;
-            bool flag = ptr != null;
-            if (flag)
+            if (ptr != null)
             {
                 Module1.TLVContainer_add(ptr, tag, value);
             }
@@ -148,8 +144,7 @@ namespace soldetec
         public unsafe void add(ushort tag, uint value)
         {
             TLVContainer* ptr = this.tlvContainer;
-            bool flag = ptr != null;
-            if (flag)
+            if (ptr != null)
             {
                 Module1.TLVContainer_add(ptr, tag, (int)value);
             }
@@ -159,8 +154,7 @@ namespace soldetec
         public unsafe void add(ushort tag, int value)
         {
             TLVContainer* ptr = this.tlvContainer;
-            bool flag = ptr != null;
-            if (flag)
+            if (ptr != null)
             {
                 Module1.TLVContainer_add(ptr, tag, value);
             }
@@ -173,8 +167,7 @@ namespace soldetec
         public unsafe void add(ushort tag, ushort value)
         {
             TLVContainer* ptr = this.tlvContainer;
-            bool flag = ptr != null;
-            if (flag)
+            if (ptr != null)
             {
                 Module1.TLVContainer_add(ptr, tag, (short)value);
             }
@@ -184,8 +177,7 @@ namespace soldetec
         public unsafe void add(ushort tag, short value)
         {
             TLVContainer* ptr = this.tlvContainer;
-            bool flag = ptr != null;
-            if (flag)
+            if (ptr != null)
             {
                 Module1.TLVContainer_add(ptr, tag, value);
             }
@@ -198,8 +190,7 @@ namespace soldetec
         public unsafe void add(ushort tag, byte value)
         {
             TLVContainer* ptr = this.tlvContainer;
-            bool flag = ptr != null;
-            if (flag)
+            if (ptr != null)
             {
                 Module1.TLVContainer_add(ptr, tag, (sbyte)value);
             }
@@ -250,8 +241,7 @@ namespace soldetec
         public unsafe void clear()
         {
             TLVContainer* ptr = this.tlvContainer;
-            bool flag = ptr != null;
-            if (flag)
+            if (ptr != null)
             {
                 Module1.TLVContainer_clear(ptr);
             }
