@@ -71,10 +71,10 @@ internal class Program
             CultureInfo.DefaultThreadCurrentUICulture = cultureInfo;
         });
         builder.Services.AddSingleton<IStringLocalizerFactory, JsonStringLocalizerFactory>();
-        string logFilePath = builder.Configuration.GetValue<string>("LogPath") ?? @"c:\logs\";
+        string logDirectory = builder.Configuration.GetValue<string>("LogPath") ?? @"c:\logs\";
 
         var flushInterval = TimeSpan.FromSeconds(1);
-        var path = Path.Combine(logFilePath, "SelfService.log");
+        var logFilePath = Path.Combine(logDirectory, "SelfService.log");
       
         Log.Logger = new LoggerConfiguration()
              .ReadFrom.Configuration(builder.Configuration)
@@ -96,7 +96,7 @@ internal class Program
                     ["Authorization"] = builder.Configuration.GetValue<string>("TelemetryAuth") ?? ""
                 };
             })
-            .WriteTo.File(path, rollingInterval: RollingInterval.Day, retainedFileCountLimit: 22, encoding: Encoding.UTF8, flushToDiskInterval: flushInterval, outputTemplate: "{Timestamp:yyyy-MM-dd HH:mm:ss.fff zzz} [{Level:u3}] {Message:lj}{NewLine}{Exception}")
+            .WriteTo.File(logFilePath, rollingInterval: RollingInterval.Day, retainedFileCountLimit: 22, encoding: Encoding.UTF8, flushToDiskInterval: flushInterval, outputTemplate: "{Timestamp:yyyy-MM-dd HH:mm:ss.fff zzz} [{Level:u3}] {Message:lj}{NewLine}{Exception}")
           .CreateLogger();
 
         var app = builder.Build();
