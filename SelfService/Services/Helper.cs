@@ -37,11 +37,11 @@ public static class Helper
             var sex = int.Parse(cnp[0].ToString());        
             // Digits 2-3 give the two-digit year, 4-5 the month, 6-7 the day; the century comes
             // from the first digit.
-            var decade = int.Parse(cnp.Substring(1, 2));  
+            var twoDigitYear = int.Parse(cnp.Substring(1, 2));  
             var month = int.Parse(cnp.Substring(3, 2));    
             var day = int.Parse(cnp.Substring(5, 2));      
 
-            var birthDay = CalculateDate(sex, decade, month, day);
+            var birthDay = CalculateDate(sex, twoDigitYear, month, day);
 
             // Return false if the person's birthday is after today's date (or on error)
             if (!birthDay.HasValue || birthDay > DateTime.Today)
@@ -64,12 +64,12 @@ public static class Helper
 
             return testDigit == sum;
         }
-        private static DateTime? CalculateDate(int sex, int decade, int month, int day)
+        private static DateTime? CalculateDate(int sex, int twoDigitYear, int month, int day)
         {
-            if (decade < 0 || decade > 99)
+            if (twoDigitYear < 0 || twoDigitYear > 99)
                 return null;
 
-            var year = decade;
+            var year = twoDigitYear;
 
             switch (sex)
             {
@@ -90,7 +90,7 @@ public static class Helper
                 case 9:     // Any other foreign person (like tourist)
                     year += 2000;
                     // Foreign codes carry no century, so a 20xx year that would make the person
-                    // younger than 18 is moved to 19xx; e.g. decade 15 gives 2015, then 1915 while
+                    // younger than 18 is moved to 19xx; e.g. 15 gives 2015, then 1915 while
                     // under 18.
                     if (year > DateTime.Today.Year - 18)
                         year -= 100;
