@@ -101,10 +101,10 @@ public static class Helper
 
             // Parsing rejects impossible dates such as month 13 or February 30, which makes the
             // code invalid.
-            if (!DateTime.TryParse($"{year}-{month}-{day}", out DateTime d))
+            if (!DateTime.TryParse($"{year}-{month}-{day}", out DateTime birthDate))
                 return null;
 
-            return d;
+            return birthDate;
         }
 
     }
