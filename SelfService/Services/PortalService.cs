@@ -149,10 +149,10 @@ namespace SelfService.Services
 
         public async Task<string> GetTNC()
         {
-            var ci = Thread.CurrentThread.CurrentCulture;
+            var culture = Thread.CurrentThread.CurrentCulture;
             // The language is the two-letter code of the thread culture, for example "en" for
             // en-US.
-            string url = "api/v1/portal-core/interf/document-menus/menu-code/TNC_FI?language=" + ci.TwoLetterISOLanguageName;
+            string url = "api/v1/portal-core/interf/document-menus/menu-code/TNC_FI?language=" + culture.TwoLetterISOLanguageName;
             try
             {
                 
