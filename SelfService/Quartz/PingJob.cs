@@ -7,13 +7,13 @@ namespace SelfService.Quartz;
 internal class PingJob : IJob
 {
     private readonly ILogger<PingJob> _logger;
-    private readonly AdminService _service;
+    private readonly AdminService _adminService;
     private readonly IMachineService _machineService;
     
 
-    public PingJob(AdminService service, ILogger<PingJob> logger, IMachineService machineService)
+    public PingJob(AdminService adminService, ILogger<PingJob> logger, IMachineService machineService)
     {
-        _service = service;
+        _adminService = adminService;
         _logger = logger;
         _machineService = machineService;
     }
@@ -25,11 +25,11 @@ internal class PingJob : IJob
     public async Task Execute(IJobExecutionContext context)
     {
         // Injected service is not expected to be null; when it is, the job only logs.
-        if (this._service != null)
+        if (this._adminService != null)
         {
             await _machineService.GetMachineCode();
-            await _service.Ping();
-            await _service.GetConfig();
+            await _adminService.Ping();
+            await _adminService.GetConfig();
         }
 
         // Logged even when the calls are skipped.
