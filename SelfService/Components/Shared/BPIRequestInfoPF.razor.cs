@@ -223,7 +223,7 @@ public partial class BPIRequestInfoPF
         }
         // Every path after this point calls hideProgress, so the overlay does not stay on screen.
         await JS.InvokeVoidAsync("showProgress", "");
-        BPIRequestObject bPIRequestObject = new BPIRequestObject
+        BPIRequestObject request = new BPIRequestObject
         {
             applicant = new ApplicantDetails
             {
@@ -250,7 +250,7 @@ public partial class BPIRequestInfoPF
         };
 
         // An empty or null id is treated as a failed submission, and no callback is raised.
-        var requestId = await bpiService.SaveRequest(bPIRequestObject, ScanData, RequestDetails.Person, RequestDetails.DocumentType);
+        var requestId = await bpiService.SaveRequest(request, ScanData, RequestDetails.Person, RequestDetails.DocumentType);
 
         if (!string.IsNullOrEmpty(requestId))
         {
