@@ -231,8 +231,8 @@ namespace MelviTec.Services.Framework48
                 // Writes a 200 by 150 PNG with 24-bit colour and the signature data encoded into
                 // the image.
                 sigObj.RenderBitmap(filepath, 200, 150, "image/png", 0.5f, 0xff0000, 0xffffff, -1, -1, Florentis.RBFlags.RenderOutputFilename | Florentis.RBFlags.RenderColor24BPP | Florentis.RBFlags.RenderEncodeData);
-                FileInfo fi = new FileInfo(filepath);
-                return fi.Exists && fi.Length > 0;
+                FileInfo signatureFile = new FileInfo(filepath);
+                return signatureFile.Exists && signatureFile.Length > 0;
             }
             catch
             {
