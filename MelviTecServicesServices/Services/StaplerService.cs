@@ -67,8 +67,8 @@ public class StaplerService : IStaplerService
     #region private methods
     private async Task WriteToConfigFileAsync(StaplerConfig staplerConfig, CancellationToken cancellationToken)
     {
-        var s = JsonSerializer.Serialize(staplerConfig);
-        await File.WriteAllTextAsync(GetStaplerConfigPath(), s, cancellationToken);
+        var json = JsonSerializer.Serialize(staplerConfig);
+        await File.WriteAllTextAsync(GetStaplerConfigPath(), json, cancellationToken);
     }
 
     private string GetStaplerConfigPath()
