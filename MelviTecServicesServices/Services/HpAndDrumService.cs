@@ -357,15 +357,15 @@ public class HpAndDrumService : IHpAndDrumService, IHostedService, IDisposable
     /// <returns>Adancimea in mm.</returns>
     public async Task<int> MeasureDocumentDepthMmAsync(CancellationToken token)
     {
-        var count = 0;
+        var totalDepthMm = 0;
         for (var i = 0; i < 3; i++)
         {
             var currentControllerStatus = await serialMicroController.QueryStatusAsync(2, token);
-            count += currentControllerStatus.DepthSensorMm;
+            totalDepthMm += currentControllerStatus.DepthSensorMm;
         }
 
         // Integer average of three readings, e.g. 10, 11 and 13 mm give 34 / 3 = 11.
-        return count / 3;
+        return totalDepthMm / 3;
     }
 
     /// <summary>
