@@ -18,8 +18,8 @@ public static class CiDataHelper
         int year = 0;
         int sum = 0;
 
-        int[] calc = new int[13];
-        int[] constant = new int[] { 2, 7, 9, 1, 4, 6, 3, 5, 8, 2, 7, 9 };
+        int[] digits = new int[13];
+        int[] weights = new int[] { 2, 7, 9, 1, 4, 6, 3, 5, 8, 2, 7, 9 };
 
         if (p_cnp.Length != 13)
         {
@@ -28,10 +28,10 @@ public static class CiDataHelper
 
         for (i = 0; i < 13; i++)
         {
-            calc[i] = 0;
-            int.TryParse(p_cnp[i].ToString(), out calc[i]);
+            digits[i] = 0;
+            int.TryParse(p_cnp[i].ToString(), out digits[i]);
             if (i < 12)
-                sum += calc[i] * constant[i];
+                sum += digits[i] * weights[i];
         }
 
         sum %= 11;
@@ -41,8 +41,8 @@ public static class CiDataHelper
             sum = 1;
         }
 
-        year = ((calc[1] * 10) + calc[2]);
-        switch (calc[0])
+        year = ((digits[1] * 10) + digits[2]);
+        switch (digits[0])
         {
             case 1:
             case 2:
@@ -77,7 +77,7 @@ public static class CiDataHelper
                 return false;
         }
 
-        return (year >= 1800) && (year <= 2099) && (calc[12] == sum);
+        return (year >= 1800) && (year <= 2099) && (digits[12] == sum);
     }
 
     public static bool isNameValid(string familyName, string otherName)
