@@ -100,7 +100,7 @@ internal class OcrService : IOcrService
         using (var sourceImage = new Bitmap(ms))
         using (var croppedImage =
                new Bitmap(sourceImage.Width, sourceImage.Height / 2))
-        using (var g = Graphics.FromImage(croppedImage))
+        using (var graphics = Graphics.FromImage(croppedImage))
         {
             // Only half the image is read: the lower half when back is true, otherwise the upper
             // half, drawn into a bitmap of half the height.
@@ -108,11 +108,11 @@ internal class OcrService : IOcrService
                 ? new Rectangle(0, sourceImage.Height / 2, sourceImage.Width, sourceImage.Height / 2)
                 : new Rectangle(0, 0, sourceImage.Width, sourceImage.Height / 2);
 
-            g.SmoothingMode = SmoothingMode.AntiAlias;
-            g.InterpolationMode = InterpolationMode.HighQualityBicubic;
-            g.PixelOffsetMode = PixelOffsetMode.HighQuality;
+            graphics.SmoothingMode = SmoothingMode.AntiAlias;
+            graphics.InterpolationMode = InterpolationMode.HighQualityBicubic;
+            graphics.PixelOffsetMode = PixelOffsetMode.HighQuality;
 
-            g.DrawImage(sourceImage, new Rectangle(0, 0, sourceImage.Width, sourceImage.Height / 2),
+            graphics.DrawImage(sourceImage, new Rectangle(0, 0, sourceImage.Width, sourceImage.Height / 2),
                 soursceRectangle, GraphicsUnit.Pixel);
 
             // If sharpening returns null the unsharpened crop is denoised instead.
