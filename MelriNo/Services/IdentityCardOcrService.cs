@@ -54,8 +54,8 @@ public class IdentityCardOcrService : IDisposable
                                    destRect,
                                    GraphicsUnit.Pixel);
 
-                var doubleBmp = ImageManipulation.TripleSize(image);
-                using var sharpened = ImageManipulation.Sharpen(doubleBmp, 1);
+                var tripledBmp = ImageManipulation.TripleSize(image);
+                using var sharpened = ImageManipulation.Sharpen(tripledBmp, 1);
                 ImageManipulation.ToGrayScale(sharpened);
 
                 // The processed image goes to a temporary file of its own, removed when this read ends.
