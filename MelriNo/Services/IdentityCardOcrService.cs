@@ -43,7 +43,7 @@ public class IdentityCardOcrService : IDisposable
             using (Bitmap image = new Bitmap(originalImage.Width, originalImage.Height / 2))
             using (Graphics graphics = Graphics.FromImage(image))
             {
-                var destRect = back ? new Rectangle(0, originalImage.Height / 2, originalImage.Width, originalImage.Height / 2): new Rectangle(0, 0, originalImage.Width, originalImage.Height / 2);
+                var sourceRect = back ? new Rectangle(0, originalImage.Height / 2, originalImage.Width, originalImage.Height / 2): new Rectangle(0, 0, originalImage.Width, originalImage.Height / 2);
 
                 graphics.SmoothingMode = SmoothingMode.AntiAlias;
                 graphics.InterpolationMode = InterpolationMode.HighQualityBicubic;
@@ -51,7 +51,7 @@ public class IdentityCardOcrService : IDisposable
 
                 graphics.DrawImage(originalImage,
                                    new Rectangle(0, 0, originalImage.Width, originalImage.Height / 2),
-                                   destRect,
+                                   sourceRect,
                                    GraphicsUnit.Pixel);
 
                 var tripledBmp = ImageManipulation.TripleSize(image);
