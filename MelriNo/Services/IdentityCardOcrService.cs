@@ -33,7 +33,7 @@ public class IdentityCardOcrService : IDisposable
 
     public List<string> processByOrientation(string base64Image, bool back)
     {
-        List<string> possibleNames = new List<string>();
+        List<string> mrzLines = new List<string>();
 
         // Convert base64 image to bitmap
         byte[] imageBytes = Convert.FromBase64String(base64Image);
@@ -85,7 +85,7 @@ public class IdentityCardOcrService : IDisposable
                                     currentText = currentText.Replace(" ", "");
                                     currentText = currentText.Replace("\n", "");
                                     if (currentText.Length == 36)
-                                        possibleNames.Add(currentText);
+                                        mrzLines.Add(currentText);
                                 }
                                 while (iterator.Next(PageIteratorLevel.Para, PageIteratorLevel.TextLine));
                             } while (iterator.Next(PageIteratorLevel.Block, PageIteratorLevel.Para));
@@ -96,29 +96,29 @@ public class IdentityCardOcrService : IDisposable
         }
 
 
-        return possibleNames;
+        return mrzLines;
     }
 
     public IdentityCardData RunOcrOnBase64Image(string base64Image)
     {
         try
         {
-            List<string> possibleNames = new List<string>();
+            List<string> mrzLines = new List<string>();
 
-            possibleNames = processByOrientation(base64Image, true);
+            mrzLines = processByOrientation(base64Image, true);
             
-            if (possibleNames.Count >= 2)
+            if (mrzLines.Count >= 2)
             {
-                LogMessageEvent?.Invoke(this, "MRZ Data: " + possibleNames[possibleNames.Count - 2] + " " + possibleNames[possibleNames.Count - 1]);
-                return parseText(possibleNames[possibleNames.Count - 2], possibleNames[possibleNames.Count - 1]);
+                LogMessageEvent?.Invoke(this, "MRZ Data: " + mrzLines[mrzLines.Count - 2] + " " + mrzLines[mrzLines.Count - 1]);
+                return parseText(mrzLines[mrzLines.Count - 2], mrzLines[mrzLines.Count - 1]);
             }
 
-            possibleNames = processByOrientation(base64Image, false);
+            mrzLines = processByOrientation(base64Image, false);
 
-            if (possibleNames.Count >= 2)
+            if (mrzLines.Count >= 2)
             {
-                LogMessageEvent?.Invoke(this, "MRZ Data: " + possibleNames[possibleNames.Count - 2] + " " + possibleNames[possibleNames.Count - 1]);
-                return parseText(possibleNames[possibleNames.Count - 2], possibleNames[possibleNames.Count - 1]);
+                LogMessageEvent?.Invoke(this, "MRZ Data: " + mrzLines[mrzLines.Count - 2] + " " + mrzLines[mrzLines.Count - 1]);
+                return parseText(mrzLines[mrzLines.Count - 2], mrzLines[mrzLines.Count - 1]);
             }
             throw new SoftwareOperationException("Could not read Identity Card information.");
         }
