@@ -42,9 +42,9 @@ namespace MelriNo.Extensions
                 var settings = app.Services.GetRequiredService<IOptions<MachineSettingsOptions>>();
                 if (settings != null)
                 {
-                    var env = settings.Value;
+                    var machineSettings = settings.Value;
                     // Swagger is exposed only when ShowSwagger is set in MachineSettings.
-                    if (env != null && env.ShowSwagger)
+                    if (machineSettings != null && machineSettings.ShowSwagger)
                     {
                         app.UseSwagger();
                         app.UseSwaggerUI();
