@@ -33,7 +33,7 @@ public class IdentityCardOcrService : IDisposable
 
     public List<string> processByOrientation(string base64Image, bool back)
     {
-        List<string> possibleNames = new List<string>();
+        List<string> mrzLines = new List<string>();
 
         // Convert base64 image to bitmap
         byte[] imageBytes = Convert.FromBase64String(base64Image);
@@ -43,7 +43,7 @@ public class IdentityCardOcrService : IDisposable
             using (Bitmap image = new Bitmap(originalImage.Width, originalImage.Height / 2))
             using (Graphics graphics = Graphics.FromImage(image))
             {
-                var destRect = back ? new Rectangle(0, originalImage.Height / 2, originalImage.Width, originalImage.Height / 2): new Rectangle(0, 0, originalImage.Width, originalImage.Height / 2);
+                var sourceRect = back ? new Rectangle(0, originalImage.Height / 2, originalImage.Width, originalImage.Height / 2): new Rectangle(0, 0, originalImage.Width, originalImage.Height / 2);
 
                 graphics.SmoothingMode = SmoothingMode.AntiAlias;
                 graphics.InterpolationMode = InterpolationMode.HighQualityBicubic;
@@ -51,11 +51,11 @@ public class IdentityCardOcrService : IDisposable
 
                 graphics.DrawImage(originalImage,
                                    new Rectangle(0, 0, originalImage.Width, originalImage.Height / 2),
-                                   destRect,
+                                   sourceRect,
                                    GraphicsUnit.Pixel);
 
-                var doubleBmp = ImageManipulation.TripleSize(image);
-                using var sharpened = ImageManipulation.Sharpen(doubleBmp, 1);
+                var tripledBmp = ImageManipulation.TripleSize(image);
+                using var sharpened = ImageManipulation.Sharpen(tripledBmp, 1);
                 ImageManipulation.ToGrayScale(sharpened);
 
                 // The processed image goes to a temporary file of its own, removed when this read ends.
@@ -85,7 +85,7 @@ public class IdentityCardOcrService : IDisposable
                                     currentText = currentText.Replace(" ", "");
                                     currentText = currentText.Replace("\n", "");
                                     if (currentText.Length == 36)
-                                        possibleNames.Add(currentText);
+                                        mrzLines.Add(currentText);
                                 }
                                 while (iterator.Next(PageIteratorLevel.Para, PageIteratorLevel.TextLine));
                             } while (iterator.Next(PageIteratorLevel.Block, PageIteratorLevel.Para));
@@ -96,29 +96,29 @@ public class IdentityCardOcrService : IDisposable
         }
 
 
-        return possibleNames;
+        return mrzLines;
     }
 
     public IdentityCardData RunOcrOnBase64Image(string base64Image)
     {
         try
         {
-            List<string> possibleNames = new List<string>();
+            List<string> mrzLines = new List<string>();
 
-            possibleNames = processByOrientation(base64Image, true);
+            mrzLines = processByOrientation(base64Image, true);
             
-            if (possibleNames.Count >= 2)
+            if (mrzLines.Count >= 2)
             {
-                LogMessageEvent?.Invoke(this, "MRZ Data: " + possibleNames[possibleNames.Count - 2] + " " + possibleNames[possibleNames.Count - 1]);
-                return parseText(possibleNames[possibleNames.Count - 2], possibleNames[possibleNames.Count - 1]);
+                LogMessageEvent?.Invoke(this, "MRZ Data: " + mrzLines[mrzLines.Count - 2] + " " + mrzLines[mrzLines.Count - 1]);
+                return parseText(mrzLines[mrzLines.Count - 2], mrzLines[mrzLines.Count - 1]);
             }
 
-            possibleNames = processByOrientation(base64Image, false);
+            mrzLines = processByOrientation(base64Image, false);
 
-            if (possibleNames.Count >= 2)
+            if (mrzLines.Count >= 2)
             {
-                LogMessageEvent?.Invoke(this, "MRZ Data: " + possibleNames[possibleNames.Count - 2] + " " + possibleNames[possibleNames.Count - 1]);
-                return parseText(possibleNames[possibleNames.Count - 2], possibleNames[possibleNames.Count - 1]);
+                LogMessageEvent?.Invoke(this, "MRZ Data: " + mrzLines[mrzLines.Count - 2] + " " + mrzLines[mrzLines.Count - 1]);
+                return parseText(mrzLines[mrzLines.Count - 2], mrzLines[mrzLines.Count - 1]);
             }
             throw new SoftwareOperationException("Could not read Identity Card information.");
         }
