@@ -225,8 +225,8 @@ namespace MelviTec.Infrastructure.Helpers
                     {
                         // Bytes 1 to 4 hold the length; for a 12-byte message on a little-endian
                         // machine they are 0C 00 00 00.
-                        byte[] bytes = new byte[4] { bufferPacket.buffer[1], bufferPacket.buffer[2], bufferPacket.buffer[3], bufferPacket.buffer[4] };
-                        int payloadLength = BitConverter.ToInt32(bytes, 0);
+                        byte[] lengthBytes = new byte[4] { bufferPacket.buffer[1], bufferPacket.buffer[2], bufferPacket.buffer[3], bufferPacket.buffer[4] };
+                        int payloadLength = BitConverter.ToInt32(lengthBytes, 0);
                         // A negative length cannot be allocated, so the connection is dropped.
                         if (payloadLength < 0)
                         {
