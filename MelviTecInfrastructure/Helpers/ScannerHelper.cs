@@ -50,11 +50,11 @@ namespace MelviTec.Infrastructure.Helpers
         /// </summary>
         public static void StopScanServer()
         {
-            var scanServerProcess = Process.GetProcessesByName("TwainScanServer");
+            var scanServerProcesses = Process.GetProcessesByName("TwainScanServer");
 
-            if (scanServerProcess != null)
+            if (scanServerProcesses != null)
             {
-                foreach (Process proc in scanServerProcess)
+                foreach (Process proc in scanServerProcesses)
                 {
                     try
                     {
