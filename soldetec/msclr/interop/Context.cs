@@ -115,10 +115,10 @@ namespace msclr.interop
 
         private void InternalDispose()
         {
-            this.InternalDispose2();
+            this.InternalFinalize();
         }
 
-        private void InternalDispose2()
+        private void InternalFinalize()
         {
             // A zero handle means nothing was allocated, so there is nothing to free.
             if (this._ip != System.IntPtr.Zero)
@@ -133,11 +133,11 @@ namespace msclr.interop
         {
             if (disposing)
             {
-                this.InternalDispose2();
+                this.InternalFinalize();
             }
             else
             {
-                this.InternalDispose2();
+                this.InternalFinalize();
             }
         }
 
