@@ -60,7 +60,7 @@ namespace msclr.interop
     /// Owns a native char array that is freed with delete_array on both the dispose path and the
     /// finalize path.
     /// </summary>
-    internal class cc : context_node_base, IDisposable
+    internal class context_node_char : context_node_base, IDisposable
     {
         private unsafe sbyte* _ptr;
 
@@ -98,7 +98,7 @@ namespace msclr.interop
         }
     }
 
-    internal class cd : context_node_base, IDisposable
+    internal class context_node_wchar : context_node_base, IDisposable
     {
         readonly System.IntPtr _ip;
 
@@ -106,7 +106,7 @@ namespace msclr.interop
         /// Copies the managed string into unmanaged UTF-16 memory and writes its address to the
         /// caller's pointer. That pointer stays valid only until this object is disposed.
         /// </summary>
-        public unsafe cd(char** _to_object, String _from_object)
+        public unsafe context_node_wchar(char** _to_object, String _from_object)
         {
             this._ip = System.Runtime.InteropServices.Marshal.StringToHGlobalUni(_from_object);
             *_to_object = (char*)this._ip.ToPointer();
