@@ -225,7 +225,7 @@ namespace MelviTec
             _microController.InitBoard();
             // Motor 1 is sent to its hard limit so the mechanics start from a known position.
             _microController.SendMotorTo(1, MotorDestinations.HardLimit);
-            await Task.Delay(2000); // 1,5sec is hard limit time, after that all motors are stopped.
+            await Task.Delay(DelayBetweenCommands); // 1,5sec is hard limit time, after that all motors are stopped.
             _microController.PowerMotor(0, 0); // Since MotorDestinations.HardLimit is considered motor 0 will be stopped even
             _microController.PowerMotor(1, 0); // before timeout. In cae something is wrong then there won't be overlapping commands.
             _microController.PowerStapler(false);
